@@ -387,7 +387,7 @@ namespace LORDETRA
                 ilistp = oppoint - i;
                 // back
                 P = new CPolygon(bv[ilistp], bv[ilistp - 1], bv[i + 1], bv[i]);
-                P.Direction = (float)-1;
+                P.Direction = -1;
                 P.Flags = modMain.InPoly;
                 P.TextureRotation = this.TextureRotation(bv[i], bv[i + 1]);
                 P.SetFinish(modMain.colType.colCORNICE, true); // Cornice, use spacing
@@ -466,6 +466,11 @@ namespace LORDETRA
                 string UserCode = "Cornice";
                 return UserCode;
             }
+        }
+
+        public override void Draw(System.Drawing.Graphics g)
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -36,7 +36,7 @@ namespace LORDETRA
 			// These names have no style definition and become a single item.
 			if (Operators.CompareString(MyCase, "\\Decor", true) != 0 && Operators.CompareString(MyCase, "\\DecorR", true) != 0 && Operators.CompareString(MyCase, "\\TGPanel", true) != 0 && Operators.CompareString(MyCase, "\\Filler", true) != 0 && Operators.CompareString(MyCase, "\\Plain", true) != 0 && Operators.CompareString(MyCase, "\\300BWR", true) != 0 && Operators.CompareString(MyCase, "\\Pilaster", true) != 0 && Operators.CompareString(MyCase, "\\PilasterR", true) != 0 && Operators.CompareString(MyCase, "\\Alcove", true) != 0 && Operators.CompareString(MyCase, "\\MantleC", true) != 0 && Operators.CompareString(MyCase, "\\MantleU", true) != 0 && Operators.CompareString(MyCase, "\\MantleT", true) != 0)
 			{
-				StringReader sr = modMain.Def.get_SrFaces(DoorStyleIndex);
+				StringReader sr = modMain.Def.SrFaces(DoorStyleIndex);
 				checked
 				{
 					// Scans face definitions for the name; the next line is the item count. No

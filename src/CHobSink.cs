@@ -1183,5 +1183,15 @@ namespace LORDETRA
                 return TopRet;
             }
         }
+
+        private void Resize()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void Draw(Graphics g)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -917,7 +917,7 @@ namespace LORDETRA
 			{
 				return;
 			}
-			StringReader srFaces = modMain.Def.get_SrFaces(this.mDoorStyleIndex);
+			StringReader srFaces = modMain.Def.SrFaces(this.mDoorStyleIndex);
 			short num = 0;
 			while (srFaces.Peek() != -1)
 			{

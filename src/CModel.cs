@@ -870,9 +870,9 @@ namespace LORDETRA
 
 		private void CreateMask()
 		{
-			Gl.glColorMask(0, 0, 0, 0);
+			Gl.glColorMask(false, false, false, false);
 			Load3DFile(File3D() + ".msk", false, false, false);
-			Gl.glColorMask(1, 1, 1, 1);
+			Gl.glColorMask(true, true, true, true);
 		}
 
 		private void CreateExtras()
@@ -2299,6 +2299,11 @@ namespace LORDETRA
 			}
 			strFile += ".2dp";
 			return strFile;
+		}
+
+		public override void Draw(Graphics g)
+		{
+			throw new NotImplementedException();
 		}
 	}
 }

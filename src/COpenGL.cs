@@ -320,7 +320,7 @@ namespace LORDETRA
                 return;
             foreach (CPolygon PolyRef in Faces)
             {
-                Gl.glDepthMask(Gl.GL_FALSE);
+                Gl.glDepthMask(false);
                 if (Operators.CompareString(PolyRef.Texture, "", true) != 0 & mDetail > 2)
                 {
                     Gl.glEnable(Gl.GL_TEXTURE_2D);
@@ -352,11 +352,11 @@ namespace LORDETRA
                     Gl.glEnable(Gl.GL_LIGHTING);
                 }
 
-                Gl.glDepthMask(Gl.GL_TRUE);
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glDepthMask(true);
+                Gl.glColorMask(false, false, false, false);
                 ToggleColor(vbWHITE);
                 PolyRef.DrawFace();
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
             }
         }
 
@@ -369,14 +369,14 @@ namespace LORDETRA
                 return;
             foreach (CPolygon PolyRef in Faces)
             {
-                Gl.glDepthMask(Gl.GL_FALSE);
+                Gl.glDepthMask(false);
                 ToggleColor(PolyRef.Color);
                 TM.BindTexture(PolyRef.Texture, CTextureManager.TextureType.ttNORMAL, -1, PolyRef.BrickTile);
                 PolyRef.DrawTexture(false);
                 Gl.glEnable(Gl.GL_BLEND);
                 Gl.glBlendFunc(Gl.GL_ZERO, Gl.GL_ONE_MINUS_SRC_COLOR);
                 Gl.glDisable(Gl.GL_LIGHTING);
-                Gl.glDepthMask(Gl.GL_TRUE);
+                Gl.glDepthMask(true);
                 ToggleColor(vbWHITE);
                 TM.BindTexture(PolyRef.Graphic, CTextureManager.TextureType.ttNORMAL);
                 PolyRef.DrawGraphic();
@@ -397,7 +397,7 @@ namespace LORDETRA
             int DoorStyleColor = modMain.cMan.get_Colour(modMain.colType.colGLASS);
             foreach (CPolygon PolyRef in Faces)
             {
-                Gl.glDepthMask(Gl.GL_FALSE);
+                Gl.glDepthMask(false);
                 Gl.glDisable(Gl.GL_LIGHTING);
                 // Reflective units add the bump pass onto the reflection already on screen instead
                 // of replacing it.
@@ -420,7 +420,7 @@ namespace LORDETRA
                 // pass after the mask.
                 if ((PolyRef.Flags & 64) == 0)
                 {
-                    Gl.glDepthMask(Gl.GL_TRUE);
+                    Gl.glDepthMask(true);
                 }
 
                 // Specular and a colour-tinted ambient are only applied above detail 3, for
@@ -489,10 +489,10 @@ namespace LORDETRA
                     }
 
                     Gl.glDisable(Gl.GL_ALPHA_TEST);
-                    Gl.glDepthMask(Gl.GL_TRUE);
-                    Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                    Gl.glDepthMask(true);
+                    Gl.glColorMask(false, false, false, false);
                     PolyRef.DrawFace();
-                    Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                    Gl.glColorMask(true, true, true, true);
                 }
 
                 // Restores black specular and ambient so the next face does not inherit this
@@ -535,9 +535,9 @@ namespace LORDETRA
                                         var withBlock2 = CheckRef;
                                         if (withBlock2.FaceType == CPolygon.FaceTypeEnum.ftWINDOOR | withBlock2.FaceType == CPolygon.FaceTypeEnum.ftLIGHT && SamePlane(CheckRef, pgon))
                                         {
-                                            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                                            Gl.glColorMask(false, false, false, false);
                                             CheckRef.DrawFace();
-                                            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                                            Gl.glColorMask(true, true, true, true);
                                         }
                                     }
                                 }
@@ -636,7 +636,7 @@ namespace LORDETRA
                 if (modMain.cMan.DoorHandleIndex > 0)
                 {
                     Gl.glNewList((int)DisplayLists.DoorHandleList, Gl.GL_COMPILE);
-                    HandleFilename = "\\Models\\" + modMain.Def.get_HandleStyle(modMain.cMan.DoorHandleIndex) + ".3dm";
+                    HandleFilename = "\\Models\\" + modMain.Def.HandleStyle(modMain.cMan.DoorHandleIndex) + ".3dm";
                     Load3DFile(HandleFilename);
                     Gl.glEndList();
                 }
@@ -651,7 +651,7 @@ namespace LORDETRA
                 {
                     DrawerHandleList = 13;
                     Gl.glNewList(DrawerHandleList, Gl.GL_COMPILE);
-                    HandleFilename = "\\Models\\" + modMain.Def.get_HandleStyle(modMain.cMan.DrawerHandleIndex) + ".3dm";
+                    HandleFilename = "\\Models\\" + modMain.Def.HandleStyle(modMain.cMan.DrawerHandleIndex) + ".3dm";
                     Load3DFile(HandleFilename);
                     Gl.glEndList();
                 }
@@ -1242,7 +1242,7 @@ namespace LORDETRA
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
             Gl.glDisable(Gl.GL_LIGHTING);
-            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glDepthMask(false);
             ToggleColor(0, 0.175f * InFront);
             foreach (CPolygon PolyRef in modMain.Scene.ShadowPlanes)
                 Faces.Add(PolyRef, PolyRef.ID);
@@ -1255,7 +1255,7 @@ namespace LORDETRA
                 // Marks the receiving faces in the stencil with 1, with colour writes off, so the
                 // projected handles land only on those faces.
                 Gl.glClear(Gl.GL_STENCIL_BUFFER_BIT);
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glColorMask(false, false, false, false);
                 Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                 Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_REPLACE);
                 foreach (CPolygon PolyRef in Faces)
@@ -1270,7 +1270,7 @@ namespace LORDETRA
                 // Depth testing is off while the flattened handles are drawn; the stencil alone
                 // clips them to the plane.
                 Gl.glDisable(Gl.GL_DEPTH_TEST);
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
                 Gl.glStencilFunc(Gl.GL_EQUAL, 1, 255);
                 // Every stencil result is ZERO, so the first projected handle pixel clears its
                 // mark. Overlapping handle shadows then darken a pixel only once instead of
@@ -1290,7 +1290,7 @@ namespace LORDETRA
             Gl.glDisable(Gl.GL_POLYGON_OFFSET_FILL);
             Gl.glEnable(Gl.GL_LIGHTING);
             Gl.glDisable(Gl.GL_BLEND);
-            Gl.glDepthMask(Gl.GL_TRUE);
+            Gl.glDepthMask(true);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
         }
 
@@ -1328,7 +1328,7 @@ namespace LORDETRA
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
             Gl.glDisable(Gl.GL_LIGHTING);
-            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glDepthMask(false);
             ToggleColor(0, 0.175f * InFront, true);
             foreach (CPolygon ShadowRef in modMain.Scene.Faces)
             {
@@ -1339,12 +1339,12 @@ namespace LORDETRA
                         // Stencil is cleared per receiver, so each receiver only limits its own
                         // projected shadow.
                         Gl.glClear(Gl.GL_STENCIL_BUFFER_BIT);
-                        Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                        Gl.glColorMask(false, false, false, false);
                         Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                         Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_REPLACE);
                         ShadowRef.DrawFace();
                         Gl.glDisable(Gl.GL_DEPTH_TEST);
-                        Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                        Gl.glColorMask(true, true, true, true);
                         Gl.glStencilFunc(Gl.GL_EQUAL, 1, 255);
                         // ZERO on every outcome means each shadow pixel is blended at most once,
                         // however many casters overlap it.
@@ -1376,7 +1376,7 @@ namespace LORDETRA
             Gl.glDisable(Gl.GL_POLYGON_OFFSET_FILL);
             Gl.glEnable(Gl.GL_LIGHTING);
             Gl.glDisable(Gl.GL_BLEND);
-            Gl.glDepthMask(Gl.GL_TRUE);
+            Gl.glDepthMask(true);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
         }
 
@@ -1476,7 +1476,7 @@ namespace LORDETRA
             foreach (CPolygon PolyRef in Priority)
             {
                 Gl.glEnable(Gl.GL_POLYGON_OFFSET_FILL);
-                Gl.glDepthMask(Gl.GL_FALSE);
+                Gl.glDepthMask(false);
                 if (mDetail < 3 | Operators.CompareString(PolyRef.Texture, "", true) == 0)
                 {
                     ToggleColor(PolyRef.Color);
@@ -1492,23 +1492,23 @@ namespace LORDETRA
                 }
 
                 Gl.glDisable(Gl.GL_POLYGON_OFFSET_FILL);
-                Gl.glDepthMask(Gl.GL_TRUE);
+                Gl.glDepthMask(true);
                 // Depth-only pass. With colour masked, the face now occupies depth so later
                 // geometry is tested against it.
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glColorMask(false, false, false, false);
                 PolyRef.DrawFace();
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
             }
 
             Gl.glDepthFunc(Gl.GL_LEQUAL);
             Gl.glEnable(Gl.GL_POLYGON_OFFSET_FILL);
-            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glDepthMask(false);
             Gl.glPolygonOffset(-1f, -1f);
             RenderTiles();
             RenderWinDoors();
             RenderLights();
             RenderSplashbacks();
-            Gl.glDepthMask(Gl.GL_TRUE);
+            Gl.glDepthMask(true);
             Gl.glDisable(Gl.GL_POLYGON_OFFSET_FILL);
             RenderContents();
         }
@@ -1614,7 +1614,7 @@ namespace LORDETRA
                 Gl.glClear(Gl.GL_STENCIL_BUFFER_BIT);
                 ReflectionColl = new Collection();
                 CPolygon ReflectRef = (CPolygon)ReflectList[1];
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glColorMask(false, false, false, false);
                 Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_REPLACE);
                 Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                 foreach (CPolygon PolyRef in ReflectList)
@@ -1646,7 +1646,7 @@ namespace LORDETRA
                 foreach (CPolygon PolyRef in ReflectionColl)
                     PolyRef.DrawFace();
                 Gl.glDepthFunc(Gl.GL_LEQUAL);
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
                 Gl.glDepthRange(0, 1);
                 ReflectionMatrix(ref ReflectionMat, ReflectRef.Plane);
                 // The clip plane is the surface flipped and pushed one unit back. Only reflected
@@ -1764,7 +1764,7 @@ namespace LORDETRA
 
             Gl.glPushAttrib(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT | Gl.GL_LIGHTING_BIT);
             Gl.glEnable(Gl.GL_BLEND);
-            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glDepthMask(false);
             // EQUAL depth plus the stencil limits the additive specular to pixels where the face
             // is front-most.
             Gl.glDepthFunc(Gl.GL_EQUAL);
@@ -1774,11 +1774,11 @@ namespace LORDETRA
             EnableSpecular(0.25f, 20f);
             foreach (CPolygon PolyRef in ShinyFaces)
             {
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glColorMask(false, false, false, false);
                 Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                 Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_ZERO, Gl.GL_REPLACE);
                 PolyRef.DrawFace();
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
                 Gl.glDisable(Gl.GL_DEPTH_TEST);
                 Gl.glStencilFunc(Gl.GL_EQUAL, 1, 255);
                 Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_KEEP);
@@ -1813,7 +1813,7 @@ namespace LORDETRA
             Gl.glPushAttrib(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT | Gl.GL_LIGHTING_BIT);
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_ONE, Gl.GL_ONE);
-            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glDepthMask(false);
             if (mfRADEON)
             {
                 Gl.glPolygonOffset(-2f, -1f);
@@ -1839,7 +1839,7 @@ namespace LORDETRA
                         if (withBlock.NearSpotLight(LightRef))
                         {
                             Gl.glDisable(Gl.GL_LIGHTING);
-                            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                            Gl.glColorMask(false, false, false, false);
                             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_ZERO, Gl.GL_REPLACE);
                             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                             // Room and mirror faces mark the stencil with an offset. Others use
@@ -1857,7 +1857,7 @@ namespace LORDETRA
                                 PolyRef.DrawFace();
                             }
 
-                            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                            Gl.glColorMask(true, true, true, true);
                             Gl.glEnable(Gl.GL_LIGHTING);
                             Gl.glDisable(Gl.GL_DEPTH_TEST);
                             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 255);
@@ -2128,7 +2128,7 @@ namespace LORDETRA
                 Gl.glClear(Gl.GL_STENCIL_BUFFER_BIT);
                 ReflectionColl = new Collection();
                 CPolygon MirrorRef = (CPolygon)MirrorList[1];
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glColorMask(false, false, false, false);
                 Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_REPLACE);
                 Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                 foreach (CPolygon PolyRef in MirrorList)
@@ -2164,7 +2164,7 @@ namespace LORDETRA
                 foreach (CPolygon PolyRef in ReflectionColl)
                     PolyRef.DrawFace();
                 Gl.glDepthFunc(Gl.GL_LEQUAL);
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
                 Gl.glDepthRange(0, 1);
                 ReflectionMatrix(ref ReflectionMat, MirrorRef.Plane);
                 modMain.Plane3D ReflectionPlane;
@@ -2255,7 +2255,7 @@ namespace LORDETRA
             Gl.glLightfv(Gl.GL_LIGHT1, Gl.GL_DIFFUSE, ref cSpecColour[0]);
             Gl.glLightfv(Gl.GL_LIGHT1, Gl.GL_SPECULAR, ref Black[0]);
             Gl.glLightModelfv(Gl.GL_LIGHT_MODEL_AMBIENT, ref cReflectColour[0]);
-            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glDepthMask(false);
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_ZERO, Gl.GL_ONE_MINUS_SRC_COLOR);
             // Culling is off so both glass sides draw. PopAttrib restores it, and the explicit
@@ -2312,7 +2312,7 @@ namespace LORDETRA
                 Gl.glClear(Gl.GL_STENCIL_BUFFER_BIT);
                 ReflectionColl = new Collection();
                 CPolygon MirrorRef = (CPolygon)GlassColl[1];
-                Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+                Gl.glColorMask(false, false, false, false);
                 Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_REPLACE);
                 Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                 foreach (CPolygon PolyRef in GlassColl)
@@ -2332,7 +2332,7 @@ namespace LORDETRA
                 foreach (CPolygon PolyRef in ReflectionColl)
                     PolyRef.DrawFace();
                 Gl.glDepthFunc(Gl.GL_LEQUAL);
-                Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
+                Gl.glColorMask(true, true, true, true);
                 Gl.glDepthRange(0, 1);
                 ReflectionMatrix(ref ReflectionM, MirrorRef.Plane);
                 modMain.Plane3D ReflectionPlane;
@@ -2397,6 +2397,16 @@ namespace LORDETRA
         public void Refresh()
         {
             Update();
+        }
+
+        private void Update()
+        {
+            throw new NotImplementedException();
+        }
+
+        private CDib CreateEnhancedDib(int W, int H, bool fSave)
+        {
+            throw new NotImplementedException();
         }
     }
 }

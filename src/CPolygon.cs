@@ -742,16 +742,16 @@ namespace LORDETRA
 
 		public void SetFinish(modMain.colType colType, bool fTexture = true, bool DisableReflection = false)
 		{
-			Color = modMain.cMan.Colour(colType);
+			Color = modMain.cMan.get_Colour(colType);
 			if (fTexture)
 			{
-				Texture = modMain.cMan.Texture(colType);
+				Texture = modMain.cMan.get_Texture(colType);
 				SpacingX = modMain.cMan[colType];
-				SpacingY = modMain.cMan.SpacingY(colType);
+				SpacingY = modMain.cMan.get_SpacingY(colType);
 			}
 			if (!DisableReflection)
 			{
-				switch (modMain.cMan.Reflects(colType))
+				switch ((CStyleManager.statusType)modMain.cMan.get_Reflects(colType))
 				{
 					case CStyleManager.statusType.rtLIGHT:
 					Reflects = true;
@@ -763,8 +763,8 @@ namespace LORDETRA
 					break;
 				}
 			}
-			Rotated = (modMain.cMan.Rotated(colType) == CStyleManager.statusType.rtON);
-			BrickTile = (modMain.cMan.BrickTile(colType) == CStyleManager.statusType.rtON);
+			Rotated = (modMain.cMan.get_Rotated(colType) == CStyleManager.statusType.rtON);
+			BrickTile = (modMain.cMan.get_BrickTile(colType) == CStyleManager.statusType.rtON);
 			if (BrickTile)
 			{
 				// Brick patterns repeat over two tiles, so the spacing is doubled after the base
@@ -785,7 +785,7 @@ namespace LORDETRA
 			}
 			if (!DisableReflection)
 			{
-				switch (Finish.Reflects)
+				switch ((CStyleManager.statusType)Finish.Reflects)
 				{
 					case CStyleManager.statusType.rtLIGHT:
 					Reflects = true;
@@ -795,8 +795,8 @@ namespace LORDETRA
 					break;
 				}
 			}
-			Rotated = (Finish.Rotated == CStyleManager.statusType.rtON);
-			BrickTile = (Finish.BrickTile == CStyleManager.statusType.rtON);
+			Rotated = (Finish.Rotated == (short)CStyleManager.statusType.rtON);
+			BrickTile = (Finish.BrickTile == (short)CStyleManager.statusType.rtON);
 			if (BrickTile)
 			{
 				SpacingX = (short) (SpacingX * 2);
@@ -902,6 +902,36 @@ namespace LORDETRA
 			}
 			}
 			return NearSpotLight;
+		}
+
+		public void DrawMask(bool textured)
+		{
+			throw new NotImplementedException();
+		}
+
+		private void CalcTexCoordsAB()
+		{
+			throw new NotImplementedException();
+		}
+
+		private void CalcTexCoordsC()
+		{
+			throw new NotImplementedException();
+		}
+
+		private void SetupBumps(modMain.Point3D LP)
+		{
+			throw new NotImplementedException();
+		}
+
+		private void DrawTexturedTriangles()
+		{
+			throw new NotImplementedException();
+		}
+
+		private modMain.Point3D TextureOrigin()
+		{
+			throw new NotImplementedException();
 		}
 	}
 }

@@ -397,6 +397,11 @@ namespace LORDETRA
 			}
 		}
 		
+		public void Create3D()
+		{
+			throw new NotImplementedException();
+		}
+
 		private void AddCF()
 		{
 			CPolygon FP = new CPolygon();
@@ -482,6 +487,43 @@ namespace LORDETRA
 			}
 		}
 		
+		public void Draw(Graphics g)
+		{
+			foreach (CItem o in Contents) {
+				if (o.Visible && !o.DrawAfter) {
+					o.Draw(g);
+				}
+			}
+		}
+
+		public void DrawAfter(Graphics g, bool lightsMode)
+		{
+			foreach (CItem o in Contents) {
+				if (o.Visible && o.DrawAfter) {
+					o.Draw(g);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The extents span the inside corners of every wall.
+		/// </summary>
+		private void CalculateExtents()
+		{
+			bool first = true;
+			foreach (CWall w in colWalls) {
+				for (int i = 0; i <= 1; i++) {
+					float x = w[i];
+					float y = w.get_insidePointY(i);
+					if (first || x < X1) X1 = x;
+					if (first || x > X2) X2 = x;
+					if (first || y < Y1) Y1 = y;
+					if (first || y > Y2) Y2 = y;
+					first = false;
+				}
+			}
+		}
+
 		public void DrawWorktopSnapPoints(Graphics g)
 		{
 			foreach (var o in Contents) {

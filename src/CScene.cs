@@ -59,10 +59,10 @@ namespace LORDETRA
 				mcolShadowPlanes.Add(pgon, null, null, null);
 			}
 		}
-		public void AddHandle(float X, float Y, float Z, float Ay, float Az, bool fDrawer, bool fSmall = false, bool useDefault = false)
+		public void AddHandle(float X, float Y, float Z, float Ay, float Az = 0, bool fDrawer = false, bool fSmall = false, bool useDefault = false)
 		{
 			CPoint cPoint = new CPoint();
-			cPoint.Init(X, Y, Z, Ay, Az, ref fDrawer, ref fSmall, ref useDefault);
+			cPoint.Init(X, Y, Z, Ay, Az, fDrawer, fSmall, useDefault);
 			mcolHandles.Add(cPoint, null, null, null);
 		}
 		public void AddWCHandle(float X, float Y, float Z, float Ay)
@@ -71,7 +71,7 @@ namespace LORDETRA
 			bool fDrawer = false;
 			bool fSmall = false;
 			bool useDefault = false;
-			cPoint.Init(X, Y, Z, Ay, 0, ref fDrawer, ref fSmall, ref useDefault);
+			cPoint.Init(X, Y, Z, Ay, 0, fDrawer, fSmall, useDefault);
 			mcolWCHandles.Add(cPoint, null, null, null);
 		}
 
@@ -81,7 +81,7 @@ namespace LORDETRA
 			bool fDrawer = false;
 			bool fSmall = false;
 			bool useDefault = false;
-			cPoint.Init(X, Y, Z, 0, 0, ref fDrawer, ref fSmall, ref useDefault);
+			cPoint.Init(X, Y, Z, 0, 0, fDrawer, fSmall, useDefault);
 			mcolLegs.Add(cPoint, null, null, null);
 		}
 		public void AddModel(CModel model)
@@ -98,7 +98,7 @@ namespace LORDETRA
 
 		public void AddLight(float X, float Y, float Z)
 		{
-			AddLight(X, Y, Z, modMain.cMan.Colour[(int)modMain.colType.colGRAY], default(CLightSource.LightTypeEnum));
+			AddLight(X, Y, Z, modMain.cMan.get_Colour(modMain.colType.colGRAY), default(CLightSource.LightTypeEnum));
 		}
 
 		public Microsoft.VisualBasic.Collection Faces
@@ -233,8 +233,8 @@ namespace LORDETRA
 		/// <summary>
 		/// Room faces count as near when some light is in front of the plane and the plane value
 		/// there is below 600. Other faces are flattened onto X and Z, and the light is tested
-		/// within 1000 of that outline. The loops cast Lights items to CPoint, though AddLight
-		/// stores CLightSource objects.
+		/// within 1000 of that outline. The loops read Lights items as CPoint, the base of the
+		/// CLightSource objects that AddLight stores.
 		/// </summary>
 		private bool NearSpotLight(CPolygon pgon)
 		{

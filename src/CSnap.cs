@@ -30,7 +30,7 @@ namespace LORDETRA {
 		/// Every point goes into SnapPoints; priority and wall points are also kept in their own
 		/// arrays, so one call can add a point to up to three lists.
 		/// </summary>
-		public void AddPoint(float X, float Y, bool fPriority = false, bool fWall = false)
+		public void AddPoint(float X, float Y, ref bool fPriority, ref bool fWall)
 		{
 			
 			if (fPriority) {

@@ -489,7 +489,10 @@ namespace LORDETRA {
         {
             rtNONE,
             rtOFF,
-            rtON
+            rtON,
+            // Read from a finish's Reflects byte, whose values follow reflectType.
+            rtLIGHT = reflectType.rtREFLECTIVE,
+            rtDARK = reflectType.rtMATT
         }
 	}
 }

@@ -2977,7 +2977,7 @@ namespace LORDETRA
             }
         }
 
-        void AddLegs()
+        protected void AddLegs()
         {
             // Units under 150 mm in either dimension get no legs.
             if (mU.Depth < SPLAY | mU.Width < SPLAY)
@@ -4036,5 +4036,9 @@ namespace LORDETRA
             AddObjectPlain(bv, tv, false, true, false, true, colType.colUDOOR);
         }
 
+        public override void Draw(Graphics g)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

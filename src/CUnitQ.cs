@@ -4,8 +4,8 @@ using System.Drawing;
 using Information = Microsoft.VisualBasic.Information;
 using Interaction = Microsoft.VisualBasic.Interaction;
 using Conversions = Microsoft.VisualBasic.CompilerServices.Conversions;
-using Point3D = VR.modMain.Point3D;
-using colType = VR.modMain.colType;
+using Point3D = LORDETRA.modMain.Point3D;
+using colType = LORDETRA.modMain.colType;
 
 namespace LORDETRA
 {
@@ -759,5 +759,10 @@ namespace LORDETRA
 		private PointF[] PF; // points for facia (adjusted for worktops
 		private PointF[] PD; // points at worktop height, used for drawing
 		private PointF[] PW; // worktop points
+
+		private void GetCurve(ref PointF[] side, ref Point3D[] normals, ref float[] segStart, int segments, bool fFlat, bool fTop)
+		{
+			throw new NotImplementedException();
+		}
 	}
 }

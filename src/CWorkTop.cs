@@ -688,4 +688,9 @@ internal class CWorkTop : CItem
             mUseDefaults = value;
         }
     }
+
+    public override void Draw(Graphics g)
+    {
+        throw new NotImplementedException();
+    }
 }

@@ -304,6 +304,11 @@ class drawClass2D
         mBluePen.Dispose();
     }
 
+    public void ZoomAll()
+    {
+        throw new System.NotImplementedException();
+    }
+
     private void Zoom(bool ZoomIn, float X, float Y)
     {
         if (X < rHScroll.Minimum) {

@@ -1590,6 +1590,34 @@ namespace LORDETRA
             return functionReturnValue;
         }
 
+        /// <summary>
+        /// The split container fills the space between the toolbar and the status bar, and the
+        /// logo sits at the right end of the toolbar.
+        /// </summary>
+        private void frm_Display_Resize(object Sender, EventArgs e)
+        {
+            if (WindowState == FormWindowState.Minimized)
+            {
+                return;
+            }
+            picLogo.Location = new Point(ClientSize.Width - picLogo.Width - 4, ToolBar1.Top + (ToolBar1.Height - picLogo.Height) / 2);
+            contentSplit.SetBounds(0, ToolBar1.Bottom, ClientSize.Width, StatusStrip.Top - ToolBar1.Bottom);
+        }
+
+        /// <summary>
+        /// The plan fills the upper panel beside its scroll bars; the console fills the lower one.
+        /// </summary>
+        private void contentSplit_Resize(object Sender, EventArgs e)
+        {
+            Size panel = contentSplit.Panel1.ClientSize;
+            int h = scrB.Height;
+            int w = scrR.Width;
+            display.SetBounds(0, 0, Math.Max(panel.Width - w, 1), Math.Max(panel.Height - h, 1));
+            scrB.SetBounds(0, panel.Height - h, Math.Max(panel.Width - w, 1), h);
+            scrR.SetBounds(panel.Width - w, 0, w, Math.Max(panel.Height - h, 1));
+            modMain.Draw2D.Regen();
+        }
+
         private void contentSplit_SplitterMoved(object Sender, SplitterEventArgs e)
         {
             // A splitter move is handled the same way as a resize of the split container.

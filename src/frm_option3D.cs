@@ -8,8 +8,8 @@ using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 
-using Wsize = VR.CDefaults.winsize;
-using ITW = VR.CDefaults.InitialViewType;
+using Wsize = LORDETRA.CDefaults.winsize;
+using ITW = LORDETRA.CDefaults.InitialViewType;
 
 namespace LORDETRA
 {

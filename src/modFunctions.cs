@@ -198,7 +198,7 @@ namespace LORDETRA
 		/// Rotates by rot degrees about the centre, then shifts by X and Y. The rotation comes
 		/// first, so the shift is not rotated.
 		/// </summary>
-		public static void Transform2D(ref PointF P, double X, double Y, double rot, double centreX, double centreY)
+		public static void Transform2D(ref PointF P, double X, double Y, double rot, double centreX = 0, double centreY = 0)
 		{
 			double x1, y1, x2, y2;
 
@@ -215,7 +215,7 @@ namespace LORDETRA
 		}
 
 
-		public static void Rotate2D(ref PointF[] P, double rot, double centreX, double centreY)
+		public static void Rotate2D(ref PointF[] P, double rot, double centreX = 0, double centreY = 0)
 		{
 			double x1, y1, x2, y2;
 			int i;
@@ -261,7 +261,7 @@ namespace LORDETRA
 		/// <summary>
 		/// Rotates in the horizontal X–Z plane. Y is the height and is left unchanged.
 		/// </summary>
-		public static void Rotate3D(ref modMain.Point3D P, double rot, double centreX, double centreZ)
+		public static void Rotate3D(ref modMain.Point3D P, double rot, double centreX = 0, double centreZ = 0)
 		{
 			double x1, z1, x2, z2;
 
@@ -431,6 +431,13 @@ namespace LORDETRA
 			double tmp = Math.Sin(dir) * Distance;
 			float D = (float)(Y + tmp);
 			return D;
+		}
+
+		public const double DegreesToRadians = 0.0174532925199433;
+
+		public static double ArcSin(double X)
+		{
+			return Math.Asin(X);
 		}
 
 		private static double rad(double num)

@@ -124,7 +124,14 @@ namespace LORDETRA
 			colRADIATOR = 1009,
 			colBEAR = 1010,
 			colBED = 1011,
-			colCURTAINS = 1012
+			colCURTAINS = 1012,
+			colBRACKET = 1013,
+			colDOORLINER = 1014,
+			colFASCIABACK = 1015,
+			colCOOKER = 1016,
+			colSINK = 1017,
+			colBATH = 1018,
+			colBLOCK = 1019
 		}
 
 		// initialised programatically
@@ -161,6 +168,10 @@ namespace LORDETRA
 		public const short pfGLASS = 0x800;
 		public const short pfTILEC = 0x1000;
 		public const short pfTRANSPARENCY = 0x2000;
+		// Flags of faces that stand free of the room: tiled by their own spacing, and seen from
+		// both sides.
+		public const short InPoly = pfTILEA;
+		public const short PolyDblSided = 0x4000;
 
 		// Render bitmasks
 		public const short rfLRAIL = 0x1;
