@@ -2399,14 +2399,97 @@ namespace LORDETRA
             Update();
         }
 
+        /// <summary>
+        /// Draws one frame: clears colour, depth and the stencil the shadow, shine and
+        /// reflection passes mark, sets up the view, calls the lists and shows the back buffer.
+        /// </summary>
         private void Update()
         {
-            throw new NotImplementedException();
+            Gl.glClear(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT | Gl.GL_STENCIL_BUFFER_BIT);
+            SetupView();
+            CallLists((int)DisplayLists.ShadowList);
+            Gdi.SwapBuffers(mHDC);
         }
 
+        /// <summary>
+        /// Calls the lists in the order BuildScene compiles them, each under the detail level it
+        /// is built at; a list that was never built draws nothing. The lists leave state such as
+        /// the colour behind, so every frame starts from the state SetupState gives the first.
+        /// </summary>
+        private void CallLists(int shadowList)
+        {
+            Gl.glPushAttrib(Gl.GL_ALL_ATTRIB_BITS);
+            Gl.glCallList((int)DisplayLists.RoomList);
+            if (mDetail == 5)
+                Gl.glCallList((int)DisplayLists.ReflectionList);
+            if (mDetail > 3)
+            {
+                Gl.glCallList(shadowList);
+                Gl.glCallList((int)DisplayLists.ShineList);
+            }
+            if (mDetail > 1)
+                Gl.glCallList((int)DisplayLists.HandlesList);
+            if (mDetail > 3)
+                Gl.glCallList((int)DisplayLists.HandleShadowList);
+            Gl.glCallList((int)DisplayLists.ModelList);
+            Gl.glCallList((int)DisplayLists.LegsList);
+            Gl.glCallList((int)DisplayLists.GlassList);
+            Gl.glPopAttrib();
+        }
+
+        /// <summary>
+        /// Renders the view at W × H into a DIB through a bitmap context of its own: the scene is
+        /// rebuilt there at detail 5, and nine passes, each with the frustum jittered by a
+        /// fraction of a pixel and one of the nine soft-shadow lists, are averaged in the
+        /// accumulation buffer. The window context and its textures are current again afterwards.
+        /// Returns null when no DIB can be made.
+        /// </summary>
         private CDib CreateEnhancedDib(int W, int H, bool fSave)
         {
-            throw new NotImplementedException();
+            double[] jx = { 0.5, 0.1666666667, 0.5, 0.5, 0.1666666667, 0.8333333333, 0.1666666667, 0.8333333333, 0.8333333333 };
+            double[] jy = { 0.5, 0.9444444444, 0.1666666667, 0.8333333333, 0.2777777778, 0.3888888889, 0.6111111111, 0.7222222222, 0.0555555556 };
+            CDib Dib = new CDib();
+            IntPtr hdc = Dib.CreateDIB(W, H);
+            if (hdc == IntPtr.Zero)
+            {
+                Dib.CleanUp();
+                return null;
+            }
+
+            int ScreenWidth = mWidth;
+            int ScreenHeight = mHeight;
+            IntPtr hrc = SetupRC(hdc, true);
+            Wgl.wglMakeCurrent(hdc, hrc);
+            mWidth = W;
+            mHeight = H;
+            Gl.glViewport(0, 0, W, H);
+            SetupState();
+            TM = new CTextureManager();
+            BuildScene(true);
+            mDetail = 5;
+            Gl.glClear(Gl.GL_ACCUM_BUFFER_BIT);
+            for (int i = 0; i <= 8; i++)
+            {
+                Gl.glClear(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT | Gl.GL_STENCIL_BUFFER_BIT);
+                SetupView();
+                Gl.glMatrixMode(Gl.GL_PROJECTION);
+                Gl.glLoadIdentity();
+                accPerspective(mFOV, mAspect, mNear, mFar, jx[i], jy[i], 0, 0, 1);
+                Gl.glMatrixMode(Gl.GL_MODELVIEW);
+                CallLists((int)DisplayLists.ShadowList + i);
+                Gl.glAccum(Gl.GL_ACCUM, 1f / 9f);
+            }
+
+            Gl.glAccum(Gl.GL_RETURN, 1f);
+            Gl.glFinish();
+            mDetail = modMain.Def.Detail3D;
+            TM.Cleanup();
+            TM = TM_Screen;
+            Wgl.wglMakeCurrent(mHDC, mHRC);
+            Wgl.wglDeleteContext(hrc);
+            mWidth = ScreenWidth;
+            mHeight = ScreenHeight;
+            return Dib;
         }
     }
 }

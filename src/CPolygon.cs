@@ -904,34 +904,221 @@ namespace LORDETRA
 			return NearSpotLight;
 		}
 
+		/// <summary>
+		/// Draws the face less its cut-outs through the GLU tessellator: the outline and each
+		/// cut-out are contours, and the odd winding rule leaves the cut-outs open.
+		/// </summary>
 		public void DrawMask(bool textured)
 		{
-			throw new NotImplementedException();
+			modMain.Point3D[] all = GetPoints();
+			for (int I = 0; I < numCutOuts; I++)
+			all = all.Concat(CutOutPoints[I]).ToArray();
+			mTextured = textured;
+			if (textured)
+			SetTexRange();
+			Glu.TessBeginCallback begin = beginCallback;
+			Glu.TessEndCallback end = endCallback;
+			Glu.TessVertexCallback vertex = (IntPtr data) => vertexCallback(all[(int)data]);
+			Glu.GLUtesselator tess = Glu.gluNewTess();
+			Glu.gluTessCallback(tess, Glu.GLU_TESS_BEGIN, begin);
+			Glu.gluTessCallback(tess, Glu.GLU_TESS_END, end);
+			Glu.gluTessCallback(tess, Glu.GLU_TESS_VERTEX, vertex);
+			Glu.gluTessNormal(tess, mNormal.X, mNormal.Y, mNormal.Z);
+			Glu.gluTessBeginPolygon(tess, IntPtr.Zero);
+			int n = 0;
+			for (int C = -1; C < numCutOuts; C++)
+			{
+				int count = C < 0 ? numPts : CutOutPoints[C].Length;
+				Glu.gluTessBeginContour(tess);
+				for (int I = 0; I < count; I++, n++)
+				Glu.gluTessVertex(tess, new double[] { all[n].X, all[n].Y, all[n].Z }, (IntPtr)n);
+				Glu.gluTessEndContour(tess);
+			}
+			Glu.gluTessEndPolygon(tess);
+			Glu.gluDeleteTess(tess);
+			GC.KeepAlive(begin);
+			GC.KeepAlive(end);
+			GC.KeepAlive(vertex);
+		}
+
+		private void vertexCallback(modMain.Point3D P)
+		{
+			if (mTextured)
+			{
+				modMain.Point2D T = TexCoord(P);
+				Gl.glTexCoord2d(T.X, T.Y);
+			}
+			Gl.glVertex3f(P.X, P.Y, P.Z);
+		}
+
+		/// <summary>
+		/// Planar position in the texture's plane, in mm: flat faces use plan X and Z turned by
+		/// TextureRotation, upright faces the distance along the face and the height. Rotated
+		/// finishes and flag 32 swap the two.
+		/// </summary>
+		private modMain.Point2D TexPos(modMain.Point3D P)
+		{
+			modMain.Point2D T;
+			if (Math.Abs(mNormal.Y) > 0.9)
+			{
+				double c = Math.Cos(TextureRotation), s = Math.Sin(TextureRotation);
+				T.X = P.X * c - P.Z * s;
+				T.Y = P.X * s + P.Z * c;
+			}
+			else
+			{
+				double l = Math.Sqrt(mNormal.X * mNormal.X + mNormal.Z * mNormal.Z);
+				T.X = (P.Z * mNormal.X - P.X * mNormal.Z) / l;
+				T.Y = P.Y;
+			}
+			if (Rotated | (Flags & 32) > 0)
+			{
+				double t = T.X;
+				T.X = T.Y;
+				T.Y = t;
+			}
+			return T;
+		}
+
+		/// <summary>
+		/// Sets the texture's origin and repeat from the outline. Tiling B (floors, tiles, bricks)
+		/// keeps the world origin so the joints line up across faces; other faces start at their
+		/// own corner. A spacing of 0 stretches the texture once over the face.
+		/// </summary>
+		private void SetTexRange()
+		{
+			minX = minY = double.MaxValue;
+			maxX = maxY = double.MinValue;
+			for (int I = 0; I < numPts; I++)
+			{
+				modMain.Point2D T = TexPos(Points[I]);
+				minX = Math.Min(minX, T.X);
+				maxX = Math.Max(maxX, T.X);
+				minY = Math.Min(minY, T.Y);
+				maxY = Math.Max(maxY, T.Y);
+			}
+			bool swap = Rotated | (Flags & 32) > 0;
+			short sX = swap ? SpacingY : SpacingX;
+			short sY = swap ? SpacingX : SpacingY;
+			correctSpacingX = sX > 0 ? sX : Math.Max(maxX - minX, 1);
+			correctSpacingY = sY > 0 ? sY : Math.Max(maxY - minY, 1);
+			if ((Flags & modMain.pfTILEB) > 0)
+			{
+				if (sX > 0)
+				minX = 0;
+				if (sY > 0)
+				minY = 0;
+			}
+		}
+
+		private modMain.Point2D TexCoord(modMain.Point3D P)
+		{
+			modMain.Point2D T = TexPos(P);
+			T.X = (T.X - minX) / correctSpacingX;
+			T.Y = (T.Y - minY) / correctSpacingY;
+			return T;
 		}
 
 		private void CalcTexCoordsAB()
 		{
-			throw new NotImplementedException();
+			SetTexRange();
+			TC = new modMain.Point2D[numPts];
+			for (int I = 0; I < numPts; I++)
+			TC[I] = TexCoord(Points[I]);
 		}
 
+		/// <summary>
+		/// Curved fascias: the texture runs once round the whole curve, so U covers this
+		/// segment's share of it and V the height, in the order CalcTexCoordsG gives the graphic.
+		/// </summary>
 		private void CalcTexCoordsC()
 		{
-			throw new NotImplementedException();
+			TC = new modMain.Point2D[numPts];
+			for (int I = 0; I < numPts; I++)
+			{
+				double u = I == 1 | I == 2 ? mSegEnd : mSegStart;
+				double v = I >= 2 ? 1 : 0;
+				bool swap = Rotated | (Flags & 32) > 0;
+				TC[I].X = swap ? v : u;
+				TC[I].Y = swap ? u : v;
+			}
 		}
 
+		/// <summary>
+		/// The one offset of the inverted bump pass: the light's direction from the face's centre
+		/// projected on the graphic's U and V axes, scaled and clamped as SetupBumpsPerVertex does
+		/// for each corner.
+		/// </summary>
 		private void SetupBumps(modMain.Point3D LP)
 		{
-			throw new NotImplementedException();
+			float bRange = 0.006f;
+			float bMin = 0.002f;
+			if (Strings.InStr(Texture, "\\tile", Microsoft.VisualBasic.CompareMethod.Binary) > 0)
+			{
+				bRange *= 2;
+				bMin *= 2;
+			}
+			modMain.Point3D Light = LP;
+			modMain.Point3D Ut = default;
+			modMain.Point3D Vt = default;
+			for (int I = 0; I < numPts; I++)
+			{
+				Light.X -= Points[I].X / numPts;
+				Light.Y -= Points[I].Y / numPts;
+				Light.Z -= Points[I].Z / numPts;
+			}
+			modFunctions.Normalise(ref Light);
+			if (Math.Abs(Direction) == 1)
+			{
+				Ut.X = 1;
+				Vt.Z = 1;
+			}
+			else
+			{
+				Ut.X = Points[1].X - Points[0].X;
+				Ut.Y = Points[1].Y - Points[0].Y;
+				Ut.Z = Points[1].Z - Points[0].Z;
+				Vt.X = Points[3].X - Points[0].X;
+				Vt.Y = Points[3].Y - Points[0].Y;
+				Vt.Z = Points[3].Z - Points[0].Z;
+				modFunctions.Normalise(ref Ut);
+				modFunctions.Normalise(ref Vt);
+			}
+			m_ds = (Ut.X * Light.X + Ut.Y * Light.Y + Ut.Z * Light.Z) * bRange;
+			m_dt = (Vt.X * Light.X + Vt.Y * Light.Y + Vt.Z * Light.Z) * bRange;
+			if (Math.Abs(m_ds) < bMin)
+			m_ds = Math.Sign(m_ds) * bMin;
+			if (Math.Abs(m_dt) < bMin)
+			m_dt = Math.Sign(m_dt) * bMin;
 		}
 
+		/// <summary>
+		/// The triangles of a many-sided face with the planar mapping of CalcTexCoordsAB.
+		/// </summary>
 		private void DrawTexturedTriangles()
 		{
-			throw new NotImplementedException();
+			SetTexRange();
+			Gl.glBegin(Gl.GL_TRIANGLES);
+			Gl.glNormal3fv(ref mNormal.X);
+			foreach (CTriangle T in mcolTriangles)
+			{
+				modMain.Point3D[] P = T.GetPoints();
+				for (int I = 0; I <= 2; I++)
+				{
+					modMain.Point2D C = TexCoord(P[I]);
+					Gl.glTexCoord2d(C.X, C.Y);
+					Gl.glVertex3fv(ref P[I].X);
+				}
+			}
+			Gl.glEnd();
 		}
 
+		/// <summary>
+		/// The noise on a mirror is measured from its first corner.
+		/// </summary>
 		private modMain.Point3D TextureOrigin()
 		{
-			throw new NotImplementedException();
+			return Points[0];
 		}
 	}
 }

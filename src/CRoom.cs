@@ -397,9 +397,33 @@ namespace LORDETRA
 			}
 		}
 		
+		/// <summary>
+		/// Adds the whole room to the scene: each wall with its doors, windows and tiling, the
+		/// floor and ceiling, then every visible item and, while lights are shown, its lights.
+		/// </summary>
 		public void Create3D()
 		{
-			throw new NotImplementedException();
+			foreach (CWall w in colWalls) {
+				w.Create3D();
+				foreach (CDoor d in w.Doors) {
+					d.Create3D();
+				}
+				foreach (CWindow win in w.Windows) {
+					win.Create3D();
+				}
+				foreach (CTiling t in w.Tiles) {
+					t.Create3D();
+				}
+			}
+			AddCF();
+			foreach (CItem o in Contents) {
+				if (o.Visible) {
+					o.Create3D();
+					if (ShowLights) {
+						o.CreateLighting();
+					}
+				}
+			}
 		}
 
 		private void AddCF()

@@ -325,9 +325,15 @@ namespace LORDETRA {
 			int ret = 0;
 			switch (icol){
 				case modMain.colType.colBRACKET:
+				case modMain.colType.colSTEEL:
 					ret = Information.RGB(192, 192, 192);
 					break;
 				case modMain.colType.colWHITE:
+				case modMain.colType.colBASEX:
+				case modMain.colType.colSOCKETS:
+				case modMain.colType.colRADIATOR:
+				case modMain.colType.colBED:
+				case modMain.colType.colCURTAINS:
 					ret = ColorTranslator.ToOle(Color.White);
 					break;
 				case modMain.colType.colDOORLINER:
@@ -358,6 +364,8 @@ namespace LORDETRA {
 					ret = ColorTranslator.ToOle(Color.White);
 					break;
 				case modMain.colType.colBOARD:
+				case modMain.colType.colWICKER:
+				case modMain.colType.colBEAR:
 					ret = Information.RGB(170, 130, 90);
 					break;
 				case modMain.colType.colBRICK:

@@ -720,11 +720,12 @@ namespace LORDETRA
 		}
 
 		/// <summary>
-		/// Returns application path
+		/// Returns application path: the folder the program's domain was started from, which is
+		/// the program's own folder also when another process hosts it.
 		/// </summary>
 		public static string AppPath()
 		{
-            return Application.StartupPath;
+            return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
 		}
 
 		public static bool FileExists(string fname)
