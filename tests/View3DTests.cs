@@ -1,0 +1,177 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.VisualBasic;
+using Tao.OpenGl;
+using Xunit;
+
+namespace LORDETRA.Tests
+{
+    /// <summary>
+    /// The 3D view as the View menu opens it: the options dialog, then the room drawn by COpenGL
+    /// in frm_Display3D, on a room of four walls with a door and a window.
+    /// </summary>
+    [Collection("App")]
+    public class View3DTests : IDisposable
+    {
+        private readonly AppHost app;
+        private readonly object[] saved;
+
+        public View3DTests(AppHost app)
+        {
+            this.app = app;
+            string dir = Path.Combine(Path.GetTempPath(), "view3d" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Process.Start("python3", "\"" + Path.Combine(app.Dir, "../../../data/make_design.py") + "\" \"" + dir + "\"").WaitForExit();
+            app.Set("file", Path.Combine(dir, "Design_nounit.vrs"));
+            app.Set("dir", dir);
+            // The room is read as the program reads a design file, and put back afterwards.
+            // Hardware mode keeps the options dialog from warning about software drawing.
+            saved = app.Call(() =>
+            {
+                using (var br = new CBinaryReader(File.OpenRead((string)AppHost.Get("file"))))
+                {
+                    modMain.FileFormatVersion = br.ReadInt16();
+                    br.ReadInt16();
+                    br.ReadInt16();
+                    var room = new CRoom();
+                    room.FileRead(br, false);
+                    AppDomain.CurrentDomain.SetData("room", modMain.Room);
+                    modMain.Room = room;
+                }
+                var d = modMain.Def;
+                var old = new object[] { d.Detail3D, (int)d.Size3D, (int)d.InitialView, d.UseHW, Interaction.GetSetting(My.MyProject.Application.Info.Title, "Settings", "CameraPos", "") };
+                d.UseHW = true;
+                return old;
+            });
+        }
+
+        public void Dispose()
+        {
+            app.Set("saved", saved);
+            app.Call(() =>
+            {
+                var old = (object[])AppHost.Get("saved");
+                var d = modMain.Def;
+                d.Detail3D = (int)old[0];
+                d.Size3D = (CDefaults.winsize)(int)old[1];
+                d.InitialView = (CDefaults.InitialViewType)(int)old[2];
+                d.UseHW = (bool)old[3];
+                modMain.Room = (CRoom)AppHost.Get("room");
+                Interaction.SaveSetting(My.MyProject.Application.Info.Title, "Settings", "CameraPos", (string)old[4]);
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Opens View > 3D View, sets detail 4, the small size and the initial view in the options,
+        /// presses View and waits for the 3D window to draw. Returns whether Stored was offered.
+        /// </summary>
+        private bool Open3D(bool stored)
+        {
+            app.Set("stored", stored);
+            app.Post(() => modMain.FMain.mnuView3D.PerformClick());
+            bool offered = false;
+            for (int i = 0; i < 300 && !app.Call(() => Application.OpenForms.OfType<frm_option3D>().Any(f => f.Visible)); i++)
+                Thread.Sleep(100);
+            offered = app.Call(() =>
+            {
+                var f = Application.OpenForms.OfType<frm_option3D>().First();
+                bool enabled = f.optStored.Enabled;
+                f.trkDetail.Value = 4;
+                f.optSmall.Checked = true;
+                (((bool)AppHost.Get("stored")) ? f.optStored : f.optEyeLevel).Checked = true;
+                f.cmdView.PerformClick();
+                return enabled;
+            });
+            for (int i = 0; i < 600 && app.Call(() => View() == null); i++)
+                Thread.Sleep(100);
+            return offered;
+        }
+
+        internal static COpenGL View()
+        {
+            var f = Application.OpenForms.OfType<frm_Display3D>().FirstOrDefault();
+            return f == null ? null : (COpenGL)typeof(frm_Display3D).GetField("gl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+        }
+
+        private static bool Key(Keys k)
+        {
+            var f = Application.OpenForms.OfType<frm_Display3D>().First();
+            var m = Message.Create(f.Handle, 0x100, (IntPtr)(int)k, IntPtr.Zero);
+            return f.PreProcessMessage(ref m);
+        }
+
+        private static void Menu(string name)
+        {
+            var f = Application.OpenForms.OfType<frm_Display3D>().First();
+            ((MenuStrip)f.Controls["mnuMain"]).Items[name].PerformClick();
+        }
+
+        [Fact]
+        public void ViewMenuDrawsTheRoomWalksEnhancesAndSavesThePicture()
+        {
+            Open3D(false);
+            string[] r = app.Call(() =>
+            {
+                var pixels = new byte[640 * 480 * 3];
+                Gl.glReadBuffer(Gl.GL_BACK);
+                Gl.glReadPixels(0, 0, 640, 480, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
+                float z = View().GetViewPosition().CameraPos[2];
+                Key(Keys.Up);
+                float walked = View().GetViewPosition().CameraPos[2] - z;
+                Menu("mnuEnhance");
+                string cwd = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = (string)AppHost.Get("dir");
+                Menu("mnuSave");
+                Environment.CurrentDirectory = cwd;
+                Application.OpenForms.OfType<frm_Display3D>().First().Close();
+                return new[] { pixels.Count(b => b != 0).ToString(), walked.ToString(), modMain.Def.Detail3D.ToString() };
+            });
+            Assert.True(int.Parse(r[0]) > 640 * 480, "drawn pixels: " + r[0]);
+            Assert.Equal("100", r[1]);
+            Assert.Equal("4", r[2]);
+            byte[] bmp = File.ReadAllBytes(Path.Combine((string)app.Call(() => AppHost.Get("dir")), "test.bmp"));
+            Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(bmp, 0, 2));
+            Assert.True(bmp.Length > 2048 * 1536 * 3);
+        }
+
+        [Fact]
+        public void StoredPositionIsOfferedAndComesBack()
+        {
+            app.Call(() => { Interaction.SaveSetting(My.MyProject.Application.Info.Title, "Settings", "CameraPos", ""); return true; });
+            bool offeredBefore = Open3D(false);
+            float[] stored = app.Call(() =>
+            {
+                Key(Keys.Left);
+                Key(Keys.Down);
+                Menu("mnuStore");
+                var v = View().GetViewPosition();
+                Application.OpenForms.OfType<frm_Display3D>().First().Close();
+                return new[] { v.AngleH, v.CameraPos[2] };
+            });
+            bool offered = Open3D(true);
+            float[] back = app.Call(() =>
+            {
+                var v = View().GetViewPosition();
+                Application.OpenForms.OfType<frm_Display3D>().First().Close();
+                return new[] { v.AngleH, v.CameraPos[2] };
+            });
+            Assert.False(offeredBefore);
+            Assert.True(offered);
+            Assert.Equal(stored, back);
+        }
+
+        [Fact]
+        public void FixedColoursAboveTheFinishesHaveAColour()
+        {
+            bool all = app.Call(() => Enum.GetValues(typeof(modMain.colType)).Cast<modMain.colType>()
+                .Where(c => (int)c >= 999).All(c => modMain.cMan.get_Finish(c).Colour != -1));
+            Assert.True(all);
+        }
+    }
+}
