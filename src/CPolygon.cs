@@ -968,7 +968,7 @@ namespace LORDETRA
 			else
 			{
 				double l = Math.Sqrt(mNormal.X * mNormal.X + mNormal.Z * mNormal.Z);
-				T.X = (P.Z * mNormal.X - P.X * mNormal.Z) / l;
+				T.X = (P.X * mNormal.Z - P.Z * mNormal.X) / l;
 				T.Y = P.Y;
 			}
 			if (Rotated | (Flags & 32) > 0)
@@ -997,16 +997,13 @@ namespace LORDETRA
 				minY = Math.Min(minY, T.Y);
 				maxY = Math.Max(maxY, T.Y);
 			}
-			bool swap = Rotated | (Flags & 32) > 0;
-			short sX = swap ? SpacingY : SpacingX;
-			short sY = swap ? SpacingX : SpacingY;
-			correctSpacingX = sX > 0 ? sX : Math.Max(maxX - minX, 1);
-			correctSpacingY = sY > 0 ? sY : Math.Max(maxY - minY, 1);
+			correctSpacingX = SpacingX > 0 ? SpacingX : Math.Max(maxX - minX, 1);
+			correctSpacingY = SpacingY > 0 ? SpacingY : Math.Max(maxY - minY, 1);
 			if ((Flags & modMain.pfTILEB) > 0)
 			{
-				if (sX > 0)
+				if (SpacingX > 0)
 				minX = 0;
-				if (sY > 0)
+				if (SpacingY > 0)
 				minY = 0;
 			}
 		}
