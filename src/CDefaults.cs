@@ -791,6 +791,17 @@ namespace LORDETRA
             }
         }
         
+        /// <summary>
+        /// Where designs are downloaded from by their code: App.config's DownloadURL, else the design store.
+        /// </summary>
+        public string DownloadURL
+        {
+            get
+            {
+                return System.Configuration.ConfigurationManager.AppSettings["DownloadURL"] ?? "http://welsatec.s3.amazonaws.com/";
+            }
+        }
+        
         public string HelpFile
         {
             get

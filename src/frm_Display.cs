@@ -1255,14 +1255,20 @@ namespace LORDETRA
             // download entirely.
             if ((sCode != ""))
             {
-                frmProgress f = new frmProgress("http://welsatec.s3.amazonaws.com/" + sCode + "." + (new CDefaults()).ExportExt);
+                frmProgress f = new frmProgress(modMain.Def.DownloadURL + sCode + "." + (new CDefaults()).ExportExt);
                 f.ShowDialog();
 
                 // The downloaded file is loaded from its temporary path. If it fails, only the
                 // message is shown and the current design is left as it was.
                 if ((f.Success == true))
                 {
-                    modMain.LoadFile(f.tempFileName);
+                    if ((modMain.LoadFile(f.tempFileName)))
+                    {
+                        ResetControls();
+                        msFilename = f.tempFileName;
+                        SetCaption();
+                        UpdateClientBranding();
+                    }
                 }
                 else
                 {

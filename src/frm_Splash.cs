@@ -38,7 +38,7 @@ namespace LORDETRA
       // An empty code, which Cancel also gives, leaves the choices open.
       if (sCode != "")
       {
-        frmProgress f = new frmProgress("http://welsatec.s3.amazonaws.com/" + sCode + "." + modMain.Def.ExportExt);
+        frmProgress f = new frmProgress(modMain.Def.DownloadURL + sCode + "." + modMain.Def.ExportExt);
         f.ShowDialog();
 
         if (f.Success == true)

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -66,6 +69,59 @@ namespace LORDETRA.Tests
                 return text;
             });
             Assert.Equal("hello\nExecuted command... zoom\nERROR: Unknown command\n|", after.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void ProgressDownloadsAnExistingCodeAndFailsOnAMissingOne()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            byte[] package = { 80, 75, 5, 6, 1, 2, 3 };
+            var server = new HttpListener();
+            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var c = server.GetContext();
+                        if (c.Request.Url.AbsolutePath == "/ABC123.dzs")
+                            c.Response.OutputStream.Write(package, 0, package.Length);
+                        else
+                            c.Response.StatusCode = 404;
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { } // Close ends the wait
+            }) { IsBackground = true }.Start();
+            try
+            {
+                string[] results = new[] { "ABC123", "NOPE" }.Select(code =>
+                {
+                    app.Set("url", "http://127.0.0.1:" + port + "/" + code + ".dzs");
+                    return app.Call(() =>
+                    {
+                        using (var f = new frmProgress((string)AppHost.Get("url")))
+                        {
+                            f.ShowDialog();
+                            return f.Success + "|" + f.tempFileName;
+                        }
+                    });
+                }).ToArray();
+                string[] found = results[0].Split('|');
+                Assert.Equal("True", found[0]);
+                Assert.EndsWith("ABC123.dzs", found[1]);
+                Assert.Equal(package, File.ReadAllBytes(found[1]));
+                Assert.StartsWith("False|", results[1]);
+            }
+            finally
+            {
+                server.Close();
+            }
         }
     }
 }
