@@ -1186,12 +1186,78 @@ namespace LORDETRA
 
         private void Resize()
         {
-            throw new NotImplementedException();
+            float W = this.mU.Width, D = this.mU.Depth;
+            // The outline runs back-left, front-left, front-right, back-right, so points 0 and 3
+            // are the back edge. The diagonal corner sink follows its surround's shape, and the L
+            // corner sink is built on a square of side Width with arms Depth wide.
+            if (this.DiagCornerSink)
+            {
+                this.Points = new PointF[] { new PointF(W - 2f * D / 3f, D), new PointF(2f * D / 3f, D), new PointF(0f, D / 3f), new PointF(D / 3f, 0f), new PointF(W - D / 3f, 0f), new PointF(W, D / 3f) };
+            }
+            else if (this.mU.UType() == modUnit.UnitTypes.utFixedSink && !this.RoundSink)
+            {
+                this.Points = new PointF[] { new PointF(W, 0f), new PointF(W, D), new PointF(D, D), new PointF(D, W), new PointF(0f, W), new PointF(0f, 150f), new PointF(150f, 0f) };
+            }
+            else
+            {
+                this.Points = new PointF[] { new PointF(0f, 0f), new PointF(0f, D), new PointF(W, D), new PointF(W, 0f) };
+            }
+            if (this.mU.Hob())
+            {
+                this.GetHobPoints();
+            }
+            else if (this.DiagCornerSink)
+            {
+                this.GetSinkPointsD();
+            }
+            else if (this.RoundSink)
+            {
+                this.GetSinkPointsR();
+            }
+            else if (this.mU.UType() == modUnit.UnitTypes.utFixedSink)
+            {
+                this.GetSinkPointsL();
+            }
+            else
+            {
+                this.GetSinkPoints();
+            }
+            this.centreX = W / 2f;
+            this.centreY = this.mU.OverallDepth() / 2f;
         }
 
         public override void Draw(Graphics g)
         {
-            throw new NotImplementedException();
+            this.DrawOuter(g);
+            if (this.mU.Hob())
+            {
+                System.Drawing.Pen gPen = this.mSelected ? modMain.Draw2D.BluePen : modMain.Draw2D.BlackPen;
+                for (int i = 0; i <= this.nHobRings - 1; i++)
+                {
+                    g.DrawEllipse(gPen, this.bPoints[i].X + this.X - this.radHob, this.bPoints[i].Y + this.Y - this.radHob, 2 * this.radHob, 2 * this.radHob);
+                }
+            }
+            else if (this.RoundSink)
+            {
+                this.DrawRoundSink(g);
+            }
+            else
+            {
+                this.DrawSink(g);
+            }
+        }
+
+        /// <summary>
+        /// Turns the hob or sink by rotation degrees about its centre, adding to its orientation.
+        /// </summary>
+        public override void Rotate(double rotation)
+        {
+            this.unitOrientation += rotation;
+            foreach (PointF[] P in new PointF[][] { this.Points, this.sPoints, this.bPoints, this.doPoints, this.dlPoints, this.cPoints })
+            {
+                PointF[] T = P;
+                modFunctions.Rotate2D(ref T, rotation, this.centreX, this.centreY);
+            }
         }
     }
 }

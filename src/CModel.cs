@@ -2301,9 +2301,52 @@ namespace LORDETRA
 			return strFile;
 		}
 
+		/// <summary>
+		/// Plan view: the .2dp outline and its extra polylines when the model has one, otherwise
+		/// the rectangle; then taps, shower head and downlight.
+		/// </summary>
 		public override void Draw(Graphics g)
 		{
-			throw new NotImplementedException();
+			if (mfPoly)
+			{
+				modFunctions.VBPolygon(g, GetPoints(ref Poly.P), mSelected);
+				for (int i = 0; i <= noPolyLines - 1; i++)
+				{
+					modFunctions.VBPolygon(g, GetPoints(ref Polylines[i].P), mSelected, false);
+				}
+			}
+			else
+			{
+				modFunctions.VBPolygon(g, GetPoints(ref Points), mSelected);
+			}
+			DrawTaps(g);
+			DrawShowerHead(g);
+			if (DownLight)
+			{
+				g.DrawEllipse(mSelected ? modMain.Draw2D.BluePen : modMain.Draw2D.BlackPen, LP[0].X + X - LRad, LP[0].Y + Y - LRad, 2f * LRad, 2f * LRad);
+			}
+		}
+
+		/// <summary>
+		/// Turns the model by rotation degrees about its centre, adding to its orientation. The
+		/// outlines are turned only when read fresh from the .2dp by Resize.
+		/// </summary>
+		public override void Rotate(double rotation)
+		{
+			unitOrientation += rotation;
+			modFunctions.Rotate2D(ref Points, rotation);
+			modFunctions.Rotate2D(ref SnapPoints, rotation);
+			modFunctions.Rotate2D(ref TapPoints, rotation);
+			modFunctions.Rotate2D(ref LP, rotation);
+			if (mfPoly)
+			{
+				modFunctions.Rotate2D(ref Poly.P, rotation);
+				for (int i = 0; i <= noPolyLines - 1; i++)
+				{
+					modFunctions.Rotate2D(ref Polylines[i].P, rotation);
+				}
+				modFunctions.Rotate2D(ref PolyShower.P, rotation);
+			}
 		}
 	}
 }

@@ -4036,9 +4036,50 @@ namespace LORDETRA
             AddObjectPlain(bv, tv, false, true, false, true, colType.colUDOOR);
         }
 
+        /// <summary>
+        /// Plan view: the worktop (when on and shown), the outline with its bezier runs, the extra
+        /// lines, the hinge lines of the hand in use, hob rings, the downlight and the reference
+        /// marker of a corner post being dragged.
+        /// </summary>
         public override void Draw(Graphics g)
         {
-            throw new NotImplementedException();
+            Pen pen = mSelected ? Draw2D.BluePen : Draw2D.BlackPen;
+            if (Worktop && Room.ShowWorktops)
+                VBBeizerPolygon(g, GetBeizerPoints(worktopPoints), mSelected);
+            VBBeizerPolygon(g, GetBeizerPoints(polyPoints), mSelected);
+            for (int j = 0; j <= noExtraLines - 1; j++)
+                g.DrawLine(pen, Points[extraLines[j].X].X + X, Points[extraLines[j].X].Y + Y, Points[extraLines[j].Y].X + X, Points[extraLines[j].Y].Y + Y);
+            // Hinge 0 is drawn for the normal hand and the last hinge for the swapped one; the
+            // last hinge's lines run to the end of hingeLines.
+            if (noOfHinges > 0)
+            {
+                int h = HandDoor ? noOfHinges - 1 : 0;
+                int last = h + 1 < noOfHinges ? startOfHingeLines[h + 1] : hingeLines.Length;
+                for (int j = startOfHingeLines[h]; j <= last - 1; j++)
+                    g.DrawLine(pen, Points[hingeLines[j].X].X + X, Points[hingeLines[j].X].Y + Y, Points[hingeLines[j].Y].X + X, Points[hingeLines[j].Y].Y + Y);
+            }
+            if (sPoints != null)
+            {
+                foreach (PointF p in sPoints)
+                    g.DrawEllipse(pen, p.X + X - radHob, p.Y + Y - radHob, 2 * radHob, 2 * radHob);
+            }
+            if (DownLight)
+                g.DrawEllipse(pen, LP[0].X + X - LRad, LP[0].Y + Y - LRad, 2 * LRad, 2 * LRad);
+            if (ShowRefPoint())
+                DrawRefPoint(g);
+        }
+
+        /// <summary>
+        /// Turns the unit by rotation degrees about its centre, adding to its orientation. The
+        /// plan points, hob rings, reference marker and light position are turned with it.
+        /// </summary>
+        public override void Rotate(double rotation)
+        {
+            unitOrientation = unitOrientation + rotation;
+            Rotate2D(ref Points, rotation, centreX, centreY);
+            Rotate2D(ref sPoints, rotation, centreX, centreY);
+            Rotate2D(ref cPoints, rotation, centreX, centreY);
+            Rotate2D(ref LP, rotation, centreX, centreY);
         }
     }
 }

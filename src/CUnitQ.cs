@@ -760,9 +760,114 @@ namespace LORDETRA
 		private PointF[] PD; // points at worktop height, used for drawing
 		private PointF[] PW; // worktop points
 
+		/// <summary>
+		/// Builds the quadrant's outlines from the plan entry's sizes. A left hand unit has its
+		/// curved front round the front-left corner, from (Width, Depth) to the left side
+		/// ExtraDim (or Width) back from the front; a right hand unit is its mirror image.
+		/// </summary>
+		protected override void Resize()
+		{
+			base.Resize();
+			float W = mU.Width, D = mU.Depth;
+			// The outline box includes the doors; the carcass lies behind them.
+			Points = new PointF[] { new PointF(-DOORTH, 0), new PointF(-DOORTH, D + DOORTH), new PointF(W, D + DOORTH), new PointF(W, 0) };
+			CarcassPoints = new PointF[] { new PointF(0, 0), new PointF(0, D), new PointF(W, D), new PointF(W, 0) };
+			if (RHUnit)
+			{
+				Transpose(Points);
+				Transpose(CarcassPoints);
+			}
+			PointF[] C = null;
+			Point3D[] N = null;
+			float[] S = null;
+			GetCurve(ref C, ref N, ref S, 36, mU.ExtraDim3 == 1, false);
+			PD = Outline(0);
+			PF = Outline(DOORTH);
+			PW = Outline(modMain.Room.WorktopOverhang);
+
+			// The carcass curve moved out by d, closed along the wall
+			PointF[] Outline(float d)
+			{
+				var L = new System.Collections.Generic.List<PointF>();
+				for (int i = 0; i <= C.Length - 1; i++)
+					L.Add(new PointF(C[i].X + N[i].X * d, C[i].Y + N[i].Z * d));
+				if (Math.Abs(L[L.Count - 1].Y) > 1)
+					L.Add(new PointF(L[L.Count - 1].X, 0));
+				if (Math.Abs(L[0].Y) > 1)
+					L.Add(new PointF(L[0].X, 0));
+				return L.ToArray();
+			}
+		}
+
+		public override void Rotate(double rotation)
+		{
+			base.Rotate(rotation);
+			modFunctions.Rotate2D(ref Points, rotation, centreX, centreY);
+			modFunctions.Rotate2D(ref CarcassPoints, rotation, centreX, centreY);
+			modFunctions.Rotate2D(ref PF, rotation, centreX, centreY);
+			modFunctions.Rotate2D(ref PD, rotation, centreX, centreY);
+			modFunctions.Rotate2D(ref PW, rotation, centreX, centreY);
+		}
+
+		/// <summary>
+		/// Plan view: the worktop (when on and shown), the outline at the door faces, the carcass
+		/// behind them, the hinge line and the downlight.
+		/// </summary>
+		public override void Draw(Graphics g)
+		{
+			if (Worktop && modMain.Room.ShowWorktops)
+				modFunctions.VBPolygon(g, GetPoints(PW), mSelected);
+			modFunctions.VBPolygon(g, GetPoints(PF), mSelected);
+			modFunctions.VBPolygon(g, GetPoints(PD), mSelected, false);
+			DrawHinge(g);
+			if (DownLight)
+				g.DrawEllipse(mSelected ? modMain.Draw2D.BluePen : modMain.Draw2D.BlackPen, LP[0].X + X - LRad, LP[0].Y + Y - LRad, 2 * LRad, 2 * LRad);
+		}
+
+		/// <summary>
+		/// The curved front as segments + 1 points, from its front end to its side end (mirrored
+		/// for a right hand unit), with outward normals and each point's share of the length
+		/// along it, turned by the unit's orientation. fTop gives the face of the doors, otherwise
+		/// the carcass behind them; fFlat gives a straight front between the same ends.
+		/// </summary>
 		private void GetCurve(ref PointF[] side, ref Point3D[] normals, ref float[] segStart, int segments, bool fFlat, bool fTop)
 		{
-			throw new NotImplementedException();
+			float W = mU.Width, D = mU.Depth;
+			float R = Math.Min(mU.ExtraDim > 0 ? mU.ExtraDim : W, D);
+			float off = fTop ? DOORTH : 0;
+			int i;
+			side = new PointF[segments + 1];
+			normals = new Point3D[segments + 1];
+			segStart = new float[segments + 1];
+			for (i = 0; i <= segments; i++)
+			{
+				// A quarter ellipse about (W, D - R), from 90 to 180 degrees
+				double a = Math.PI / 2 * (1 + (double)i / segments);
+				double nx = fFlat ? -R : Math.Cos(a) / W;
+				double ny = fFlat ? W : Math.Sin(a) / R;
+				double n = Math.Sqrt(nx * nx + ny * ny);
+				normals[i] = modFunctions.SetPoint((float)(nx / n), 0, (float)(ny / n));
+				if (fFlat)
+					side[i] = new PointF(W - W * i / segments, D - R * i / segments);
+				else
+					side[i] = new PointF(W + W * (float)Math.Cos(a), D - R + R * (float)Math.Sin(a));
+				side[i].X += off * normals[i].X;
+				side[i].Y += off * normals[i].Z;
+			}
+			if (RHUnit)
+			{
+				Transpose(side);
+				Array.Reverse(normals);
+				for (i = 0; i <= segments; i++)
+					normals[i].X = -normals[i].X;
+			}
+			for (i = 1; i <= segments; i++)
+				segStart[i] = segStart[i - 1] + modFunctions.Distance(side[i - 1], side[i]);
+			for (i = 1; i <= segments; i++)
+				segStart[i] = segStart[i] / segStart[segments];
+			modFunctions.Rotate2D(ref side, unitOrientation, centreX, centreY);
+			for (i = 0; i <= segments; i++)
+				modFunctions.Rotate3D(ref normals[i], unitOrientation);
 		}
 	}
 }
