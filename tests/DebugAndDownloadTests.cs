@@ -45,13 +45,17 @@ namespace LORDETRA.Tests
             Assert.Equal("True|True|hello\r\n", before.Replace(Environment.NewLine, "\r\n"));
 
             app.Post(() => modMain.FMain.mnuDebug.DropDownItems[0].PerformClick());
-            app.Call(() =>
+            // The box takes the click only once it is shown.
+            while (!app.Call(() =>
             {
-                var box = Application.OpenForms.OfType<InputBox>().Single();
+                var box = Application.OpenForms.OfType<InputBox>().SingleOrDefault(b => b.Visible);
+                if (box == null)
+                    return false;
                 box.Controls.OfType<TextBox>().Single().Text = "zoom";
                 ((Button)box.AcceptButton).PerformClick();
                 return true;
-            });
+            }))
+                Thread.Sleep(100);
             app.Post(() => modMain.FMain.mnuDebug.DropDownItems[0].PerformClick());
             Assert.StartsWith("Execute Command\nPlease enter command to execute:", app.CloseDialog());
 
