@@ -427,7 +427,7 @@ namespace LORDETRA
             tr = (float)((Math.PI / 2) - modFunctions.FindAngle(P1.X, P1.Z, P2.X, P2.Z));
             return tr;
         }
-        private void DrawCentreLine(System.Drawing.Graphics g)          // Called from CItem.DrawToScale
+        private void DrawCentreLine(System.Drawing.Graphics g)          // Called from Draw
         {
             // Once complete, a cornice narrower than a pixel draws no centreline; while it is
             // being drawn it is always shown.
@@ -470,7 +470,10 @@ namespace LORDETRA
 
         public override void Draw(System.Drawing.Graphics g)
         {
-            throw new NotImplementedException();
+            // The outline exists once the cornice is complete; the centre line shows always.
+            if (fComplete)
+                modFunctions.VBPolygon(g, this.OutlinePolygon(), mSelected);
+            DrawCentreLine(g);
         }
     }
 }

@@ -487,19 +487,42 @@ namespace LORDETRA
 			}
 		}
 		
+		/// <summary>
+		/// Wall bodies first, then each wall's tiling, windows and doors over them, then the items
+		/// in Contents order (ascending Top), and the selection last so it shows on top.
+		/// </summary>
 		public void Draw(Graphics g)
 		{
+			foreach (CWall w in colWalls) {
+				w.Draw(g);
+			}
+			foreach (CWall w in colWalls) {
+				foreach (CTiling t in w.Tiles) {
+					t.Draw(g);
+				}
+				foreach (CWindow win in w.Windows) {
+					win.Draw(g);
+				}
+				foreach (CDoor d in w.Doors) {
+					int c = 0;
+					d.Draw(g, ref c);
+				}
+			}
 			foreach (CItem o in Contents) {
 				if (o.Visible && !o.DrawAfter) {
 					o.Draw(g);
 				}
 			}
+			modMain.Selection.Draw(g);
 		}
 
+		/// <summary>
+		/// Items drawn after the room (the lights). In lights mode they are drawn even when hidden.
+		/// </summary>
 		public void DrawAfter(Graphics g, bool lightsMode)
 		{
 			foreach (CItem o in Contents) {
-				if (o.Visible && o.DrawAfter) {
+				if ((o.Visible || lightsMode) && o.DrawAfter) {
 					o.Draw(g);
 				}
 			}

@@ -126,6 +126,24 @@ namespace LORDETRA
 			return true;
 		}
 		
+		/// <summary>
+		/// The wall body is its outline filled grey; a wall whose outside corners lie too far off
+		/// (DrawOuter false) shows only its inside line.
+		/// </summary>
+		public void Draw(Graphics g)
+		{
+			if (DrawOuter())
+			{
+				PointF[] Pts = {outsidePoints[0], outsidePoints[1], insidePoints[1], insidePoints[0]};
+				g.FillPolygon(Brushes.Gray, Pts);
+				g.DrawPolygon(modMain.Draw2D.BlackPen, Pts);
+			}
+			else
+			{
+				g.DrawLine(modMain.Draw2D.BlackPen, insidePoints[0], insidePoints[1]);
+			}
+		}
+
 		public void GetSnapPoints()
 		{
 			bool Snap1 = false;

@@ -689,8 +689,15 @@ internal class CWorkTop : CItem
         }
     }
 
+    /// <summary>
+    /// The filleted outline; a selected worktop also shows its grips in the Fillet command.
+    /// </summary>
     public override void Draw(Graphics g)
     {
-        throw new NotImplementedException();
+        modFunctions.VBPolygon(g, PF, mSelected);
+        if (mSelected && Operators.CompareString(Draw2D.CommandName, "Fillet", false) == 0)
+        {
+            DrawGripPoints(g);
+        }
     }
 }

@@ -304,9 +304,35 @@ class drawClass2D
         mBluePen.Dispose();
     }
 
+    /// <summary>
+    /// Fits the room and its items, with a tenth more on each side, to the display. The scroll
+    /// bars then span that area in world units, their values at the centre of the view, as Zoom
+    /// sets them; ZoomF counts zoom steps from this fit.
+    /// </summary>
     public void ZoomAll()
     {
-        throw new System.NotImplementedException();
+        RectangleF r = modMain.Room.BoundingBox;
+        if (rDisplay == null || r.Width <= 0 || r.Height <= 0) {
+            return;
+        }
+        r.Inflate(r.Width / 10, r.Height / 10);
+        Rectangle c = rDisplay.ClientRectangle;
+        mMag = System.Math.Min(c.Width / r.Width, c.Height / r.Height);
+        ZoomF = 1;
+        int X = modVR.RoundToInt(r.X + r.Width / 2);
+        int Y = modVR.RoundToInt(r.Y + r.Height / 2);
+        rHScroll.Minimum = modVR.RoundToInt(r.Left);
+        rHScroll.Maximum = modVR.RoundToInt(r.Right) + rHScroll.LargeChange;
+        rVScroll.Minimum = modVR.RoundToInt(r.Top);
+        rVScroll.Maximum = modVR.RoundToInt(r.Bottom) + rVScroll.LargeChange;
+        rHScroll.Value = X;
+        rVScroll.Value = Y;
+        LastScrollValueH = X;
+        LastScrollValueV = Y;
+        mxShift = c.Width / (2 * mMag) - X;
+        myShift = c.Height / (2 * mMag) - Y;
+        modMain.SnapMan.SetTolerance();
+        Regen();
     }
 
     private void Zoom(bool ZoomIn, float X, float Y)

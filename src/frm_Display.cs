@@ -1503,6 +1503,9 @@ namespace LORDETRA
 
             HelpText("Select");
             Show();
+            // The form's font scaling scales the laid-out panels once more after the last Resize,
+            // so the layout is redone here.
+            frm_Display_Resize(this, EventArgs.Empty);
             // Draw2D receives the scroll bars and the display before any design is loaded below.
             modMain.Draw2D.Init(scrB, scrR, display);
             Refresh();
@@ -1549,7 +1552,7 @@ namespace LORDETRA
             {
                 // load existing
                 // check for command line argument
-                if ((Operators.CompareString(sFilename, "", false) == 0))
+                if ((Operators.CompareString(Interaction.Command(), "", false) != 0))
                 {
                     GetCommandLine(ref sFilename);
                 }
