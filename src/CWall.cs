@@ -135,7 +135,11 @@ namespace LORDETRA
 			if (DrawOuter())
 			{
 				PointF[] Pts = {outsidePoints[0], outsidePoints[1], insidePoints[1], insidePoints[0]};
-				g.FillPolygon(Brushes.Gray, Pts);
+				// An own brush: after Mono's file dialog the shared Brushes.Gray paints the wrong colour.
+				using (Brush b = new SolidBrush(Color.Gray))
+				{
+					g.FillPolygon(b, Pts);
+				}
 				g.DrawPolygon(modMain.Draw2D.BlackPen, Pts);
 			}
 			else
