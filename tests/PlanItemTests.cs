@@ -30,7 +30,7 @@ namespace LORDETRA.Tests
             modMain.Room = new CRoom();
             try
             {
-                using (var br = new CBinaryReader(File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../data/PlanItems.vrs"))))
+                using (var br = new CBinaryReader(File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "PlanItems.vrs"))))
                 {
                     modMain.FileFormatVersion = br.ReadInt16();
                     br.ReadInt16();
