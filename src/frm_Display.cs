@@ -1255,14 +1255,20 @@ namespace LORDETRA
             // download entirely.
             if ((sCode != ""))
             {
-                frmProgress f = new frmProgress("http://welsatec.s3.amazonaws.com/" + sCode + "." + (new CDefaults()).ExportExt);
+                frmProgress f = new frmProgress(modMain.Def.DownloadURL + sCode + "." + (new CDefaults()).ExportExt);
                 f.ShowDialog();
 
                 // The downloaded file is loaded from its temporary path. If it fails, only the
                 // message is shown and the current design is left as it was.
                 if ((f.Success == true))
                 {
-                    modMain.LoadFile(f.tempFileName);
+                    if ((modMain.LoadFile(f.tempFileName)))
+                    {
+                        ResetControls();
+                        msFilename = f.tempFileName;
+                        SetCaption();
+                        UpdateClientBranding();
+                    }
                 }
                 else
                 {
@@ -1503,6 +1509,9 @@ namespace LORDETRA
 
             HelpText("Select");
             Show();
+            // The form's font scaling scales the laid-out panels once more after the last Resize,
+            // so the layout is redone here.
+            frm_Display_Resize(this, EventArgs.Empty);
             // Draw2D receives the scroll bars and the display before any design is loaded below.
             modMain.Draw2D.Init(scrB, scrR, display);
             Refresh();
@@ -1549,7 +1558,7 @@ namespace LORDETRA
             {
                 // load existing
                 // check for command line argument
-                if ((Operators.CompareString(sFilename, "", false) == 0))
+                if ((Operators.CompareString(Interaction.Command(), "", false) != 0))
                 {
                     GetCommandLine(ref sFilename);
                 }
