@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,7 +12,8 @@ namespace LORDETRA.Tests
 {
     /// <summary>
     /// The 3D view as the View menu opens it: the options dialog, then the room drawn by COpenGL
-    /// in frm_Display3D, on a room of four walls with a door and a window.
+    /// in frm_Display3D, on data/Design_plan.vrs (walls, door, window, tiling, worktop, cornice
+    /// and a light).
     /// </summary>
     [Collection("App")]
     public class View3DTests : IDisposable
@@ -26,23 +26,14 @@ namespace LORDETRA.Tests
             this.app = app;
             string dir = Path.Combine(Path.GetTempPath(), "view3d" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            Process.Start("python3", "\"" + Path.Combine(app.Dir, "../../../data/make_design.py") + "\" \"" + dir + "\"").WaitForExit();
-            app.Set("file", Path.Combine(dir, "Design_nounit.vrs"));
+            app.Set("file", Path.Combine(app.Dir, "data", "Design_plan.vrs"));
             app.Set("dir", dir);
-            // The room is read as the program reads a design file, and put back afterwards.
+            // The design is opened as the program opens one, and the room put back afterwards.
             // Hardware mode keeps the options dialog from warning about software drawing.
             saved = app.Call(() =>
             {
-                using (var br = new CBinaryReader(File.OpenRead((string)AppHost.Get("file"))))
-                {
-                    modMain.FileFormatVersion = br.ReadInt16();
-                    br.ReadInt16();
-                    br.ReadInt16();
-                    var room = new CRoom();
-                    room.FileRead(br, false);
-                    AppDomain.CurrentDomain.SetData("room", modMain.Room);
-                    modMain.Room = room;
-                }
+                AppDomain.CurrentDomain.SetData("room", modMain.Room);
+                modMain.LoadFile((string)AppHost.Get("file"));
                 var d = modMain.Def;
                 var old = new object[] { d.Detail3D, (int)d.Size3D, (int)d.InitialView, d.UseHW, Interaction.GetSetting(My.MyProject.Application.Info.Title, "Settings", "CameraPos", "") };
                 d.UseHW = true;
