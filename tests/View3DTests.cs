@@ -66,10 +66,9 @@ namespace LORDETRA.Tests
         {
             app.Set("stored", stored);
             app.Post(() => modMain.FMain.mnuView3D.PerformClick());
-            bool offered = false;
             for (int i = 0; i < 300 && !app.Call(() => Application.OpenForms.OfType<frm_option3D>().Any(f => f.Visible)); i++)
                 Thread.Sleep(100);
-            offered = app.Call(() =>
+            bool offered = app.Call(() =>
             {
                 var f = Application.OpenForms.OfType<frm_option3D>().First();
                 bool enabled = f.optStored.Enabled;
@@ -84,7 +83,7 @@ namespace LORDETRA.Tests
             return offered;
         }
 
-        internal static COpenGL View()
+        private static COpenGL View()
         {
             var f = Application.OpenForms.OfType<frm_Display3D>().FirstOrDefault();
             return f == null ? null : (COpenGL)typeof(frm_Display3D).GetField("gl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
