@@ -1532,9 +1532,10 @@ namespace LORDETRA
 
                     if ((f.ExitProgram == true))
                     {
-                        // Close is called from inside Load. The rest of this handler has nothing
-                        // more to run on that path.
-                        Close();
+                        // Close is posted to run once Application.Run has shown the form (a form
+                        // closed inside Load is disposed before Run shows it). The rest of this
+                        // handler has nothing more to run on that path.
+                        BeginInvoke(new MethodInvoker(Close));
                     }
                     else if ((f.LoadExisting == true))
                     {

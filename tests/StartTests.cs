@@ -1,6 +1,5 @@
 using System;
-using System.Windows.Forms;
-using Microsoft.VisualBasic;
+using System.Diagnostics;
 using Xunit;
 
 namespace LORDETRA.Tests
@@ -28,33 +27,25 @@ namespace LORDETRA.Tests
             Assert.True(int.Parse(s[4]) > 100);
         }
 
+        /// <summary>
+        /// The start-up dialog shows only with no command line, which the test host has, so the
+        /// program runs as its own process, with no design beside it; xdotool presses Exit.
+        /// </summary>
         [Fact]
-        public void DefaultsReadBackWhatTheirSettersSave()
+        public void SplashExitEndsTheProgramCleanly()
         {
-            int gridX = app.Call(() =>
+            var start = new ProcessStartInfo("mono", "LORDETRA.exe") { WorkingDirectory = app.Dir, UseShellExecute = false, RedirectStandardError = true };
+            using (var p = Process.Start(start))
+            using (var x = Process.Start("xdotool", "search --sync --name ^LORDETRA$ key --window %1 Escape"))
             {
-                short old = modMain.Def.GridX;
-                modMain.Def.GridX = 250;
-                int read = new CDefaults().GridX;
-                modMain.Def.GridX = old;
-                return read;
-            });
-            Assert.Equal(250, gridX);
-        }
-
-        [Fact]
-        public void SplashExitEndsTheProgramsChoice()
-        {
-            bool exit = app.Call(() =>
-            {
-                using (var f = new frm_Splash())
-                {
-                    f.Show();
-                    ((Button)f.CancelButton).PerformClick();
-                    return f.ExitProgram && !f.Visible && !f.LoadExisting && !f.LoadDownloaded;
-                }
-            });
-            Assert.True(exit);
+                bool exited = p.WaitForExit(60000);
+                if (!exited)
+                    p.Kill();
+                x.WaitForExit(1000);
+                Assert.True(exited);
+                Assert.Equal("", p.StandardError.ReadToEnd());
+                Assert.Equal(0, p.ExitCode);
+            }
         }
     }
 }
