@@ -179,7 +179,16 @@ namespace LORDETRA
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
+                // The status bar grows with its text, so the layout is redone when it resizes.
+                if (_StatusStrip != null)
+                {
+                    _StatusStrip.Resize -= frm_Display_Resize;
+                }
                 _StatusStrip = value;
+                if (_StatusStrip != null)
+                {
+                    _StatusStrip.Resize += frm_Display_Resize;
+                }
             }
         }
 

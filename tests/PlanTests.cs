@@ -73,10 +73,18 @@ namespace LORDETRA.Tests
                 + "|" + modMain.Room.CustomerName + "|" + (modMain.ArchiveAssets != null)));
             Assert.Equal("True|4|True", app.Call(() => Load("Design_plan.dzs") + "|" + modMain.Room.Walls.Count + "|" + (modMain.ArchiveAssets != null)));
 
-            File.WriteAllBytes(Path.Combine(app.Dir, "data", "bad.vrs"), new byte[] { 10, 0, 1, 0 });
-            app.Post(() => Load("bad.vrs"));
-            // The read error's box (Mono draws its text, so only the caption and button show).
-            Assert.Equal("Open File\nOK", app.CloseDialog());
+            string bad = Path.Combine(app.Dir, "data", "bad.vrs");
+            File.WriteAllBytes(bad, new byte[] { 10, 0, 1, 0 });
+            try
+            {
+                app.Post(() => Load("bad.vrs"));
+                // The read error's box (Mono draws its text, so only the caption and button show).
+                Assert.Equal("Open File\nOK", app.CloseDialog());
+            }
+            finally
+            {
+                File.Delete(bad);
+            }
             Assert.Equal("4|3", app.Call(() => modMain.Room.Walls.Count + "|" + modMain.Room.Contents.Count));
         }
 
@@ -93,11 +101,15 @@ namespace LORDETRA.Tests
         {
             string fit = app.Call(() =>
             {
+                // The status bar, taller with the Zoom tool's help text, stays below the plan and
+                // its scroll bar; Zoom All fits the room to the view left above it.
+                modMain.FMain.ButtonDown("Zoom");
+                bool below = modMain.FMain.contentSplit.Bottom <= modMain.FMain.StatusStrip.Top;
+                modMain.FMain.ButtonDown("ZoomAll");
                 float px = modMain.Draw2D.PixelSize();
                 Size s = modMain.FMain.display.ClientSize;
                 // The room's 3000 x 2500 and a tenth more on each side fill the view one way.
                 bool fits = 3600 / px <= s.Width + 1 && 3000 / px <= s.Height + 1 && (3600 / px > s.Width - 2 || 3000 / px > s.Height - 2);
-                modMain.FMain.ButtonDown("Zoom");
                 Mouse(0, MouseButtons.Left, 300, 1750);
                 // The clicked point comes to the centre of the view.
                 string zin = px / modMain.Draw2D.PixelSize() + " " + (Math.Abs(modMain.FMain.scrB.Value - 300) < px && Math.Abs(modMain.FMain.scrR.Value - 1750) < px);
@@ -113,9 +125,9 @@ namespace LORDETRA.Tests
                 string scrolled = " " + Pixels(1400, -50, 1400, 2525);
                 modMain.FMain.scrB.Value += 500;
                 modMain.FMain.ButtonDown("Select");
-                return fits + " " + zin + zout + all + scrolled;
+                return fits + " " + below + " " + zin + zout + all + scrolled;
             });
-            Assert.Equal("True 2 True 0.5 True G GW", fit);
+            Assert.Equal("True True 2 True 0.5 True G GW", fit);
         }
 
         [Fact]
