@@ -1187,9 +1187,10 @@ namespace LORDETRA
         private void Resize()
         {
             float W = this.mU.Width, D = this.mU.Depth;
-            // The outline runs back-left, front-left, front-right, back-right, so points 0 and 3
-            // are the back edge. The diagonal corner sink follows its surround's shape, and the L
-            // corner sink is built on a square of side Width with arms Depth wide.
+            // The plain outline (the last branch) runs back-left, front-left, front-right,
+            // back-right, so its points 0 and 3 are the back edge. The diagonal corner sink follows
+            // its surround's shape, and the L corner sink is built on a square of side Width with
+            // arms Depth wide.
             if (this.DiagCornerSink)
             {
                 this.Points = new PointF[] { new PointF(W - 2f * D / 3f, D), new PointF(2f * D / 3f, D), new PointF(0f, D / 3f), new PointF(D / 3f, 0f), new PointF(W - D / 3f, 0f), new PointF(W, D / 3f) };

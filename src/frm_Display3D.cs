@@ -20,7 +20,8 @@ namespace LORDETRA
 
     private COpenGL gl;
     /// <summary>
-    /// Set while the enhanced picture is on screen; a repaint keeps it until the view moves.
+    /// Set while the enhanced picture is on screen, until a key moves the view. A repaint draws
+    /// nothing while it is set, so the picture stays only as long as nothing covers the window.
     /// </summary>
     private bool mfEnhanced;
 

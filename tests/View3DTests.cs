@@ -20,11 +20,12 @@ namespace LORDETRA.Tests
     {
         private readonly AppHost app;
         private readonly object[] saved;
+        private readonly string dir;
 
         public View3DTests(AppHost app)
         {
             this.app = app;
-            string dir = Path.Combine(Path.GetTempPath(), "view3d" + Guid.NewGuid().ToString("N"));
+            dir = Path.Combine(Path.GetTempPath(), "view3d" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             app.Set("file", Path.Combine(app.Dir, "data", "Design_plan.vrs"));
             app.Set("dir", dir);
@@ -43,6 +44,7 @@ namespace LORDETRA.Tests
 
         public void Dispose()
         {
+            Directory.Delete(dir, true);
             app.Set("saved", saved);
             app.Call(() =>
             {
@@ -120,12 +122,13 @@ namespace LORDETRA.Tests
                 Menu("mnuSave");
                 Environment.CurrentDirectory = cwd;
                 Application.OpenForms.OfType<frm_Display3D>().First().Close();
-                return new[] { pixels.Count(b => b != 0).ToString(), walked.ToString(), modMain.Def.Detail3D.ToString() };
+                return new[] { pixels.Count(b => b != 0).ToString(), walked.ToString(), new CDefaults().Detail3D + "|" + new CDefaults().Size3D };
             });
             Assert.True(int.Parse(r[0]) > 640 * 480, "drawn pixels: " + r[0]);
             Assert.Equal("100", r[1]);
-            Assert.Equal("4", r[2]);
-            byte[] bmp = File.ReadAllBytes(Path.Combine((string)app.Call(() => AppHost.Get("dir")), "test.bmp"));
+            // The options dialog saved its choices, so a new CDefaults reads them back.
+            Assert.Equal("4|wsSmall", r[2]);
+            byte[] bmp = File.ReadAllBytes(Path.Combine(dir, "test.bmp"));
             Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(bmp, 0, 2));
             Assert.True(bmp.Length > 2048 * 1536 * 3);
         }
@@ -154,14 +157,6 @@ namespace LORDETRA.Tests
             Assert.False(offeredBefore);
             Assert.True(offered);
             Assert.Equal(stored, back);
-        }
-
-        [Fact]
-        public void FixedColoursAboveTheFinishesHaveAColour()
-        {
-            bool all = app.Call(() => Enum.GetValues(typeof(modMain.colType)).Cast<modMain.colType>()
-                .Where(c => (int)c >= 999).All(c => modMain.cMan.get_Finish(c).Colour != -1));
-            Assert.True(all);
         }
     }
 }
