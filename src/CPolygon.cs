@@ -484,22 +484,7 @@ namespace LORDETRA
 				Light.Y = LP.Y - Points[I].Y;
 				Light.Z = LP.Z - Points[I].Z;
 				modFunctions.Normalise(ref Light);
-				if (Math.Abs(Direction) == 1)
-				{
-					Ut.X = 1;
-					Vt.Z = 1;
-				}
-				else
-				{
-					Ut.X = Points[1].X - Points[0].X;
-					Ut.Y = Points[1].Y - Points[0].Y;
-					Ut.Z = Points[1].Z - Points[0].Z;
-					Vt.X = Points[3].X - Points[0].X;
-					Vt.Y = Points[3].Y - Points[0].Y;
-					Vt.Z = Points[3].Z - Points[0].Z;
-					modFunctions.Normalise(ref Ut);
-					modFunctions.Normalise(ref Vt);
-				}
+				BumpAxes(ref Ut, ref Vt);
 				bU[I] = (Ut.X * Light.X + Ut.Y * Light.Y + Ut.Z * Light.Z) * bRange;
 				bV[I] = (Vt.X * Light.X + Vt.Y * Light.Y + Vt.Z * Light.Z) * bRange;
 				// Keeps a minimum visible offset. A component of exactly 0 keeps Sign 0 and so
@@ -1042,6 +1027,30 @@ namespace LORDETRA
 		}
 
 		/// <summary>
+		/// The graphic's U and V axes: X and Z for a face of Direction 1 or -1, else its first and
+		/// last edges.
+		/// </summary>
+		private void BumpAxes(ref modMain.Point3D Ut, ref modMain.Point3D Vt)
+		{
+			if (Math.Abs(Direction) == 1)
+			{
+				Ut.X = 1;
+				Vt.Z = 1;
+			}
+			else
+			{
+				Ut.X = Points[1].X - Points[0].X;
+				Ut.Y = Points[1].Y - Points[0].Y;
+				Ut.Z = Points[1].Z - Points[0].Z;
+				Vt.X = Points[3].X - Points[0].X;
+				Vt.Y = Points[3].Y - Points[0].Y;
+				Vt.Z = Points[3].Z - Points[0].Z;
+				modFunctions.Normalise(ref Ut);
+				modFunctions.Normalise(ref Vt);
+			}
+		}
+
+		/// <summary>
 		/// The one offset of the inverted bump pass: the light's direction from the face's centre
 		/// projected on the graphic's U and V axes, scaled and clamped as SetupBumpsPerVertex does
 		/// for each corner.
@@ -1065,22 +1074,7 @@ namespace LORDETRA
 				Light.Z -= Points[I].Z / numPts;
 			}
 			modFunctions.Normalise(ref Light);
-			if (Math.Abs(Direction) == 1)
-			{
-				Ut.X = 1;
-				Vt.Z = 1;
-			}
-			else
-			{
-				Ut.X = Points[1].X - Points[0].X;
-				Ut.Y = Points[1].Y - Points[0].Y;
-				Ut.Z = Points[1].Z - Points[0].Z;
-				Vt.X = Points[3].X - Points[0].X;
-				Vt.Y = Points[3].Y - Points[0].Y;
-				Vt.Z = Points[3].Z - Points[0].Z;
-				modFunctions.Normalise(ref Ut);
-				modFunctions.Normalise(ref Vt);
-			}
+			BumpAxes(ref Ut, ref Vt);
 			m_ds = (Ut.X * Light.X + Ut.Y * Light.Y + Ut.Z * Light.Z) * bRange;
 			m_dt = (Vt.X * Light.X + Vt.Y * Light.Y + Vt.Z * Light.Z) * bRange;
 			if (Math.Abs(m_ds) < bMin)
