@@ -131,6 +131,8 @@ namespace LORDETRA.Tests
             byte[] bmp = File.ReadAllBytes(Path.Combine(dir, "test.bmp"));
             Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(bmp, 0, 2));
             Assert.True(bmp.Length > 2048 * 1536 * 3);
+            // The enhanced render is drawn, not left black.
+            Assert.True(bmp.Skip(54).Count(b => b != 0) > 2048 * 1536, "drawn bytes in test.bmp");
         }
 
         [Fact]

@@ -119,8 +119,9 @@ namespace Tao.Platform.Windows
             Gdi.PIXELFORMATDESCRIPTOR f = Gdi.Format(format);
             bool window = (f.dwFlags & Gdi.PFD_DRAW_TO_WINDOW) != 0;
             int a = f.cAccumBits / 4;
+            // Pbuffers are double-buffered too: Mesa's softpipe does not clear a pbuffer's front buffer.
             IntPtr configs = X.glXChooseFBConfig(X.Display, X.Screen, new int[] {
-                X.GLX_DRAWABLE_TYPE, window ? X.GLX_WINDOW_BIT : X.GLX_PBUFFER_BIT, X.GLX_DOUBLEBUFFER, window ? 1 : 0,
+                X.GLX_DRAWABLE_TYPE, window ? X.GLX_WINDOW_BIT : X.GLX_PBUFFER_BIT, X.GLX_DOUBLEBUFFER, 1,
                 X.GLX_RED_SIZE, 8, X.GLX_GREEN_SIZE, 8, X.GLX_BLUE_SIZE, 8, X.GLX_DEPTH_SIZE, f.cDepthBits, X.GLX_STENCIL_SIZE, f.cStencilBits,
                 X.GLX_ACCUM_RED_SIZE, a, X.GLX_ACCUM_GREEN_SIZE, a, X.GLX_ACCUM_BLUE_SIZE, a, X.GLX_ACCUM_ALPHA_SIZE, a, 0 }, out n);
             if (n == 0)
