@@ -146,7 +146,7 @@ namespace LORDETRA
 				R = null;
 
 			// A miss with Keep set leaves the item selection alone. A miss without Keep clears it
-			// and tries windows and doors instead.
+			// and, in normal mode, tries windows and doors instead.
 			if (R == null)
 			{
 				if (Keep)
@@ -155,7 +155,7 @@ namespace LORDETRA
 					return false;
 				}
 				ClearSelection();
-				return SelectWallItem(X, Y);
+				return NormalMode && SelectWallItem(X, Y);
 			}
 			else
 			{

@@ -149,8 +149,7 @@ namespace LORDETRA {
 			float Tol = 0;
 			int tX, tY;
 			
-			// Tol stays 0 when the grid is off, so no stored point is ever accepted by the first
-			// test in that case.
+			// With the grid off, the window and the acceptance distance are the snap tolerance.
 			if (SnapGrid) {
 				tX = modMain.Draw2D.Grid.SpacingX;
 				tY = modMain.Draw2D.Grid.SpacingY;
@@ -158,6 +157,7 @@ namespace LORDETRA {
 			} else {
 				tX = mTolerance;
 				tY = mTolerance;
+				Tol = mTolerance;
 			}
 			
 			double Dist = 999999999;

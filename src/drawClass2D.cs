@@ -54,6 +54,7 @@ class drawClass2D
     public drawClass2D()
     {
         mMag = 0.25f;
+        ZoomF = 1;
         mxShift = 2500;
         myShift = 1250;
         Grid = new CGrid();
@@ -190,7 +191,8 @@ class drawClass2D
         // The 200-alpha black fill dims everything drawn so far. DrawAfter then draws over it, so
         // the lights stay bright.
         if (fEditMode == EditModeType.Lights) {
-            g.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200, 0, 0, 0)), g.ClipBounds);
+            using (SolidBrush dim = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200, 0, 0, 0)))
+                g.FillRectangle(dim, g.ClipBounds);
         }
 
         // This must run after the dimming fill, or what it draws would be darkened too.

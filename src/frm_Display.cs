@@ -1283,6 +1283,7 @@ namespace LORDETRA
                 {
                     MessageBox.Show("Download Failed!\r\n\r\nPlease check your code is correct and that you have access to the internet.", "Download Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
+                f.Dispose();
             }
         }
 
@@ -1337,8 +1338,13 @@ namespace LORDETRA
         public void SetCursor(string sCursor)
         {
             // The cursor is read from an embedded resource whose name is "VR." followed by the
-            // argument. For example, "Zoom.cur" reads the resource "VR.Zoom.cur".
-            display.Cursor = new Cursor(GetType().Assembly.GetManifestResourceStream("VR." + sCursor));
+            // argument. For example, "Zoom.cur" reads the resource "VR.Zoom.cur". The cursor it
+            // replaces is released, unless the display had none of its own and showed its parent's.
+            Cursor old = display.Cursor;
+            using (Stream s = GetType().Assembly.GetManifestResourceStream("VR." + sCursor))
+                display.Cursor = new Cursor(s);
+            if (old != display.Parent.Cursor)
+                old.Dispose();
         }
 
         public void DisplayCurrencySymbol()
@@ -1375,7 +1381,7 @@ namespace LORDETRA
                     sf.Alignment = StringAlignment.Center;
                     sf.LineAlignment = StringAlignment.Center;
 
-                    gfx.DrawString(modMain.Def.Currency, f, new SolidBrush(System.Drawing.Color.Black), r, sf);
+                    gfx.DrawString(modMain.Def.Currency, f, System.Drawing.Brushes.Black, r, sf);
                 }
             }
 

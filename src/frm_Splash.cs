@@ -51,6 +51,7 @@ namespace LORDETRA
         {
           MessageBox.Show("Download Failed!\r\n\r\nPlease check your code is correct and that you have access to the internet.", "Download Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
+        f.Dispose();
       }
     }
 

@@ -218,6 +218,8 @@ namespace LORDETRA
 				if (R[0] < 0)
 				{
 					AddInnerPoint(ref P, p2, a, Math.Abs(R[0]));
+					// P[0] was only a placeholder; the inner point starts the polygon.
+					P = new PointF[] { P[Information.UBound(P, 1)] };
 					// grip point is same for inside or outside
 				}
 				else
@@ -234,8 +236,10 @@ namespace LORDETRA
 					AddPoint(ref P, p3);
 				}
 				// A repeat of p3 is rejected by AddPoint's distance test, so this adds nothing
-				// unless the earlier add was dropped.
-				AddPoint(ref P, p3);
+				// unless the earlier add was dropped. For a negative radius p3 is still the sharp
+				// corner, which the notch leaves out.
+				if (R[0] > 0)
+					AddPoint(ref P, p3);
 				// protect against multiple points
 			}
 			else

@@ -886,6 +886,7 @@ namespace LORDETRA
 				g.DrawPath(modMain.Draw2D.BluePen, gp);
 			else
 				g.DrawPath(modMain.Draw2D.BlackPen, gp);
+			gp.Dispose();
 
 		}
 
@@ -1044,7 +1045,7 @@ namespace LORDETRA
 				maxy = Math.Max(polyPoints[i].Y, maxy);
 				y = Math.Min(polyPoints[i].Y, y);
 			}
-			return new RectangleF(x, maxy, maxx - x, maxy - y);
+			return new RectangleF(x, y, maxx - x, maxy - y);
 		}
 
 

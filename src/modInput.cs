@@ -140,7 +140,7 @@ namespace LORDETRA
 				{
 					strMsg = strErr;
 				}
-				else if (CharCount(T.Text, ".") > 1)
+				else if (CharCount(T.Text, ".") > 1 | CharCount(T.Text, ",") > 0)
 				{
 					strMsg = strErr;
 				}
@@ -316,7 +316,7 @@ namespace LORDETRA
 				else
 				{
 					i = Strings.InStr(s, "-");
-					if (i > 1 | CharCount(s, "-") > 1)
+					if (i > 1 | CharCount(s, "-") > 1 | !Versioned.IsNumeric(s))
 					{
 						msg = "Invalid number, please retry.";
 					}
@@ -331,6 +331,7 @@ namespace LORDETRA
 			catch
 			{
 				result = false;
+				msg = "Invalid number, please retry.";
 				Information.Err().Clear();
 			}
 			return result;

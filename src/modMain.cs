@@ -318,6 +318,7 @@ namespace LORDETRA
 		public static bool LoadFile(string Filename)
 		{
 			bool result = default;
+			ZipFile lastAssets = ArchiveAssets;
 			try
 			{
 				// Substring(1) drops the dot of the extension; a name with no extension throws
@@ -344,6 +345,13 @@ namespace LORDETRA
 			{
 				MessageBox.Show("Error opening file...\r\n\r\n" + ex.Message);
 			}
+			// The assets go with the room: a failed load keeps the old design's package open,
+			// a good one closes it.
+			ZipFile unused = result ? lastAssets : ArchiveAssets;
+			if (!result)
+				ArchiveAssets = lastAssets;
+			if (unused != null && unused != ArchiveAssets)
+				unused.Dispose();
 			return result;
 		}
 
@@ -362,14 +370,15 @@ namespace LORDETRA
 				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 				short lhdr = Bin.ReadInt16();
 				// Only header values 6 to 10 are accepted; from version 10 on a separate app
-				// version follows, before that the header doubles as the app version.
-				if ((lhdr < 6) | (lhdr > 10))
-					throw new Exception("Version Error");
+				// version follows, before that the header doubles as the app version. The
+				// versions are read first, so that a refused file's own version is reported.
 				FileFormatVersion = lhdr;
 				FileAppVersion = lhdr;
 				if (FileFormatVersion >= 10)
 					FileAppVersion = Bin.ReadInt16();
 				FileAppMinorVersion = Bin.ReadInt16();
+				if ((lhdr < 6) | (lhdr > 10))
+					throw new Exception("Version Error");
 				LogMessage("App Version v" + Conversions.ToString(FileAppVersion) + "." + Conversions.ToString(FileAppMinorVersion) + ", File Version v" + Conversions.ToString(FileFormatVersion));
 				Room.FileRead(Bin, false);
 				cMan.FileRead(Bin, lhdr);

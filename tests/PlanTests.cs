@@ -73,19 +73,31 @@ namespace LORDETRA.Tests
                 + "|" + modMain.Room.CustomerName + "|" + (modMain.ArchiveAssets != null)));
             Assert.Equal("True|4|True", app.Call(() => Load("Design_plan.dzs") + "|" + modMain.Room.Walls.Count + "|" + (modMain.ArchiveAssets != null)));
 
+            // A file that fails to read, plain or packaged, keeps the design and its package's assets.
             string bad = Path.Combine(app.Dir, "data", "bad.vrs");
             File.WriteAllBytes(bad, new byte[] { 10, 0, 1, 0 });
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("Design.vrs", File.ReadAllBytes(bad));
+                zip.Save(Path.ChangeExtension(bad, ".dzs"));
+            }
             try
             {
-                app.Post(() => Load("bad.vrs"));
-                // The read error's box (Mono draws its text, so only the caption and button show).
-                Assert.Equal("Open File\nOK", app.CloseDialog());
+                foreach (string name in new[] { "bad.vrs", "bad.dzs" })
+                {
+                    app.Set("name", name);
+                    app.Post(() => Load((string)AppHost.Get("name")));
+                    // The read error's box (Mono draws its text, so only the caption and button show).
+                    Assert.Equal("Open File\nOK", app.CloseDialog());
+                    Assert.Equal("4|3|Design_plan.dzs", app.Call(() => modMain.Room.Walls.Count + "|" + modMain.Room.Contents.Count
+                        + "|" + Path.GetFileName(modMain.ArchiveAssets.Name)));
+                }
             }
             finally
             {
                 File.Delete(bad);
+                File.Delete(Path.ChangeExtension(bad, ".dzs"));
             }
-            Assert.Equal("4|3", app.Call(() => modMain.Room.Walls.Count + "|" + modMain.Room.Contents.Count));
         }
 
         [Fact]
@@ -124,10 +136,18 @@ namespace LORDETRA.Tests
                 // Read where the door and a bare wall were before the scroll, now showing 500 further right.
                 string scrolled = " " + Pixels(1400, -50, 1400, 2525);
                 modMain.FMain.scrB.Value += 500;
+                // A plan not yet fitted to a design, as at a start with none, zooms out too.
+                var fitted = modMain.Draw2D;
+                modMain.Draw2D = new drawClass2D();
+                modMain.Draw2D.Init(modMain.FMain.scrB, modMain.FMain.scrR, modMain.FMain.display);
+                modMain.FMain.ButtonDown("Zoom");
+                Mouse(0, MouseButtons.Right, 300, 1750);
+                string start = " " + modMain.Draw2D.PixelSize();
+                modMain.Draw2D = fitted;
                 modMain.FMain.ButtonDown("Select");
-                return fits + " " + below + " " + zin + zout + all + scrolled;
+                return fits + " " + below + " " + zin + zout + all + scrolled + start;
             });
-            Assert.Equal("True True 2 True 0.5 True G GW", fit);
+            Assert.Equal("True True 2 True 0.5 True G GW 8", fit);
         }
 
         [Fact]
@@ -165,6 +185,28 @@ namespace LORDETRA.Tests
                 return hidden + " " + lights;
             });
             Assert.Equal("F WD", s);
+        }
+
+        [Fact]
+        public void SnapFilletAndBoundsRulesOfThePlan()
+        {
+            string s = app.Call(() =>
+            {
+                // With the grid off, Snap1Test takes a stored point within the tolerance (70).
+                var snap = new CSnap { SnapGrid = false };
+                bool no = false;
+                snap.AddPoint(100, 100, ref no, ref no);
+                float x = 120, y = 110;
+                string r = snap.Snap1Test(ref x, ref y) + " " + x + "," + y;
+                // A notch (negative radius) at corner 0 adds no point at the origin or the sharp corner.
+                var sq = new[] { new PointF(500, 500), new PointF(1500, 500), new PointF(1500, 1500), new PointF(500, 1500) };
+                var grips = new PointF[4];
+                PointF[] p = modFillet.FilletPolygon(sq, new float[] { -100, 0, 0, 0 }, ref grips);
+                r += " " + Array.Exists(p, q => q.IsEmpty) + " " + Array.Exists(p, q => q == sq[0]) + " " + p[0];
+                // The bounds start at the least X and Y.
+                return r + " " + modFunctions.GetDimensions(sq);
+            });
+            Assert.Equal("True 100,100 False False {X=500, Y=600} {X=500,Y=500,Width=1000,Height=1000}", s);
         }
     }
 }
