@@ -54,6 +54,8 @@ namespace LORDETRA
 			// BITMAPINFO goes unused.
 			this.bi.bmiHeader.biBitCount = 24;
 			this.bi.bmiHeader.biCompression = 0;
+			// Each row is padded to a multiple of four bytes.
+			this.bi.bmiHeader.biSizeImage = checked((W * 3 + 3) / 4 * 4 * H);
 			// A DC compatible with the screen; the bitmap must be selected into it before drawing
 			// into it.
 			this.hdc = CDib.CreateCompatibleDC(IntPtr.Zero);
@@ -98,14 +100,13 @@ namespace LORDETRA
 				bf.bfType = 19778;
 				bf.bfSize = checked(Strings.Len(bf) + Strings.Len(this.bi) + this.bi.bmiHeader.biSizeImage);
 				bf.bfOffBits = checked(Strings.Len(bf) + Strings.Len(this.bi));
-				// Byte count assumes rows of exactly W*3 bytes; with W=10 that is 30 bytes per
-				// row, while DIB rows are padded to 32.
-				int n = checked(this.bi.bmiHeader.biWidth * this.bi.bmiHeader.biHeight * 3);
+				// Rows are padded, so with W=10 each row takes 32 bytes.
+				int n = this.bi.bmiHeader.biSizeImage;
 				byte[] Data = new byte[checked(n - 1 + 1)];
 				CDib.CopyMemory(ref Data[0], this.ptr, n);
-				if (modFunctions.FileExists("C:\\test.bmp"))
+				if (modFunctions.FileExists("test.bmp"))
 				{
-					FileSystem.Kill("C:\\test.bmp");
+					FileSystem.Kill("test.bmp");
 				}
 				f = FileSystem.FreeFile();
 				// Opens "test.bmp" relative to the current directory.

@@ -188,7 +188,7 @@ namespace LORDETRA
                     }
                     // When either size is zero or less, the larger side is used, so one unset size
                     // still gives a radius.
-                    if (this.Height > 0 & this.Width > 0)
+                    if (this.Depth > 0 & this.Width > 0)
                     {
                         BorderRadiusRet = Math.Min(this.Depth, this.Width) * f - p;
                     }

@@ -1004,11 +1004,9 @@ namespace LORDETRA
 					float Width2 = 50f;
 					float Depth2 = 25f;
 					BasePts2[0] = modFunctions.SetPoint(0f, mDatum, 0f);
-					// Only the first base point is raised to the datum. The other three stay at 0
-					// before TopPts sets the top.
-					BasePts2[1] = modFunctions.SetPoint(0f, 0f, Depth2);
-					BasePts2[2] = modFunctions.SetPoint(Width2, 0f, Depth2);
-					BasePts2[3] = modFunctions.SetPoint(Width2, 0f, 0f);
+					BasePts2[1] = modFunctions.SetPoint(0f, mDatum, Depth2);
+					BasePts2[2] = modFunctions.SetPoint(Width2, mDatum, Depth2);
+					BasePts2[3] = modFunctions.SetPoint(Width2, mDatum, 0f);
 					float xRef;
 					float yRef;
 					if ((mOptionFlags & 1) > 0)

@@ -223,6 +223,7 @@ namespace LORDETRA
                 Gl.glEnable(Gl.GL_TEXTURE_2D);
                 DrawTexturedFaces(Collection2, Alpha);
                 DrawGraphicFaces(Collection5);
+                DrawGraphicFaces(Collection3);
                 DrawGlassFaces(Collection8);
                 DrawBlendedFaces(Collection6);
                 DrawUnitFaces(Collection4, Alpha, DisableReflection);
@@ -1923,7 +1924,7 @@ namespace LORDETRA
                 {
                     var withBlock = lt;
                     Gl.glLightfv(light, Gl.GL_DIFFUSE, ref lightCol[0]);
-                    Gl.glLightfv(light, Gl.GL_AMBIENT_AND_DIFFUSE, ref lightCol[0]);
+                    Gl.glLightfv(light, Gl.GL_AMBIENT, ref lightCol[0]);
                     lightDir[0L] = withBlock.Direction.X;
                     lightDir[1L] = withBlock.Direction.Y;
                     lightDir[2L] = withBlock.Direction.Z;

@@ -429,9 +429,8 @@ namespace LORDETRA
 				StartSegPos = mSegStart;
 				EndSegPos = mSegEnd;
 			}
-			// Only four entries are written below, so this assumes a quad; a triangle would index
-			// past the end.
-			TCG = new modMain.Point2D[numPts - 1 + 1];
+			// Four entries are written below; a triangle uses the first three.
+			TCG = new modMain.Point2D[4];
 			// Flag 16 maps the whole image mirrored in U; otherwise U covers only this segment's
 			// span, 0..1 when unsegmented.
 			if ((Flags & 16) > 0)
@@ -750,7 +749,7 @@ namespace LORDETRA
 			}
 			Rotated = (modMain.cMan.get_Rotated(colType) == CStyleManager.statusType.rtON);
 			BrickTile = (modMain.cMan.get_BrickTile(colType) == CStyleManager.statusType.rtON);
-			if (BrickTile)
+			if (BrickTile & fTexture)
 			{
 				// Brick patterns repeat over two tiles, so the spacing is doubled after the base
 				// spacing has been set.
@@ -782,7 +781,7 @@ namespace LORDETRA
 			}
 			Rotated = (Finish.Rotated == (short)CStyleManager.statusType.rtON);
 			BrickTile = (Finish.BrickTile == (short)CStyleManager.statusType.rtON);
-			if (BrickTile)
+			if (BrickTile & fTexture)
 			{
 				SpacingX = (short) (SpacingX * 2);
 				SpacingY = (short) (SpacingY * 2);

@@ -192,14 +192,14 @@ namespace LORDETRA {
 				}
 				var BR = new System.IO.BinaryReader(modMain.GetAsset(Pfile));
 				
-				short h;
+				short bpp, w, h;
 				byte[] tData;
 				try {
-					short w = BR.ReadInt16();
+					bpp = BR.ReadInt16();
+					w = BR.ReadInt16();
 					h = BR.ReadInt16();
-					short bpp = BR.ReadInt16();
-					// The header gives width, height and bytes per pixel; the data length is their
-					// product.
+					// The header gives bytes per pixel, width and height, as CImage reads it; the
+					// data length is their product.
 					int l = w * bpp * h;
 					tData = BR.ReadBytes(l);
 				} catch (Exception) {
@@ -220,7 +220,9 @@ namespace LORDETRA {
 				
 				for (int x = 0; x <= W - 1; x++) {
 					for (int y = 0; y <= H - 1; y++) {
-						int i = x + y * h;
+						// A box larger than the texture repeats it; a texel's first byte gives its
+						// grey.
+						int i = (x % w + y % h * w) * bpp;
 						int r, g, b;
 						if (col != -1) {
 							// The tint darkens by how far each texel is below 255; with red 200

@@ -306,9 +306,9 @@ namespace LORDETRA {
 				Tao.OpenGl.Gl.glTexParameteri(Tao.OpenGl.Gl.GL_TEXTURE_2D, Tao.OpenGl.Gl.GL_TEXTURE_MAG_FILTER, Tao.OpenGl.Gl.GL_LINEAR);
 				//utilize mipmaps as textures are scaled down in size
 				Tao.OpenGl.Gl.glTexParameteri(Tao.OpenGl.Gl.GL_TEXTURE_2D, Tao.OpenGl.Gl.GL_TEXTURE_MIN_FILTER, Tao.OpenGl.Gl.GL_LINEAR_MIPMAP_LINEAR);
-				// The mipmap path always uploads as one-channel luminance, whatever BytesPerPixel
-				// is, so it expects single-byte-per-pixel data.
-				Tao.OpenGl.Glu.gluBuild2DMipmaps(Tao.OpenGl.Gl.GL_TEXTURE_2D, 1, (int)TexData.Width, (int)TexData.Height, Tao.OpenGl.Gl.GL_LUMINANCE, Tao.OpenGl.Gl.GL_UNSIGNED_BYTE, TexData.BitmapData);
+				// The upload format follows BytesPerPixel, as in the unmipmapped branch below.
+				int format = TexData.BytesPerPixel == 1 ? Tao.OpenGl.Gl.GL_LUMINANCE : TexData.BytesPerPixel == 2 ? Tao.OpenGl.Gl.GL_LUMINANCE_ALPHA : TexData.BytesPerPixel == 3 ? Tao.OpenGl.Gl.GL_RGB : Tao.OpenGl.Gl.GL_RGBA;
+				Tao.OpenGl.Glu.gluBuild2DMipmaps(Tao.OpenGl.Gl.GL_TEXTURE_2D, format, (int)TexData.Width, (int)TexData.Height, format, Tao.OpenGl.Gl.GL_UNSIGNED_BYTE, TexData.BitmapData);
 			} else {
 				Tao.OpenGl.Gl.glTexParameteri(Tao.OpenGl.Gl.GL_TEXTURE_2D, Tao.OpenGl.Gl.GL_TEXTURE_MAG_FILTER, Tao.OpenGl.Gl.GL_LINEAR);
 				Tao.OpenGl.Gl.glTexParameteri(Tao.OpenGl.Gl.GL_TEXTURE_2D, Tao.OpenGl.Gl.GL_TEXTURE_MIN_FILTER, Tao.OpenGl.Gl.GL_LINEAR);

@@ -529,14 +529,22 @@ namespace LORDETRA
 			int loopTo1 = Conversions.ToInteger(Information.UBound(P, 1) - 1);
 			for (i1 = 0; i1 <= loopTo1; i1++)
 			{
-				// With two doors, texture positions are rescaled from the midpoint segment i2. For
-				// example, with SegStart[i2] = 0.5, a value of 0.75 becomes (0.75 - 0.5) / 0.5 =
-				// 0.5.
+				// With two doors, texture positions are rescaled per door at the midpoint segment
+				// i2, as Add2Handles does. For example, with SegStart[i2] = 0.5, a value of 0.25
+				// becomes 0.25 / 0.5 = 0.5 and 0.75 becomes (0.75 - 0.5) / 0.5 = 0.5.
 				if (TwoDoor)
 				{
 					i2 = Conversions.ToInteger(Math.Round(Math.Floor(Conversions.ToDouble(Information.UBound(P, 1)) / 2d)));
-					s1 = (SegStart[i1] - SegStart[i2]) / (1f - SegStart[i2]);
-					s2 = (SegStart[i1 + 1] - SegStart[i2]) / (1f - SegStart[i2]);
+					if (i1 < i2)
+					{
+						s1 = SegStart[i1] / SegStart[i2];
+						s2 = SegStart[i1 + 1] / SegStart[i2];
+					}
+					else
+					{
+						s1 = (SegStart[i1] - SegStart[i2]) / (1f - SegStart[i2]);
+						s2 = (SegStart[i1 + 1] - SegStart[i2]) / (1f - SegStart[i2]);
+					}
 				}
 				else
 				{

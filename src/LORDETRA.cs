@@ -94,10 +94,14 @@ namespace LORDETRA
             else
             {
                 // read bitmap
-                Bitmap bitmap = ResizeImage(new Bitmap(imageStream));
+                Bitmap source = new Bitmap(imageStream);
+                Bitmap bitmap = ResizeImage(source);
+                source.Dispose();
+                imageStream.Close();
 
                 LoadFromBitmap(bitmap);
                 SwapChannels();
+                bitmap.Dispose();
             }
         }
 
@@ -211,6 +215,8 @@ namespace LORDETRA
 
             // tidy up
             g.Dispose();
+            smallbitmap.Dispose();
+            bitmap.Dispose();
         }
 
         /// <summary>

@@ -371,7 +371,7 @@ namespace LORDETRA
             {
                 string coll = this.Code;
                 // Only the right-handed shower baths carry a hand shower.
-                return Operators.CompareString(coll, "BATH SHR", true) == 0 || Operators.CompareString(coll, "BATH CSR", true) == 0 || Operators.CompareString(coll, "BATH SYR", true) == 0;
+                return Operators.CompareString(coll, "BATH SHR", true) == 0 || Operators.CompareString(coll, "BATH CSR", true) == 0 || Operators.CompareString(coll, "BATH LSR", true) == 0 || Operators.CompareString(coll, "BATH SYR", true) == 0;
             }
 
             public modUnit.UnitTypes UType()

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using LORDETRA.ObjReader;
 using Microsoft.VisualBasic;
 using Tao.OpenGl;
 using Xunit;
@@ -159,6 +160,124 @@ namespace LORDETRA.Tests
             Assert.False(offeredBefore);
             Assert.True(offered);
             Assert.Equal(stored, back);
+        }
+        /// <summary>
+        /// A triangle with a graphic, no texture and flag 64 is drawn at detail 4 (it writes depth
+        /// at the view's centre), and a colour surface texture with RGB data uploads as RGB
+        /// when mipmapped.
+        /// </summary>
+        [Fact]
+        public void GraphicTrianglesDrawAndMipmappedTexturesKeepTheirColour()
+        {
+            string tex = Path.Combine(app.Dir, "Styles", "Bitmaps", "tile.tex");
+            File.WriteAllBytes(tex, new byte[] { 3, 0, 1, 0, 1, 0, 32, 128, 240 });
+            try
+            {
+                Open3D(false);
+                int[] r = app.Call(() =>
+                {
+                    var p = new CPolygon();
+                    p.AddPoint(-0.5f, -0.5f, 0f);
+                    p.AddPoint(0.5f, -0.5f, 0f);
+                    p.AddPoint(0f, 0.5f, 0f);
+                    p.Graphic = "\\x";
+                    p.Flags = 64;
+                    p.ID = "t";
+                    p.CalcData();
+                    var faces = new Collection();
+                    faces.Add(p, p.ID);
+                    Gl.glClear(Gl.GL_DEPTH_BUFFER_BIT);
+                    Gl.glMatrixMode(Gl.GL_PROJECTION);
+                    Gl.glLoadIdentity();
+                    Gl.glMatrixMode(Gl.GL_MODELVIEW);
+                    Gl.glLoadIdentity();
+                    typeof(COpenGL).GetMethod("DrawFaces", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(View(), new object[] { faces, 1f, false });
+                    var depth = new float[1];
+                    Gl.glReadPixels(320, 240, 1, 1, Gl.GL_DEPTH_COMPONENT, Gl.GL_FLOAT, depth);
+                    var tm = new CTextureManager { UseMipMap = true };
+                    tm.LoadBindTexture("\\tile", CTextureManager.TextureType.ttNORMAL);
+                    int green;
+                    Gl.glGetTexLevelParameteriv(Gl.GL_TEXTURE_2D, 0, Gl.GL_TEXTURE_GREEN_SIZE, out green);
+                    tm.Cleanup();
+                    Application.OpenForms.OfType<frm_Display3D>().First().Close();
+                    return new[] { depth[0] < 1 ? 1 : 0, green };
+                });
+                Assert.Equal(1, r[0]);
+                Assert.True(r[1] > 0, "green bits: " + r[1]);
+            }
+            finally
+            {
+                File.Delete(tex);
+            }
+        }
+
+        /// <summary>
+        /// A two-door quadrant maps each door's graphic over 0..1, and a curved glass door panel's
+        /// bar stands on its datum.
+        /// </summary>
+        [Fact]
+        public void TwoDoorQuadrantsAndGlassDoorBarsAreBuiltInPlace()
+        {
+            float[] r = app.Call(() =>
+            {
+                modMain.Scene = new CScene();
+                modMain.FaceBuilder = new CFaceBuilder();
+                var q = new CUnitQ();
+                q.Init(new modUnit.TUnit { Code = "600 Q2R", Width = 600, Depth = 560, Height = 720, Flags = 1, ExtraDim = 300, File1 = "\\Quadrant" });
+                q.Create3D();
+                var doors = modMain.Scene.Faces.Cast<CPolygon>().Where(f => f.Graphic == "\\Door72").SelectMany(f => f.GraphicCoords).ToArray();
+                modMain.Scene = new CScene();
+                bool dirty = modMain.Def.Dirty;
+                var m = new CModel();
+                m.Init(new modUnit.TUnit { Code = "PANEL GDCL", Width = 800, Depth = 800, Height = 1900, File1 = "\\WC_CC" });
+                m.Datum = 100;
+                modMain.Def.Dirty = dirty;
+                typeof(CModel).GetMethod("CreateExtras", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m, null);
+                var bar = modMain.Scene.Faces.Cast<CPolygon>().SelectMany(f => f.GetPoints()).ToArray();
+                return new[] { doors.Length, doors.Min(c => (float)c.X), doors.Max(c => (float)c.X), bar.Min(v => v.Y) };
+            });
+            Assert.True(r[0] > 0);
+            Assert.Equal(new[] { 0f, 1f, 100f }, r.Skip(1).Select(v => (float)Math.Round(v, 3)));
+        }
+
+        /// <summary>
+        /// A saved picture of a width that is not a multiple of four keeps its padded rows; a
+        /// material without map_Kd names no texture; a finish preview larger than its texture
+        /// repeats it.
+        /// </summary>
+        [Fact]
+        public void PicturesMaterialsAndPreviewsKeepTheirData()
+        {
+            var obj = new ObjModelReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("mtllib a.mtl\n")));
+            obj.AssetHandler = name => new MemoryStream(System.Text.Encoding.ASCII.GetBytes("newmtl m\nKd 1 1 1\n"));
+            obj.parse();
+            Assert.Empty(obj.Textures);
+            string tex = Path.Combine(app.Dir, "Styles", "Bitmaps", "t19.tex");
+            File.WriteAllBytes(tex, new byte[] { 1, 0, 1, 0, 2, 0, 16, 240 });
+            try
+            {
+                int grey = app.Call(() =>
+                {
+                    var d = new CDib();
+                    d.CreateDIB(10, 2);
+                    string cwd = Environment.CurrentDirectory;
+                    Environment.CurrentDirectory = (string)AppHost.Get("dir");
+                    d.SaveBitmap();
+                    Environment.CurrentDirectory = cwd;
+                    d.CleanUp();
+                    var box = new PictureBox { Size = new System.Drawing.Size(2, 2) };
+                    modMain.cMan.ApplyPicture(-1, "\\t19", box);
+                    return ((System.Drawing.Bitmap)box.Image).GetPixel(1, 0).R;
+                });
+                Assert.Equal(240, grey);
+            }
+            finally
+            {
+                File.Delete(tex);
+            }
+            byte[] bmp = File.ReadAllBytes(Path.Combine(dir, "test.bmp"));
+            Assert.Equal(2 * 32, bmp.Length - BitConverter.ToInt32(bmp, 10));
+            Assert.Equal(bmp.Length, BitConverter.ToInt32(bmp, 2));
         }
     }
 }

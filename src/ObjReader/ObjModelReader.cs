@@ -81,13 +81,13 @@ namespace LORDETRA.ObjReader
         {
             get
             {
-                // Materials with an empty Texture are skipped, so the result can be shorter than
-                // MaterialCount.
+                // Materials with a null or empty Texture are skipped, so the result can be shorter
+                // than MaterialCount.
                 List<string> texturelist = new List<string>(); ;
 
                 foreach (KeyValuePair<string, ObjMaterial> material in materials)
                 {
-                    if (material.Value.Texture != "") texturelist.Add(material.Value.Texture);
+                    if (!string.IsNullOrEmpty(material.Value.Texture)) texturelist.Add(material.Value.Texture);
                 }
                 return texturelist;
             }
