@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -86,9 +87,13 @@ namespace LORDETRA.Tests
                 foreach (string name in new[] { "bad.vrs", "bad.dzs" })
                 {
                     app.Set("name", name);
-                    app.Post(() => Load((string)AppHost.Get("name")));
+                    app.Set("done", false);
+                    app.Post(() => { Load((string)AppHost.Get("name")); AppDomain.CurrentDomain.SetData("done", true); });
                     // The read error's box (Mono draws its text, so only the caption and button show).
                     Assert.Equal("Open File\nOK", app.CloseDialog());
+                    // The load goes on once the box closes; its end is waited for.
+                    for (int i = 0; i < 100 && !(bool)app.Call(() => AppHost.Get("done")); i++)
+                        Thread.Sleep(100);
                     Assert.Equal("4|3|Design_plan.dzs", app.Call(() => modMain.Room.Walls.Count + "|" + modMain.Room.Contents.Count
                         + "|" + Path.GetFileName(modMain.ArchiveAssets.Name)));
                 }

@@ -43,7 +43,8 @@ namespace LORDETRA.Tests
                     p.Kill();
                 x.WaitForExit(1000);
                 Assert.True(exited);
-                Assert.Equal("", p.StandardError.ReadToEnd());
+                // Mono's X11 keyboard set-up prints this now and then, whatever the program does.
+                Assert.Equal("", p.StandardError.ReadToEnd().Replace("Could not set X locale modifiers\n", ""));
                 Assert.Equal(0, p.ExitCode);
             }
         }
