@@ -61,25 +61,22 @@ namespace LORDETRA
 			this.mFinish = Finish;
 			this.mDoorStyleIndex = DoorStyleIndex;
 			this.mFaceName = FaceName;
-			string[] array = Strings.Split(sr.ReadLine(), ",", 4, CompareMethod.Text);
-			this.L = array[0];
-			this.T = array[1];
-			this.W = array[2];
-			this.H = array[3];
+			string[] fields = Strings.Split(sr.ReadLine(), ",", 4, CompareMethod.Text);
+			this.L = fields[0];
+			this.T = fields[1];
+			this.W = fields[2];
+			this.H = fields[3];
 			this.NumHandles = Conversions.ToInteger(sr.ReadLine());
 			// The array is sized NumHandles - 1 + 1, i.e. NumHandles. A count of 0 gives an empty
 			// array and skips the loop.
 			this.HandlesA = new CItemDef.HandleDef[this.NumHandles - 1 + 1];
-			int num = 0;
-			int num2 = this.NumHandles - 1;
-			for (int i = num; i <= num2; i++)
+			for (int i = 0; i <= this.NumHandles - 1; i++)
 			{
-				array = Strings.Split(sr.ReadLine(), " ", 4, CompareMethod.Text);
-				bool drawerHandle = Conversions.ToInteger(array[0]) == 1;
-				this.HandlesA[i].DrawerHandle = drawerHandle;
-				this.HandlesA[i].L = array[1];
-				this.HandlesA[i].T = array[2];
-				this.HandlesA[i].Az = Conversions.ToSingle(array[3]);
+				fields = Strings.Split(sr.ReadLine(), " ", 4, CompareMethod.Text);
+				this.HandlesA[i].DrawerHandle = Conversions.ToInteger(fields[0]) == 1;
+				this.HandlesA[i].L = fields[1];
+				this.HandlesA[i].T = fields[2];
+				this.HandlesA[i].Az = Conversions.ToSingle(fields[3]);
 			}
 		}
 
@@ -107,56 +104,55 @@ namespace LORDETRA
 		/// </summary>
 		internal void BuildFace(modMain.Point3D[] bv, modMain.Point3D[] tv, bool fHand, bool ShowReflections)
 		{
-			int num = Information.UBound(bv, 1);
-			modMain.Point3D[] array = new modMain.Point3D[num + 1];
-			modMain.Point3D[] array2 = new modMain.Point3D[num + 1];
-			int num2 = num - 1;
-			for (int i = 1; i <= num2; i++)
+			int lastIndex = Information.UBound(bv, 1);
+			modMain.Point3D[] nbv = new modMain.Point3D[lastIndex + 1];
+			modMain.Point3D[] ntv = new modMain.Point3D[lastIndex + 1];
+			for (int i = 1; i <= lastIndex - 1; i++)
 			{
 				if (i == 1)
 				{
 					// The first front point moves L of the way along the run. With L=0.5 on a run
 					// from X=0 to X=600, X becomes 300.
-					array[1].X = bv[1].X + (float)Conversion.Val(this.L) * (bv[num - 1].X - bv[1].X);
-					array[1].Z = bv[1].Z + (float)Conversion.Val(this.L) * (bv[num - 1].Z - bv[1].Z);
+					nbv[1].X = bv[1].X + (float)Conversion.Val(this.L) * (bv[lastIndex - 1].X - bv[1].X);
+					nbv[1].Z = bv[1].Z + (float)Conversion.Val(this.L) * (bv[lastIndex - 1].Z - bv[1].Z);
 				}
 				else
 				{
 					// Each later point is offset from the shifted start by W times its own
 					// distance from bv[1]. It is not offset from its own original position, so W
 					// scales the item's width.
-					array[i].X = array[1].X + (float)Conversion.Val(this.W) * (bv[i].X - bv[1].X);
-					array[i].Z = array[1].Z + (float)Conversion.Val(this.W) * (bv[i].Z - bv[1].Z);
+					nbv[i].X = nbv[1].X + (float)Conversion.Val(this.W) * (bv[i].X - bv[1].X);
+					nbv[i].Z = nbv[1].Z + (float)Conversion.Val(this.W) * (bv[i].Z - bv[1].Z);
 				}
 				// The top edge sits T below the unit top, and the bottom edge sits H below that
 				// new top edge. The item's height is therefore H, not H minus T.
-				array2[i].Y = tv[i].Y - this.GetDim(tv[i].Y - bv[i].Y, this.T);
-				array[i].Y = array2[i].Y - this.GetDim(tv[i].Y - bv[i].Y, this.H);
-				array2[i].X = array[i].X;
-				array2[i].Z = array[i].Z;
+				ntv[i].Y = tv[i].Y - this.GetDim(tv[i].Y - bv[i].Y, this.T);
+				nbv[i].Y = ntv[i].Y - this.GetDim(tv[i].Y - bv[i].Y, this.H);
+				ntv[i].X = nbv[i].X;
+				ntv[i].Z = nbv[i].Z;
 			}
-			// The back corners are interpolated between bv[0] and bv[num] rather than along the
+			// The back corners are interpolated between bv[0] and bv[lastIndex] rather than along the
 			// front run, so the item keeps the unit's depth.
-			array[0].X = bv[0].X + (float)Conversion.Val(this.L) * (bv[num].X - bv[0].X);
-			array[0].Y = array[1].Y;
-			array[0].Z = bv[0].Z + (float)Conversion.Val(this.L) * (bv[num].Z - bv[0].Z);
-			array[num].X = array[0].X + (float)Conversion.Val(this.W) * (bv[num].X - bv[0].X);
-			array[num].Y = array[1].Y;
-			array[num].Z = array[0].Z + (float)Conversion.Val(this.W) * (bv[num].Z - bv[0].Z);
+			nbv[0].X = bv[0].X + (float)Conversion.Val(this.L) * (bv[lastIndex].X - bv[0].X);
+			nbv[0].Y = nbv[1].Y;
+			nbv[0].Z = bv[0].Z + (float)Conversion.Val(this.L) * (bv[lastIndex].Z - bv[0].Z);
+			nbv[lastIndex].X = nbv[0].X + (float)Conversion.Val(this.W) * (bv[lastIndex].X - bv[0].X);
+			nbv[lastIndex].Y = nbv[1].Y;
+			nbv[lastIndex].Z = nbv[0].Z + (float)Conversion.Val(this.W) * (bv[lastIndex].Z - bv[0].Z);
 			// The back corners are copied from the bottom first and then given the top Y of their
 			// neighbouring front points. This keeps the sides vertical.
-			array2[num] = array[num];
-			array2[num].Y = array2[num - 1].Y;
-			array2[0] = array[0];
-			array2[0].Y = array2[1].Y;
-			this.BuildItem(array, array2, fHand, ShowReflections);
+			ntv[lastIndex] = nbv[lastIndex];
+			ntv[lastIndex].Y = ntv[lastIndex - 1].Y;
+			ntv[0] = nbv[0];
+			ntv[0].Y = ntv[1].Y;
+			this.BuildItem(nbv, ntv, fHand, ShowReflections);
 		}
 
 		private void BuildItem(modMain.Point3D[] bv, modMain.Point3D[] tv, bool fHand, bool ShowReflections)
 		{
 			// Skips items of zero or negative height, for example when T plus H exceeds the unit
 			// height.
-			if ((double)bv[0].Y >= (double)tv[0].Y)
+			if (bv[0].Y >= tv[0].Y)
 			{
 				return;
 			}
@@ -173,72 +169,69 @@ namespace LORDETRA
 			this.AddObject(bv, tv, modMain.colType.colUDOOR, this.GetGraphic(bv, tv, this.Graphic), false, true, ShowReflections);
 			// The WC drawer and the aluminium door fronts get their own handle calls below,
 			// whatever the handle index.
-			bool flag = Operators.CompareString(this.Graphic, "\\DrawerWC", true) == 0;
-			bool flag2 = Operators.CompareString(this.Graphic, "\\alDoor", true) == 0 || Operators.CompareString(this.Graphic, "\\alBDoor", true) == 0;
-			int num = Information.UBound(bv, 1) - 1;
+			bool isWCDrawer = Operators.CompareString(this.Graphic, "\\DrawerWC", true) == 0;
+			bool isAlDoor = Operators.CompareString(this.Graphic, "\\alDoor", true) == 0 || Operators.CompareString(this.Graphic, "\\alBDoor", true) == 0;
+			int lastFront = Information.UBound(bv, 1) - 1;
 			// Index of the front edge segment that handles are placed on: the middle segment of
-			// the front run, num2 to num2+1.
-			int num2 = (int)Math.Round(Math.Floor((double)Information.UBound(bv, 1) / 2.0));
-			int num3 = 0;
-			int num4 = this.NumHandles - 1;
-			for (int i = num3; i <= num4; i++)
+			// the front run, midSegment to midSegment+1.
+			int midSegment = (int)Math.Round(Math.Floor((double)Information.UBound(bv, 1) / 2.0));
+			for (int i = 0; i <= this.NumHandles - 1; i++)
 			{
-				int num5 = i;
-				int num6 = Conversions.ToInteger(Interaction.IIf(this.HandlesA[num5].DrawerHandle, modMain.cMan.DrawerHandleIndex, modMain.cMan.DoorHandleIndex));
+				int handleType = Conversions.ToInteger(Interaction.IIf(this.HandlesA[i].DrawerHandle, modMain.cMan.DrawerHandleIndex, modMain.cMan.DoorHandleIndex));
 				// Handle type 5 falls back to type 4 when it would not fit. That happens for a
 				// vertical handle (Az 90) on a front narrower than 400, or a horizontal one (Az 0)
 				// on a front shorter than 400.
-				if (num6 == 5 && (double)this.HandlesA[num5].Az == 90.0 && (double)modFunctions.Distance2D(bv[num], bv[1]) < 400.0)
+				if (handleType == 5 && this.HandlesA[i].Az == 90.0 && modFunctions.Distance2D(bv[lastFront], bv[1]) < 400.0)
 				{
-					num6 = 4;
+					handleType = 4;
 				}
-				if (num6 == 5 && (double)this.HandlesA[num5].Az == 0.0 && Math.Abs(tv[0].Y - bv[0].Y) < 400f)
+				if (handleType == 5 && this.HandlesA[i].Az == 0.0 && Math.Abs(tv[0].Y - bv[0].Y) < 400f)
 				{
-					num6 = 4;
+					handleType = 4;
 				}
 				// Resolves the handle's L/T codes into fractions L1/T1 and an alignment. The
 				// result depends on mfNarrow, mfTall and mfShort, which were set by the GetGraphic
 				// call above.
-				this.GetPos(ref this.HandlesA[i], num6);
-				float num7 = this.HandlesA[num5].L1;
+				this.GetPos(ref this.HandlesA[i], handleType);
+				float along = this.HandlesA[i].L1;
 				if (fHand)
 				{
 					// Mirrors the horizontal position for opposite-handed units. For example, 0.08
 					// becomes 0.92.
-					num7 = 1f - num7;
+					along = 1f - along;
 				}
 				modMain.Point3D point3D = default(modMain.Point3D);
-				point3D.X = bv[num2].X + (bv[num2 + 1].X - bv[num2].X) * num7;
-				point3D.Z = bv[num2].Z + (bv[num2 + 1].Z - bv[num2].Z) * num7;
+				point3D.X = bv[midSegment].X + (bv[midSegment + 1].X - bv[midSegment].X) * along;
+				point3D.Z = bv[midSegment].Z + (bv[midSegment + 1].Z - bv[midSegment].Z) * along;
 				// T1 is a fraction measured down from the top edge. T1=0.25 on a 720-high front
 				// puts the handle 180 below the top.
-				point3D.Y = tv[1].Y - this.HandlesA[num5].T1 * (tv[num].Y - bv[1].Y);
-				if (this.HandlesA[num5].Align == CItemDef.HAlign.Bottom)
+				point3D.Y = tv[1].Y - this.HandlesA[i].T1 * (tv[lastFront].Y - bv[1].Y);
+				if (this.HandlesA[i].Align == CItemDef.HAlign.Bottom)
 				{
-					point3D.Y += this.VADJ[num6];
+					point3D.Y += this.VADJ[handleType];
 				}
-				if (this.HandlesA[num5].Align == CItemDef.HAlign.Top)
+				if (this.HandlesA[i].Align == CItemDef.HAlign.Top)
 				{
-					point3D.Y -= this.VADJ[num6];
+					point3D.Y -= this.VADJ[handleType];
 				}
 				// Converts the FindAngle result from radians to degrees (57.2958 per radian) to
 				// get the front's facing.
-				float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[num].X, bv[num].Z, bv[1].X, bv[1].Z));
-				if (flag)
+				float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[lastFront].X, bv[lastFront].Z, bv[1].X, bv[1].Z));
+				if (isWCDrawer)
 				{
 					modMain.Scene.AddWCHandle(point3D.X, point3D.Y, point3D.Z, az);
 				}
-				else if (flag2)
+				else if (isAlDoor)
 				{
 					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, 0f, false, true, false);
 				}
-				else if (num6 == 4)
+				else if (handleType == 4)
 				{
-					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, this.HandlesA[num5].Az, this.HandlesA[num5].DrawerHandle, true, true);
+					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, this.HandlesA[i].Az, this.HandlesA[i].DrawerHandle, true, true);
 				}
 				else
 				{
-					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, this.HandlesA[num5].Az, this.HandlesA[num5].DrawerHandle, false, false);
+					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, this.HandlesA[i].Az, this.HandlesA[i].DrawerHandle, false, false);
 				}
 			}
 		}
@@ -250,45 +243,44 @@ namespace LORDETRA
 		/// </summary>
 		private void BuildStripItem(modMain.Point3D[] bv, modMain.Point3D[] tv, bool ShowReflections)
 		{
-			int num = (int)Math.Round((double)tv[0].Y);
-			int num2 = (int)Math.Round((double)bv[0].Y);
+			int top = (int)Math.Round((double)tv[0].Y);
+			int bottom = (int)Math.Round((double)bv[0].Y);
 			this.GetPos(ref this.HandlesA[0], 0);
-			if ((double)this.HandlesA[0].T1 < 0.6)
+			if (this.HandlesA[0].T1 < 0.6)
 			{
 				// SetSlice overwrites the Y of the caller's arrays in place. Each slice is drawn
 				// before the next SetSlice changes them.
-				this.SetSlice(ref bv, ref tv, num - 40, num);
+				this.SetSlice(ref bv, ref tv, top - 40, top);
 				this.AddObject(bv, tv, modMain.colType.colUHANDLE, "\\StripT", false, false, false);
-				this.SetSlice(ref bv, ref tv, num2, num - 40);
+				this.SetSlice(ref bv, ref tv, bottom, top - 40);
 				this.AddObject(bv, tv, modMain.colType.colUDOOR, this.GetGraphic(bv, tv, this.Graphic), false, false, ShowReflections);
 				return;
 			}
-			this.SetSlice(ref bv, ref tv, num2, num2 + 40);
+			this.SetSlice(ref bv, ref tv, bottom, bottom + 40);
 			this.AddObject(bv, tv, modMain.colType.colUHANDLE, "\\StripB", false, false, false);
-			this.SetSlice(ref bv, ref tv, num2 + 40, num);
+			this.SetSlice(ref bv, ref tv, bottom + 40, top);
 			this.AddObject(bv, tv, modMain.colType.colUDOOR, this.GetGraphic(bv, tv, this.Graphic), false, false, ShowReflections);
 		}
 
 		private void BuildOtherItem(modMain.Point3D[] bv, modMain.Point3D[] tv, bool ShowReflections)
 		{
-			string graphic = this.Graphic;
-			if (Operators.CompareString(graphic, "\\Plain", true) == 0)
+			if (Operators.CompareString(this.Graphic, "\\Plain", true) == 0)
 			{
 				// Plain panels shorter than 300 rotate their texture.
-				this.AddObject(bv, tv, modMain.colType.colUDOOR, this.Graphic, (double)modFunctions.Distance3D(bv[0], tv[0]) < 300.0, false, ShowReflections);
+				this.AddObject(bv, tv, modMain.colType.colUDOOR, this.Graphic, modFunctions.Distance3D(bv[0], tv[0]) < 300.0, false, ShowReflections);
 				return;
 			}
-			if (Operators.CompareString(graphic, "\\Decor", true) == 0)
+			if (Operators.CompareString(this.Graphic, "\\Decor", true) == 0)
 			{
 				this.AddObject(bv, tv, modMain.colType.colUDOOR, this.GetGraphic(bv, tv, "\\Door"), false, false, ShowReflections);
 				return;
 			}
-			if (Operators.CompareString(graphic, "\\TGPanel", true) == 0)
+			if (Operators.CompareString(this.Graphic, "\\TGPanel", true) == 0)
 			{
 				this.AddObject(bv, tv, modMain.colType.colUDOOR, this.GetGraphic(bv, tv, "\\tgDoor"), false, false, ShowReflections);
 				return;
 			}
-			if (Operators.CompareString(graphic, "\\DecorR", true) == 0)
+			if (Operators.CompareString(this.Graphic, "\\DecorR", true) == 0)
 			{
 				// For \DecorR, ShowReflections is passed as the RotateTexture argument, and
 				// ShowReflections itself is passed as false.
@@ -297,7 +289,7 @@ namespace LORDETRA
 			}
 			// Appliance fronts are replaced by a 3D model sized to the item, not drawn as a
 			// textured face.
-			if (Operators.CompareString(graphic, "\\SOven", true) == 0 || Operators.CompareString(graphic, "\\DOven", true) == 0 || Operators.CompareString(graphic, "\\MWave", true) == 0 || Operators.CompareString(graphic, "\\CMaker", true) == 0 || Operators.CompareString(graphic, "\\BDishW", true) == 0)
+			if (Operators.CompareString(this.Graphic, "\\SOven", true) == 0 || Operators.CompareString(this.Graphic, "\\DOven", true) == 0 || Operators.CompareString(this.Graphic, "\\MWave", true) == 0 || Operators.CompareString(this.Graphic, "\\CMaker", true) == 0 || Operators.CompareString(this.Graphic, "\\BDishW", true) == 0)
 			{
 				this.AddModel(bv, tv, this.Graphic);
 				return;
@@ -307,139 +299,138 @@ namespace LORDETRA
 
 		private bool AddRobeHandle(modMain.Point3D[] bv, modMain.Point3D[] tv, bool fHand)
 		{
-			bool flag2 = false;
-			float num;
+			bool isRobeDoor = false;
+			float handleAz;
 			// Only the first 6 characters are compared, so every graphic starting with \RDoor or
 			// \SDoor matches.
-			string a = Strings.Left(this.Graphic, 6);
+			string doorPrefix = Strings.Left(this.Graphic, 6);
 			// Room flag 64 switches to a centred vertical handle (position 0.5, angle 90) at a
 			// different height.
-			bool flag3 = (modMain.Room.Flags & 64) > 0;
-			string b = a;
-			float num2;
-			if (Operators.CompareString(b, "\\RDoor", true) == 0)
+			bool centred = (modMain.Room.Flags & 64) > 0;
+			float fromTop;
+			if (Operators.CompareString(doorPrefix, "\\RDoor", true) == 0)
 			{
-				flag2 = true;
-				if (flag3)
+				isRobeDoor = true;
+				if (centred)
 				{
-					num2 = 0.645f;
+					fromTop = 0.645f;
 				}
 				else
 				{
-					num2 = 0.5f;
+					fromTop = 0.5f;
 				}
 			}
 			else
 			{
-				if (Operators.CompareString(b, "\\SDoor", true) != 0)
+				if (Operators.CompareString(doorPrefix, "\\SDoor", true) != 0)
 				{
 					// Returns false, and adds nothing, when the graphic is not a robe door.
-					return flag2;
+					return isRobeDoor;
 				}
-				flag2 = true;
-				if (flag3)
+				isRobeDoor = true;
+				if (centred)
 				{
-					num2 = 0.967f;
+					fromTop = 0.967f;
 				}
 				else
 				{
-					num2 = 0.75f;
+					fromTop = 0.75f;
 				}
 			}
-			float num3;
-			if (flag3)
+			float along;
+			if (centred)
 			{
-				num3 = 0.5f;
-				num = 90f;
+				along = 0.5f;
+				handleAz = 90f;
 			}
 			else
 			{
 				if (Operators.CompareString(this.HandlesA[0].L, "L", true) == 0)
 				{
-					num3 = 0.08f;
+					along = 0.08f;
 				}
 				else
 				{
-					num3 = 0.92f;
+					along = 0.92f;
 				}
 				if (fHand)
 				{
-					num3 = 1f - num3;
+					along = 1f - along;
 				}
-				num = 0f;
+				handleAz = 0f;
 			}
 			modMain.Point3D point3D = default(modMain.Point3D);
-			point3D.X = bv[1].X + (bv[2].X - bv[1].X) * num3;
-			point3D.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * num3;
-			point3D.Y = tv[1].Y - num2 * (tv[2].Y - bv[1].Y);
+			point3D.X = bv[1].X + (bv[2].X - bv[1].X) * along;
+			point3D.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * along;
+			point3D.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
 			float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[2].X, bv[2].Z, bv[1].X, bv[1].Z));
-			modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, num, false, false, false);
-			return flag2;
+			modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, handleAz, false, false, false);
+			return isRobeDoor;
 		}
 
 		private bool AddBridgingUnitHandle(modMain.Point3D[] bv, modMain.Point3D[] tv, bool fHand)
 		{
-			bool flag = false;
+			bool hasHandle = false;
 			// Only fronts whose first handle has T code "B" get a handle here. For the rest, false
 			// is returned and nothing is added.
 			if (Operators.CompareString(this.HandlesA[0].T, "B", true) != 0)
 			{
-				return flag;
+				return hasHandle;
 			}
-			flag = true;
-			float num;
+			hasHandle = true;
+			float along;
 			if (Operators.CompareString(this.HandlesA[0].L, "L", true) == 0)
 			{
-				num = 0.08f;
+				along = 0.08f;
 			}
 			else
 			{
-				num = 0.92f;
+				along = 0.92f;
 			}
 			if (fHand)
 			{
-				num = 1f - num;
+				along = 1f - along;
 			}
-			float num2;
-			float num3;
-			int num4 = 0;
+			float fromTop;
+			float handleAz;
+			int handleType = 0;
 			// Room flag 256 takes priority over flag 128. When neither is set, the height comes
 			// from the handle table through GetPos.
 			if ((modMain.Room.Flags & 256) > 0)
 			{
-				num2 = 0.5f;
-				num3 = 0f;
+				fromTop = 0.5f;
+				handleAz = 0f;
 			}
 			else if ((modMain.Room.Flags & 128) > 0)
 			{
-				num2 = 0.92f;
-				num = 0.5f;
-				num3 = 90f;
+				fromTop = 0.92f;
+				along = 0.5f;
+				handleAz = 90f;
 			}
 			else
 			{
-				num4 = Conversions.ToInteger(Interaction.IIf(this.HandlesA[0].DrawerHandle, modMain.cMan.DrawerHandleIndex, modMain.cMan.DoorHandleIndex));
-				this.GetPos(ref this.HandlesA[0], num4);
-				num2 = this.HandlesA[0].T1;
-				num3 = 0f;
+				handleType = Conversions.ToInteger(Interaction.IIf(this.HandlesA[0].DrawerHandle, modMain.cMan.DrawerHandleIndex, modMain.cMan.DoorHandleIndex));
+				this.GetPos(ref this.HandlesA[0], handleType);
+				fromTop = this.HandlesA[0].T1;
+				handleAz = 0f;
 			}
 			modMain.Point3D point3D = default(modMain.Point3D);
-			point3D.X = bv[1].X + (bv[2].X - bv[1].X) * num;
-			point3D.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * num;
-			point3D.Y = tv[1].Y - num2 * (tv[2].Y - bv[1].Y);
+			point3D.X = bv[1].X + (bv[2].X - bv[1].X) * along;
+			point3D.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * along;
+			point3D.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
 			if (this.HandlesA[0].Align == CItemDef.HAlign.Bottom)
 			{
-				// num4 stays 0 unless the table path ran. VADJ[0] is 0, so the flag cases get no
+				// handleType stays 0 unless the table path ran. VADJ[0] is 0, so the flag cases get no
 				// offset.
-				point3D.Y += this.VADJ[num4];
+				point3D.Y += this.VADJ[handleType];
 			}
 			if (this.HandlesA[0].Align == CItemDef.HAlign.Top)
 			{
-				point3D.Y -= this.VADJ[num4];
+				point3D.Y -= this.VADJ[handleType];
 			}
 			float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[2].X, bv[2].Z, bv[1].X, bv[1].Z));
-			modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, num3, false, false, false);
-			return flag;
+			modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, handleAz, false, false, false);
+			return hasHandle;
 		}
 
 		private void AddModel(modMain.Point3D[] bv, modMain.Point3D[] tv, string ModelName)
@@ -458,111 +449,109 @@ namespace LORDETRA
 		}
 
 		/// <summary>
-		/// Chooses a size-specific graphic from the item's height (num, back corner bottom to top)
-		/// and its front width (num2). It also sets mfNarrow and mfTall, which later steer GetPos's
+		/// Chooses a size-specific graphic from the item's height (height, back corner bottom to top)
+		/// and its front width (width). It also sets mfNarrow and mfTall, which later steer GetPos's
 		/// column choice. These flags are never cleared here.
 		/// </summary>
 		private string GetGraphic(modMain.Point3D[] bv, modMain.Point3D[] tv, string Graphic)
 		{
-			string text = Graphic;
-			int num = (int)Math.Round((double)modFunctions.Distance3D(bv[0], tv[0]));
-			int num2 = (int)Math.Round((double)modFunctions.Distance3D(bv[1], bv[Information.UBound(bv, 1) - 1]));
-			string graphic = Graphic;
-			if (Operators.CompareString(graphic, "\\gDoor", true) == 0)
+			string sizedGraphic = Graphic;
+			int height = (int)Math.Round((double)modFunctions.Distance3D(bv[0], tv[0]));
+			int width = (int)Math.Round((double)modFunctions.Distance3D(bv[1], bv[Information.UBound(bv, 1) - 1]));
+			if (Operators.CompareString(Graphic, "\\gDoor", true) == 0)
 			{
-				text = "\\gDoorN";
+				sizedGraphic = "\\gDoorN";
 				this.mfNarrow = true;
-				return text;
+				return sizedGraphic;
 			}
-			if (Operators.CompareString(graphic, "\\Door", true) == 0)
+			if (Operators.CompareString(Graphic, "\\Door", true) == 0)
 			{
 				// Heights of 900 and above use the tall door graphic and the tall handle column.
-				if (num < 900)
+				if (height < 900)
 				{
-					text = "\\Door72N";
+					sizedGraphic = "\\Door72N";
 				}
 				else
 				{
-					text = "\\Door144N";
+					sizedGraphic = "\\Door144N";
 					this.mfTall = true;
 				}
 				this.mfNarrow = true;
-				return text;
+				return sizedGraphic;
 			}
-			if (Operators.CompareString(graphic, "\\DoorW", true) == 0)
+			if (Operators.CompareString(Graphic, "\\DoorW", true) == 0)
 			{
-				text = "\\Door72";
-				return text;
+				sizedGraphic = "\\Door72";
+				return sizedGraphic;
 			}
-			if (Operators.CompareString(graphic, "\\DoorM", true) == 0)
+			if (Operators.CompareString(Graphic, "\\DoorM", true) == 0)
 			{
 				// A mirror door wider than it is tall uses the wide variant.
-				if (num2 > num)
+				if (width > height)
 				{
-					text = "\\DoorMW";
+					sizedGraphic = "\\DoorMW";
 				}
-				return text;
+				return sizedGraphic;
 			}
-			if (Operators.CompareString(graphic, "\\Drawer", true) == 0)
+			if (Operators.CompareString(Graphic, "\\Drawer", true) == 0)
 			{
 				// Drawers under 200 high use the 17 variant, and taller ones use the 20 variant.
-				if (num < 200)
+				if (height < 200)
 				{
-					text = "\\Drawer17N";
+					sizedGraphic = "\\Drawer17N";
 				}
 				else
 				{
-					text = "\\Drawer20N";
+					sizedGraphic = "\\Drawer20N";
 				}
-				return text;
+				return sizedGraphic;
 			}
-			if (Operators.CompareString(graphic, "\\DrawerW", true) == 0 || Operators.CompareString(graphic, "\\DrawerWC", true) == 0)
+			if (Operators.CompareString(Graphic, "\\DrawerW", true) == 0 || Operators.CompareString(Graphic, "\\DrawerWC", true) == 0)
 			{
-				if (num < 200)
+				if (height < 200)
 				{
-					text = "\\Drawer17";
+					sizedGraphic = "\\Drawer17";
 				}
 				else
 				{
-					text = "\\Drawer20";
+					sizedGraphic = "\\Drawer20";
 				}
-				return text;
+				return sizedGraphic;
 			}
-			if (Operators.CompareString(graphic, "\\DrawerV", true) == 0)
+			if (Operators.CompareString(Graphic, "\\DrawerV", true) == 0)
 			{
-				if (num < 200)
+				if (height < 200)
 				{
-					text = "\\Drawer17V";
+					sizedGraphic = "\\Drawer17V";
 				}
 				else
 				{
-					text = "\\Drawer20V";
+					sizedGraphic = "\\Drawer20V";
 				}
-				return text;
+				return sizedGraphic;
 			}
-			return text;
+			return sizedGraphic;
 		}
 
 		/// <summary>
 		/// Emits the top cap, the bottom cap and one quad per outline edge. Only the front-run
-		/// edges (0 &lt; j &lt; num-1) receive the front graphic. The back and side edges get the
+		/// edges (0 &lt; j &lt; lastIndex-1) receive the front graphic. The back and side edges get the
 		/// plain finish.
 		/// </summary>
 		internal void AddObject(modMain.Point3D[] bv, modMain.Point3D[] tv, modMain.colType iCol, string FrontGraphic, bool RotateTexture = false, bool ShowHandleShadows = false, bool ShowReflections = false)
 		{
-			int num = Information.UBound(tv, 1);
-			string frontGraphic = FrontGraphic;
+			int lastIndex = Information.UBound(tv, 1);
 			// Some graphics force a material colour whatever iCol was passed in. Only colUDOOR
 			// uses the item's own finish.
-			if (Operators.CompareString(frontGraphic, "\\gDoorU", true) == 0)
+			if (Operators.CompareString(FrontGraphic, "\\gDoorU", true) == 0)
 			{
 				iCol = modMain.colType.colGLASS;
 			}
-			else if (Operators.CompareString(frontGraphic, "\\DoorMU", true) == 0)
+			else if (Operators.CompareString(FrontGraphic, "\\DoorMU", true) == 0)
 			{
 				iCol = modMain.colType.colSTEEL;
 			}
-			else if (Operators.CompareString(frontGraphic, "\\alDoor", true) == 0 || Operators.CompareString(frontGraphic, "\\alDoor36", true) == 0 || Operators.CompareString(frontGraphic, "\\alBDoor", true) == 0 || Operators.CompareString(frontGraphic, "\\alBDoor36", true) == 0)
+			else if (Operators.CompareString(FrontGraphic, "\\alDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\alDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\alBDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\alBDoor36", true) == 0)
 			{
 				iCol = modMain.colType.colSTEEL;
 			}
@@ -575,27 +564,24 @@ namespace LORDETRA
 			{
 				finish = modMain.cMan.get_Finish(iCol);
 			}
-			float[] array = new float[1];
+			float[] breaks = new float[1];
 			// For multi-segment fronts (more than 4 points), computes each front point's
 			// cumulative share of the run length. These shares let one graphic span all segments.
 			// For example, segments of 300 and 100 give breakpoints 0, 0.75 and 1.
-			if (num > 3)
+			if (lastIndex > 3)
 			{
-				float num2 = default(float);
-				int num3 = num - 2;
-				for (int i = 1; i <= num3; i++)
+				float runLength = default(float);
+				for (int i = 1; i <= lastIndex - 2; i++)
 				{
-					num2 += modFunctions.Distance2D(bv[i], bv[i + 1]);
+					runLength += modFunctions.Distance2D(bv[i], bv[i + 1]);
 				}
-				array = new float[num - 1 + 1];
-				array[1] = 0f;
-				int num4 = 1;
-				int num5 = num - 2;
-				for (int j = num4; j <= num5; j++)
+				breaks = new float[lastIndex - 1 + 1];
+				breaks[1] = 0f;
+				for (int j = 1; j <= lastIndex - 2; j++)
 				{
-					array[j + 1] = array[j] + modFunctions.Distance2D(bv[j], bv[j + 1]) / num2;
+					breaks[j + 1] = breaks[j] + modFunctions.Distance2D(bv[j], bv[j + 1]) / runLength;
 				}
-				array[num - 1] = 1f;
+				breaks[lastIndex - 1] = 1f;
 			}
 			CPolygon cPolygon = new CPolygon();
 			cPolygon.Direction = 1;
@@ -605,9 +591,7 @@ namespace LORDETRA
 			{
 				cPolygon.Flags |= 32;
 			}
-			int num6 = 0;
-			int num7 = num;
-			for (int j = num6; j <= num7; j++)
+			for (int j = 0; j <= lastIndex; j++)
 			{
 				cPolygon.AddPointV(tv[j]);
 			}
@@ -623,43 +607,40 @@ namespace LORDETRA
 			{
 				cPolygon.Flags |= 32;
 			}
-			for (int j = num; j >= 0; j += -1)
+			for (int j = lastIndex; j >= 0; j += -1)
 			{
 				cPolygon.AddPointV(bv[j]);
 			}
 			modMain.Scene.AddFace(cPolygon, true);
 			cPolygon = null;
-			int num8 = 0;
-			int num9 = num;
-			for (int j = num8; j <= num9; j++)
+			for (int j = 0; j <= lastIndex; j++)
 			{
-				int num10 = 0;
-				if (j != num)
+				int next = 0;
+				if (j != lastIndex)
 				{
 					// The last edge wraps back to point 0 to close the outline.
-					num10 = j + 1;
+					next = j + 1;
 				}
-				cPolygon = new CPolygon(bv[j], bv[num10], tv[num10], tv[j]);
-				bool flag = j > 0 && j < num - 1;
-				if (flag)
+				cPolygon = new CPolygon(bv[j], bv[next], tv[next], tv[j]);
+				bool isFront = j > 0 && j < lastIndex - 1;
+				if (isFront)
 				{
 					cPolygon.Graphic = FrontGraphic;
-					if (num > 3)
+					if (lastIndex > 3)
 					{
-						cPolygon.SetSegment(array[j], array[num10]);
+						cPolygon.SetSegment(breaks[j], breaks[next]);
 					}
-					string frontGraphic2 = FrontGraphic;
-					if (Operators.CompareString(frontGraphic2, "", true) == 0)
+					if (Operators.CompareString(FrontGraphic, "", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
 						cPolygon.Flags |= 8;
 					}
-					else if (Operators.CompareString(frontGraphic2, "\\gDoorU", true) == 0)
+					else if (Operators.CompareString(FrontGraphic, "\\gDoorU", true) == 0)
 					{
 						cPolygon.SetFinish(finish, false, !ShowReflections);
 						cPolygon.Flags |= 2048;
 					}
-					else if (Operators.CompareString(frontGraphic2, "\\gDoor", true) == 0 || Operators.CompareString(frontGraphic2, "\\gBDoor", true) == 0 || Operators.CompareString(frontGraphic2, "\\gDoorN", true) == 0 || Operators.CompareString(frontGraphic2, "\\gBDoorN", true) == 0 || Operators.CompareString(frontGraphic2, "\\gDoor36", true) == 0 || Operators.CompareString(frontGraphic2, "\\gBDoor36", true) == 0 || Operators.CompareString(frontGraphic2, "\\gDoorT", true) == 0 || Operators.CompareString(frontGraphic2, "\\gDoor2", true) == 0 || Operators.CompareString(frontGraphic2, "\\gDoor2N", true) == 0 || Operators.CompareString(frontGraphic2, "\\Dresser1D", true) == 0 || Operators.CompareString(frontGraphic2, "\\Dresser2D", true) == 0 || Operators.CompareString(frontGraphic2, "\\alDoor", true) == 0 || Operators.CompareString(frontGraphic2, "\\alDoor36", true) == 0 || Operators.CompareString(frontGraphic2, "\\alBDoor", true) == 0 || Operators.CompareString(frontGraphic2, "\\alBDoor36", true) == 0 || Operators.CompareString(frontGraphic2, "\\RDoorG", true) == 0 || Operators.CompareString(frontGraphic2, "\\RDoorG8", true) == 0 || Operators.CompareString(frontGraphic2, "\\SDoorG", true) == 0 || Operators.CompareString(frontGraphic2, "\\SDoorG8", true) == 0)
+					else if (Operators.CompareString(FrontGraphic, "\\gDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\gBDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoorN", true) == 0 || Operators.CompareString(FrontGraphic, "\\gBDoorN", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\gBDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoorT", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoor2", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoor2N", true) == 0 || Operators.CompareString(FrontGraphic, "\\Dresser1D", true) == 0 || Operators.CompareString(FrontGraphic, "\\Dresser2D", true) == 0 || Operators.CompareString(FrontGraphic, "\\alDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\alDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\alBDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\alBDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\RDoorG", true) == 0 || Operators.CompareString(FrontGraphic, "\\RDoorG8", true) == 0 || Operators.CompareString(FrontGraphic, "\\SDoorG", true) == 0 || Operators.CompareString(FrontGraphic, "\\SDoorG8", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
 						cPolygon.Flags |= 8;
@@ -667,14 +648,14 @@ namespace LORDETRA
 						cPolygon.Flags |= 64;
 						cPolygon.Flags |= 2048;
 					}
-					else if (Operators.CompareString(frontGraphic2, "\\Alcove", true) == 0 || Operators.CompareString(frontGraphic2, "\\300BWR", true) == 0)
+					else if (Operators.CompareString(FrontGraphic, "\\Alcove", true) == 0 || Operators.CompareString(FrontGraphic, "\\300BWR", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
 						cPolygon.Flags |= 8;
 						cPolygon.Flags |= 128;
 						cPolygon.Flags |= 64;
 					}
-					else if (Operators.CompareString(frontGraphic2, "\\RDoorM", true) == 0 || Operators.CompareString(frontGraphic2, "\\SDoorM", true) == 0 || Operators.CompareString(frontGraphic2, "\\RDoorMF", true) == 0 || Operators.CompareString(frontGraphic2, "\\DoorM", true) == 0 || Operators.CompareString(frontGraphic2, "\\DoorMU", true) == 0 || Operators.CompareString(frontGraphic2, "\\DoorMW", true) == 0)
+					else if (Operators.CompareString(FrontGraphic, "\\RDoorM", true) == 0 || Operators.CompareString(FrontGraphic, "\\SDoorM", true) == 0 || Operators.CompareString(FrontGraphic, "\\RDoorMF", true) == 0 || Operators.CompareString(FrontGraphic, "\\DoorM", true) == 0 || Operators.CompareString(FrontGraphic, "\\DoorMU", true) == 0 || Operators.CompareString(FrontGraphic, "\\DoorMW", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
 						cPolygon.Flags |= 8;
@@ -682,7 +663,7 @@ namespace LORDETRA
 						cPolygon.Flags |= 64;
 						cPolygon.Flags |= 1024;
 					}
-					else if (Operators.CompareString(frontGraphic2, "\\Mirror", true) == 0)
+					else if (Operators.CompareString(FrontGraphic, "\\Mirror", true) == 0)
 					{
 						cPolygon.Color = ColorTranslator.ToOle(Color.White);
 						cPolygon.Flags |= 1024;
@@ -710,7 +691,7 @@ namespace LORDETRA
 					cPolygon.DoorStyleIndex = this.mDoorStyleIndex;
 				}
 				modMain.Scene.AddFace(cPolygon, true);
-				if (flag && ShowHandleShadows)
+				if (isFront && ShowHandleShadows)
 				{
 					modMain.Scene.AddShadowPlane(cPolygon);
 				}
@@ -726,171 +707,170 @@ namespace LORDETRA
 		/// </summary>
 		private float GetDim(float H, string sT)
 		{
-			float num;
-			if ((double)H > 650.0)
+			float td;
+			if (H > 650.0)
 			{
-				num = H / 4f;
+				td = H / 4f;
 			}
 			else
 			{
-				num = H / 3f;
+				td = H / 3f;
 			}
-			float num2 = 720f - num;
-			string text = sT;
-			float num3;
-			if (Operators.CompareString(text, "DR", true) == 0)
+			float bd = 720f - td;
+			float dim;
+			if (Operators.CompareString(sT, "DR", true) == 0)
 			{
-				num3 = 720f;
+				dim = 720f;
 			}
-			else if (Operators.CompareString(text, "1-DR", true) == 0)
+			else if (Operators.CompareString(sT, "1-DR", true) == 0)
 			{
-				num3 = H - 720f;
+				dim = H - 720f;
 			}
-			else if (Operators.CompareString(text, "BD", true) == 0)
+			else if (Operators.CompareString(sT, "BD", true) == 0)
 			{
-				num3 = num2;
+				dim = bd;
 			}
-			else if (Operators.CompareString(text, "1-BD", true) == 0)
+			else if (Operators.CompareString(sT, "1-BD", true) == 0)
 			{
-				num3 = H - num2;
+				dim = H - bd;
 			}
-			else if (Operators.CompareString(text, "TD", true) == 0)
+			else if (Operators.CompareString(sT, "TD", true) == 0)
 			{
-				num3 = num;
+				dim = td;
 			}
-			else if (Operators.CompareString(text, "2TD", true) == 0)
+			else if (Operators.CompareString(sT, "2TD", true) == 0)
 			{
-				num3 = 2f * num;
+				dim = 2f * td;
 			}
-			else if (Operators.CompareString(text, "1-2TD", true) == 0)
+			else if (Operators.CompareString(sT, "1-2TD", true) == 0)
 			{
-				num3 = H - 2f * num;
+				dim = H - 2f * td;
 			}
-			else if (Operators.CompareString(text, "1-TD", true) == 0)
+			else if (Operators.CompareString(sT, "1-TD", true) == 0)
 			{
-				num3 = H - num;
+				dim = H - td;
 			}
-			else if (Operators.CompareString(text, "(1-TD)/2", true) == 0)
+			else if (Operators.CompareString(sT, "(1-TD)/2", true) == 0)
 			{
-				num3 = (H - num) / 2f;
+				dim = (H - td) / 2f;
 			}
-			else if (Operators.CompareString(text, "TD+(1-TD)/2", true) == 0)
+			else if (Operators.CompareString(sT, "TD+(1-TD)/2", true) == 0)
 			{
-				num3 = num + (H - num) / 2f;
+				dim = td + (H - td) / 2f;
 			}
-			else if (Operators.CompareString(text, "LD", true) == 0)
+			else if (Operators.CompareString(sT, "LD", true) == 0)
 			{
-				num3 = 1245f;
+				dim = 1245f;
 			}
-			else if (Operators.CompareString(text, "1-LD", true) == 0)
+			else if (Operators.CompareString(sT, "1-LD", true) == 0)
 			{
-				num3 = H - 1245f;
+				dim = H - 1245f;
 			}
-			else if (Operators.CompareString(text, "MP", true) == 0)
+			else if (Operators.CompareString(sT, "MP", true) == 0)
 			{
-				num3 = 235f;
+				dim = 235f;
 			}
-			else if (Operators.CompareString(text, "1-MP", true) == 0)
+			else if (Operators.CompareString(sT, "1-MP", true) == 0)
 			{
-				num3 = H - 235f;
+				dim = H - 235f;
 			}
-			else if (Operators.CompareString(text, "OM", true) == 0)
+			else if (Operators.CompareString(sT, "OM", true) == 0)
 			{
-				num3 = 1050f;
+				dim = 1050f;
 			}
-			else if (Operators.CompareString(text, "1-OM", true) == 0)
+			else if (Operators.CompareString(sT, "1-OM", true) == 0)
 			{
-				num3 = H - 1050f;
+				dim = H - 1050f;
 			}
-			else if (Operators.CompareString(text, "SO", true) == 0)
+			else if (Operators.CompareString(sT, "SO", true) == 0)
 			{
-				num3 = 600f;
+				dim = 600f;
 			}
-			else if (Operators.CompareString(text, "1-SO", true) == 0)
+			else if (Operators.CompareString(sT, "1-SO", true) == 0)
 			{
-				num3 = H - 600f;
+				dim = H - 600f;
 			}
-			else if (Operators.CompareString(text, "DO", true) == 0)
+			else if (Operators.CompareString(sT, "DO", true) == 0)
 			{
-				num3 = 900f;
+				dim = 900f;
 			}
-			else if (Operators.CompareString(text, "1-DO", true) == 0)
+			else if (Operators.CompareString(sT, "1-DO", true) == 0)
 			{
-				num3 = H - 900f;
+				dim = H - 900f;
 			}
-			else if (Operators.CompareString(text, "MW", true) == 0)
+			else if (Operators.CompareString(sT, "MW", true) == 0)
 			{
-				num3 = 450f;
+				dim = 450f;
 			}
-			else if (Operators.CompareString(text, "1-MW", true) == 0)
+			else if (Operators.CompareString(sT, "1-MW", true) == 0)
 			{
-				num3 = H - 450f;
+				dim = H - 450f;
 			}
-			else if (Operators.CompareString(text, "1-(SO+DR)", true) == 0)
+			else if (Operators.CompareString(sT, "1-(SO+DR)", true) == 0)
 			{
-				num3 = H - 1320f;
+				dim = H - 1320f;
 			}
-			else if (Operators.CompareString(text, "1-DR/2", true) == 0)
+			else if (Operators.CompareString(sT, "1-DR/2", true) == 0)
 			{
-				num3 = H - 360f;
+				dim = H - 360f;
 			}
-			else if (Operators.CompareString(text, "DR/2", true) == 0)
+			else if (Operators.CompareString(sT, "DR/2", true) == 0)
 			{
-				num3 = 360f;
+				dim = 360f;
 			}
-			else if (Operators.CompareString(text, "1-BD/2", true) == 0)
+			else if (Operators.CompareString(sT, "1-BD/2", true) == 0)
 			{
-				num3 = H - num2 / 2f;
+				dim = H - bd / 2f;
 			}
-			else if (Operators.CompareString(text, "BD/2", true) == 0)
+			else if (Operators.CompareString(sT, "BD/2", true) == 0)
 			{
-				num3 = num2 / 2f;
+				dim = bd / 2f;
 			}
-			else if (Operators.CompareString(text, "1-(SO+BD)", true) == 0)
+			else if (Operators.CompareString(sT, "1-(SO+BD)", true) == 0)
 			{
-				num3 = H - (600f + num2);
+				dim = H - (600f + bd);
 			}
-			else if (Operators.CompareString(text, "1-(DO+BD)", true) == 0)
+			else if (Operators.CompareString(sT, "1-(DO+BD)", true) == 0)
 			{
-				num3 = H - (900f + num2);
+				dim = H - (900f + bd);
 			}
-			else if (Operators.CompareString(text, "1-(OM+BD)", true) == 0)
+			else if (Operators.CompareString(sT, "1-(OM+BD)", true) == 0)
 			{
-				num3 = H - (1050f + num2);
+				dim = H - (1050f + bd);
 			}
-			else if (Operators.CompareString(text, "(1-SO)/2", true) == 0)
+			else if (Operators.CompareString(sT, "(1-SO)/2", true) == 0)
 			{
-				num3 = (H - 600f) / 2f;
+				dim = (H - 600f) / 2f;
 			}
-			else if (Operators.CompareString(text, "SO+(1-SO)/2", true) == 0)
+			else if (Operators.CompareString(sT, "SO+(1-SO)/2", true) == 0)
 			{
-				num3 = 600f + (H - 600f) / 2f;
+				dim = 600f + (H - 600f) / 2f;
 			}
-			else if (Operators.CompareString(text, "(1-MW)/2", true) == 0)
+			else if (Operators.CompareString(sT, "(1-MW)/2", true) == 0)
 			{
-				num3 = (H - 450f) / 2f;
+				dim = (H - 450f) / 2f;
 			}
-			else if (Operators.CompareString(text, "MW+(1-MW)/2", true) == 0)
+			else if (Operators.CompareString(sT, "MW+(1-MW)/2", true) == 0)
 			{
-				num3 = 450f + (H - 450f) / 2f;
+				dim = 450f + (H - 450f) / 2f;
 			}
-			else if (Operators.CompareString(text, "(1-MW-TD)/2", true) == 0)
+			else if (Operators.CompareString(sT, "(1-MW-TD)/2", true) == 0)
 			{
-				num3 = (H - 450f - num) / 2f;
+				dim = (H - 450f - td) / 2f;
 			}
-			else if (Operators.CompareString(text, "MW+TD+(1-MW-TD)/2", true) == 0)
+			else if (Operators.CompareString(sT, "MW+TD+(1-MW-TD)/2", true) == 0)
 			{
-				num3 = 450f + num + (H - 450f - num) / 2f;
+				dim = 450f + td + (H - 450f - td) / 2f;
 			}
-			else if (Operators.CompareString(text, "MW+TD", true) == 0)
+			else if (Operators.CompareString(sT, "MW+TD", true) == 0)
 			{
-				num3 = 450f + num;
+				dim = 450f + td;
 			}
 			else
 			{
-				num3 = (float)((double)Conversion.Val(sT) * H);
+				dim = (float)(Conversion.Val(sT) * H);
 			}
-			return num3;
+			return dim;
 		}
 
 		/// <summary>
@@ -901,75 +881,75 @@ namespace LORDETRA
 		/// </summary>
 		private void GetPos(ref CItemDef.HandleDef HDef, int hIndex)
 		{
-			bool flag = false;
+			bool haveT = false;
 			if (Versioned.IsNumeric(HDef.T))
 			{
 				HDef.T1 = (float)Conversion.Val(HDef.T);
-				flag = true;
+				haveT = true;
 			}
-			bool flag2 = false;
+			bool haveL = false;
 			if (Versioned.IsNumeric(HDef.L))
 			{
 				HDef.L1 = (float)Conversion.Val(HDef.L);
-				flag2 = true;
+				haveL = true;
 			}
-			if (flag2 && flag)
+			if (haveL && haveT)
 			{
 				return;
 			}
 			StringReader srFaces = modMain.Def.SrFaces(this.mDoorStyleIndex);
-			short num = 0;
+			short column = 0;
 			while (srFaces.Peek() != -1)
 			{
-				string value = srFaces.ReadLine();
-				if (Operators.CompareString(value, HDef.T, true) == 0)
+				string line = srFaces.ReadLine();
+				if (Operators.CompareString(line, HDef.T, true) == 0)
 				{
-					string[] array = Strings.Split(srFaces.ReadLine(), " ", 6, CompareMethod.Text);
+					string[] fields = Strings.Split(srFaces.ReadLine(), " ", 6, CompareMethod.Text);
 					if (this.mfShort)
 					{
-						num = 2;
+						column = 2;
 					}
 					if (this.mfTall)
 					{
-						num = 4;
+						column = 4;
 					}
 					// Handle type 0 reads the base column, and any other type reads the column
 					// after it. Alignment is only set in the second case, from the last character
 					// of column 1.
 					if (hIndex == 0)
 					{
-						HDef.T1 = (float)Conversion.Val(array[(int)num]);
+						HDef.T1 = (float)Conversion.Val(fields[column]);
 					}
 					else
 					{
-						HDef.T1 = (float)Conversion.Val(array[(int)num + 1]);
-						if (Operators.CompareString(Strings.Right(array[1], 1), "B", true) == 0)
+						HDef.T1 = (float)Conversion.Val(fields[column + 1]);
+						if (Operators.CompareString(Strings.Right(fields[1], 1), "B", true) == 0)
 						{
 							HDef.Align = CItemDef.HAlign.Bottom;
 						}
-						if (Operators.CompareString(Strings.Right(array[1], 1), "T", true) == 0)
+						if (Operators.CompareString(Strings.Right(fields[1], 1), "T", true) == 0)
 						{
 							HDef.Align = CItemDef.HAlign.Top;
 						}
 					}
-					flag = true;
+					haveT = true;
 				}
 				// The line checked against L here may already have been read as T data above,
 				// because the same line is tested against both codes.
-				if (Operators.CompareString(value, HDef.L, true) == 0)
+				if (Operators.CompareString(line, HDef.L, true) == 0)
 				{
-					string[] array = Strings.Split(srFaces.ReadLine(), " ", 2, CompareMethod.Text);
+					string[] fields = Strings.Split(srFaces.ReadLine(), " ", 2, CompareMethod.Text);
 					if (this.mfNarrow)
 					{
-						HDef.L1 = (float)Conversion.Val(array[1]);
+						HDef.L1 = (float)Conversion.Val(fields[1]);
 					}
 					else
 					{
-						HDef.L1 = (float)Conversion.Val(array[0]);
+						HDef.L1 = (float)Conversion.Val(fields[0]);
 					}
-					flag2 = true;
+					haveL = true;
 				}
-				if (flag2 && flag)
+				if (haveL && haveT)
 				{
 					break;
 				}
@@ -984,9 +964,8 @@ namespace LORDETRA
 		/// </summary>
 		private void SetSlice(ref modMain.Point3D[] bv, ref modMain.Point3D[] tv, int bot, int top)
 		{
-			int num = 0;
-			int num2 = Information.UBound(bv, 1);
-			for (int i = num; i <= num2; i++)
+			int uBound = Information.UBound(bv, 1);
+			for (int i = 0; i <= uBound; i++)
 			{
 				bv[i].Y = (float)bot;
 				tv[i].Y = (float)top;
