@@ -306,7 +306,7 @@ namespace LORDETRA
 			string doorPrefix = Strings.Left(this.Graphic, 6);
 			// Room flag 64 switches to a centred vertical handle (position 0.5, angle 90) at a
 			// different height.
-			bool centred = (modMain.Room.Flags & 64) > 0;
+			bool centred = (modMain.Room.Flags & modMain.rfROBE_HANDLEH) > 0;
 			float fromTop;
 			if (Operators.CompareString(doorPrefix, "\\RDoor", true) == 0)
 			{
@@ -396,12 +396,12 @@ namespace LORDETRA
 			int handleType = 0;
 			// Room flag 256 takes priority over flag 128. When neither is set, the height comes
 			// from the handle table through GetPos.
-			if ((modMain.Room.Flags & 256) > 0)
+			if ((modMain.Room.Flags & modMain.rfBU_HANDLEM) > 0)
 			{
 				fromTop = 0.5f;
 				handleAz = 0f;
 			}
-			else if ((modMain.Room.Flags & 128) > 0)
+			else if ((modMain.Room.Flags & modMain.rfBU_HANDLEH) > 0)
 			{
 				fromTop = 0.92f;
 				along = 0.5f;
@@ -586,10 +586,10 @@ namespace LORDETRA
 			CPolygon cPolygon = new CPolygon();
 			cPolygon.Direction = 1;
 			cPolygon.SetFinish(finish, true, true);
-			cPolygon.Flags |= 4;
+			cPolygon.Flags |= modMain.pfTILEA;
 			if (finish.Rotated == 2 || RotateTexture)
 			{
-				cPolygon.Flags |= 32;
+				cPolygon.Flags |= modMain.pfROTATE_TEXTURE;
 			}
 			for (int j = 0; j <= lastIndex; j++)
 			{
@@ -602,10 +602,10 @@ namespace LORDETRA
 			// opposite way to the top.
 			cPolygon.Direction = -1;
 			cPolygon.SetFinish(finish, true, true);
-			cPolygon.Flags |= 4;
+			cPolygon.Flags |= modMain.pfTILEA;
 			if (finish.Rotated == 2 || RotateTexture)
 			{
-				cPolygon.Flags |= 32;
+				cPolygon.Flags |= modMain.pfROTATE_TEXTURE;
 			}
 			for (int j = lastIndex; j >= 0; j += -1)
 			{
@@ -633,60 +633,60 @@ namespace LORDETRA
 					if (Operators.CompareString(FrontGraphic, "", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
-						cPolygon.Flags |= 8;
+						cPolygon.Flags |= modMain.pfTILEB;
 					}
 					else if (Operators.CompareString(FrontGraphic, "\\gDoorU", true) == 0)
 					{
 						cPolygon.SetFinish(finish, false, !ShowReflections);
-						cPolygon.Flags |= 2048;
+						cPolygon.Flags |= modMain.pfGLASS;
 					}
 					else if (Operators.CompareString(FrontGraphic, "\\gDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\gBDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoorN", true) == 0 || Operators.CompareString(FrontGraphic, "\\gBDoorN", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\gBDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoorT", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoor2", true) == 0 || Operators.CompareString(FrontGraphic, "\\gDoor2N", true) == 0 || Operators.CompareString(FrontGraphic, "\\Dresser1D", true) == 0 || Operators.CompareString(FrontGraphic, "\\Dresser2D", true) == 0 || Operators.CompareString(FrontGraphic, "\\alDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\alDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\alBDoor", true) == 0 || Operators.CompareString(FrontGraphic, "\\alBDoor36", true) == 0 || Operators.CompareString(FrontGraphic, "\\RDoorG", true) == 0 || Operators.CompareString(FrontGraphic, "\\RDoorG8", true) == 0 || Operators.CompareString(FrontGraphic, "\\SDoorG", true) == 0 || Operators.CompareString(FrontGraphic, "\\SDoorG8", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
-						cPolygon.Flags |= 8;
-						cPolygon.Flags |= 128;
-						cPolygon.Flags |= 64;
-						cPolygon.Flags |= 2048;
+						cPolygon.Flags |= modMain.pfTILEB;
+						cPolygon.Flags |= modMain.pfFACE;
+						cPolygon.Flags |= modMain.pfMASK;
+						cPolygon.Flags |= modMain.pfGLASS;
 					}
 					else if (Operators.CompareString(FrontGraphic, "\\Alcove", true) == 0 || Operators.CompareString(FrontGraphic, "\\300BWR", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
-						cPolygon.Flags |= 8;
-						cPolygon.Flags |= 128;
-						cPolygon.Flags |= 64;
+						cPolygon.Flags |= modMain.pfTILEB;
+						cPolygon.Flags |= modMain.pfFACE;
+						cPolygon.Flags |= modMain.pfMASK;
 					}
 					else if (Operators.CompareString(FrontGraphic, "\\RDoorM", true) == 0 || Operators.CompareString(FrontGraphic, "\\SDoorM", true) == 0 || Operators.CompareString(FrontGraphic, "\\RDoorMF", true) == 0 || Operators.CompareString(FrontGraphic, "\\DoorM", true) == 0 || Operators.CompareString(FrontGraphic, "\\DoorMU", true) == 0 || Operators.CompareString(FrontGraphic, "\\DoorMW", true) == 0)
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
-						cPolygon.Flags |= 8;
-						cPolygon.Flags |= 128;
-						cPolygon.Flags |= 64;
-						cPolygon.Flags |= 1024;
+						cPolygon.Flags |= modMain.pfTILEB;
+						cPolygon.Flags |= modMain.pfFACE;
+						cPolygon.Flags |= modMain.pfMASK;
+						cPolygon.Flags |= modMain.pfMIRROR;
 					}
 					else if (Operators.CompareString(FrontGraphic, "\\Mirror", true) == 0)
 					{
 						cPolygon.Color = ColorTranslator.ToOle(Color.White);
-						cPolygon.Flags |= 1024;
-						cPolygon.Flags |= 512;
+						cPolygon.Flags |= modMain.pfMIRROR;
+						cPolygon.Flags |= modMain.pfSHOW_SPOTS;
 					}
 					else
 					{
 						cPolygon.SetFinish(finish, true, !ShowReflections);
-						cPolygon.Flags |= 4;
-						cPolygon.Flags |= 128;
+						cPolygon.Flags |= modMain.pfTILEA;
+						cPolygon.Flags |= modMain.pfFACE;
 					}
 				}
 				else
 				{
-					cPolygon.Flags |= 4;
+					cPolygon.Flags |= modMain.pfTILEA;
 					cPolygon.SetFinish(finish, true, true);
 				}
 				if (finish.Rotated == 2 || RotateTexture)
 				{
-					cPolygon.Flags |= 32;
+					cPolygon.Flags |= modMain.pfROTATE_TEXTURE;
 				}
 				// Only faces flagged with 128 pick up the door style index.
-				if ((cPolygon.Flags & 128) > 0)
+				if ((cPolygon.Flags & modMain.pfFACE) > 0)
 				{
 					cPolygon.DoorStyleIndex = this.mDoorStyleIndex;
 				}
