@@ -53,7 +53,7 @@ namespace LORDETRA
 			// 24 bits per pixel with BI_RGB means no colour table; the single RGBQUAD in
 			// BITMAPINFO goes unused.
 			this.bi.bmiHeader.biBitCount = 24;
-			this.bi.bmiHeader.biCompression = 0;
+			this.bi.bmiHeader.biCompression = BI_RGB;
 			// Each row is padded to a multiple of four bytes.
 			this.bi.bmiHeader.biSizeImage = checked((W * 3 + 3) / 4 * 4 * H);
 			// A DC compatible with the screen; the bitmap must be selected into it before drawing
@@ -61,7 +61,7 @@ namespace LORDETRA
 			this.hdc = CDib.CreateCompatibleDC(IntPtr.Zero);
 			// ptr receives the address of the pixel bits, which PaintDIB, PrintDIB and SaveBitmap
 			// read directly.
-			this.hBmp = CDib.CreateDIBSection(this.hdc, ref this.bi, 0, ref this.ptr, 0, 0);
+			this.hBmp = CDib.CreateDIBSection(this.hdc, ref this.bi, DIB_RGB_COLORS, ref this.ptr, 0, 0);
 			IntPtr result;
 			if (this.hBmp != IntPtr.Zero)
 			{
@@ -80,13 +80,13 @@ namespace LORDETRA
 
 		public void PaintDIB(ref IntPtr hdc, int W, int H)
 		{
-			// 13369376 is SRCCOPY; the whole source bitmap is stretched to W by H at the origin.
-			int retval = CDib.StretchDIBits(hdc, 0, 0, W, H, 0, 0, this.bi.bmiHeader.biWidth, this.bi.bmiHeader.biHeight, this.ptr, ref this.bi, 0, 13369376);
+			// The whole source bitmap is stretched to W by H at the origin.
+			CDib.StretchDIBits(hdc, 0, 0, W, H, 0, 0, this.bi.bmiHeader.biWidth, this.bi.bmiHeader.biHeight, this.ptr, ref this.bi, DIB_RGB_COLORS, SRCCOPY);
 		}
 
 		public void PrintDIB(IntPtr hdc, int L, int T, int W, int H)
 		{
-			int retval = CDib.StretchDIBits(hdc, L, T, W, H, 0, 0, this.bi.bmiHeader.biWidth, this.bi.bmiHeader.biHeight, this.ptr, ref this.bi, 0, 13369376);
+			CDib.StretchDIBits(hdc, L, T, W, H, 0, 0, this.bi.bmiHeader.biWidth, this.bi.bmiHeader.biHeight, this.ptr, ref this.bi, DIB_RGB_COLORS, SRCCOPY);
 		}
 
 		public void SaveBitmap()
@@ -114,18 +114,18 @@ namespace LORDETRA
 				FileSystem.FilePut(f, bf, -1L);
 				FileSystem.FilePut(f, this.bi, -1L);
 				FileSystem.FilePut(f, Data, -1L, false, false);
-				int[] array = new int[1];
-				array[0] = f;
-				FileSystem.FileClose(array);
+				int[] fileNumbers = new int[1];
+				fileNumbers[0] = f;
+				FileSystem.FileClose(fileNumbers);
 			}
 			catch (Exception projectError)
 			{
 				// Any failure closes the file handle and is swallowed, so the caller gets no
 				// error.
 				ProjectData.SetProjectError(projectError);
-				int[] array = new int[1];
-				array[0] = f;
-				FileSystem.FileClose(array);
+				int[] fileNumbers = new int[1];
+				fileNumbers[0] = f;
+				FileSystem.FileClose(fileNumbers);
 				ProjectData.ClearProjectError();
 			}
 		}
