@@ -308,8 +308,7 @@ namespace LORDETRA
 					i++;
 				}
 				while (i <= 3);
-				int doorSide = this.DoorSide;
-				switch (doorSide)
+				switch (this.DoorSide)
 				{
 				case 0:
 				case 3:

@@ -32,9 +32,8 @@ namespace LORDETRA
 			this.mFinish = Finish;
 			this.InsetFrame = modMain.cMan.InsetFrame(DoorStyleIndex);
 			this.Items = new Collection();
-			string MyCase = this.mFaceName;
 			// These names have no style definition and become a single item.
-			if (Operators.CompareString(MyCase, "\\Decor", true) != 0 && Operators.CompareString(MyCase, "\\DecorR", true) != 0 && Operators.CompareString(MyCase, "\\TGPanel", true) != 0 && Operators.CompareString(MyCase, "\\Filler", true) != 0 && Operators.CompareString(MyCase, "\\Plain", true) != 0 && Operators.CompareString(MyCase, "\\300BWR", true) != 0 && Operators.CompareString(MyCase, "\\Pilaster", true) != 0 && Operators.CompareString(MyCase, "\\PilasterR", true) != 0 && Operators.CompareString(MyCase, "\\Alcove", true) != 0 && Operators.CompareString(MyCase, "\\MantleC", true) != 0 && Operators.CompareString(MyCase, "\\MantleU", true) != 0 && Operators.CompareString(MyCase, "\\MantleT", true) != 0)
+			if (Operators.CompareString(this.mFaceName, "\\Decor", true) != 0 && Operators.CompareString(this.mFaceName, "\\DecorR", true) != 0 && Operators.CompareString(this.mFaceName, "\\TGPanel", true) != 0 && Operators.CompareString(this.mFaceName, "\\Filler", true) != 0 && Operators.CompareString(this.mFaceName, "\\Plain", true) != 0 && Operators.CompareString(this.mFaceName, "\\300BWR", true) != 0 && Operators.CompareString(this.mFaceName, "\\Pilaster", true) != 0 && Operators.CompareString(this.mFaceName, "\\PilasterR", true) != 0 && Operators.CompareString(this.mFaceName, "\\Alcove", true) != 0 && Operators.CompareString(this.mFaceName, "\\MantleC", true) != 0 && Operators.CompareString(this.mFaceName, "\\MantleU", true) != 0 && Operators.CompareString(this.mFaceName, "\\MantleT", true) != 0)
 			{
 				StringReader sr = modMain.Def.SrFaces(DoorStyleIndex);
 				checked
@@ -48,8 +47,7 @@ namespace LORDETRA
 							int iCount = Conversions.ToInteger(sr.ReadLine());
 							for (int i = 0; i <= iCount - 1; i++)
 							{
-								CItemDef t = new CItemDef(sr, SizeCode, this.mFaceName, DoorStyleIndex, Finish, i);
-								this.Items.Add(t, null, null, null);
+								this.Items.Add(new CItemDef(sr, SizeCode, this.mFaceName, DoorStyleIndex, Finish, i), null, null, null);
 							}
 							break;
 						}
@@ -58,8 +56,7 @@ namespace LORDETRA
 					return;
 				}
 			}
-			CItemDef t2 = new CItemDef(this.mFaceName, DoorStyleIndex, Finish);
-			this.Items.Add(t2, null, null, null);
+			this.Items.Add(new CItemDef(this.mFaceName, DoorStyleIndex, Finish), null, null, null);
 		}
 
 		internal void BuildFace(modMain.Point3D[] bv, modMain.Point3D[] tv, bool fHand, bool ShowReflections)

@@ -63,17 +63,17 @@ namespace LORDETRA {
 
 			//angle passed from caller is 90 degrees off.
 
-			double a;
+			double dX;
 			// The angle is shifted by -90 degrees to get the wall normal. For example, nAngle 90
-			// gives a = Width and b = 0, offsetting the far edge along +X.
-			a = System.Math.Cos((nAngle - 90d) * (Math.PI / 180d)) * Width;
-			double b;
-			b = System.Math.Sin((nAngle - 90d) * (Math.PI / 180d)) * Width;
+			// gives dX = Width and dY = 0, offsetting the far edge along +X.
+			dX = System.Math.Cos((nAngle - 90d) * (Math.PI / 180d)) * Width;
+			double dY;
+			dY = System.Math.Sin((nAngle - 90d) * (Math.PI / 180d)) * Width;
 
-			point[2].X = point[1].X + (float)a;
-			point[2].Y = point[1].Y + (float)b;
-			point[3].X = point[0].X + (float)a;
-			point[3].Y = point[0].Y + (float)b;
+			point[2].X = point[1].X + (float)dX;
+			point[2].Y = point[1].Y + (float)dY;
+			point[3].X = point[0].X + (float)dX;
+			point[3].Y = point[0].Y + (float)dY;
         }
 
 	}

@@ -12,12 +12,12 @@ internal class CTriangle
     /// Returns a fresh array, so callers cannot replace the stored points through it.
     /// </summary>
     internal modMain.Point3D[] GetPoints() {
-        modMain.Point3D[] po = new modMain.Point3D[3];
+        modMain.Point3D[] copy = new modMain.Point3D[3];
         for (int i = 0; i <= 2; i++) {
-            po[i] = Points[i];
+            copy[i] = Points[i];
         }
 
-        return po;
+        return copy;
     }
 
     /// <summary>
