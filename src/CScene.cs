@@ -39,11 +39,11 @@ namespace LORDETRA
 				pgon.CalcData();
 			// Flag bit 2 is cleared when the light lies within 10 units of the face's plane, so a
 			// light mounted on a surface does not give that surface the flag.
-			if ((pgon.Flags & 2) > 0)
+			if ((pgon.Flags & modMain.pfPROJECT_SHADOW) > 0)
 			{
 				if (NearPlane(modMain.Room.LightPos, pgon.Plane))
 				{
-					pgon.Flags = (short)(pgon.Flags & ~2);
+					pgon.Flags = (short)(pgon.Flags & ~modMain.pfPROJECT_SHADOW);
 				}
 			}
 			mcolFaces.Add(pgon, null, null, null);
@@ -156,17 +156,17 @@ namespace LORDETRA
 			foreach (CPolygon pgon in mcolFaces)
 			{
 				modMain.Point3D[] P = pgon.GetPoints();
-				bool fi = true;
+				bool inFront = true;
 				for (int i = 0; i <= P.GetUpperBound(0); i++)
 				{
-					// The loop stops at the first vertex below -20, because fi can never turn true
+					// The loop stops at the first vertex below -20, because inFront can never turn true
 					// again.
 					double r = ShadowPlane.a * P[i].X + ShadowPlane.B * P[i].Y + ShadowPlane.c * P[i].Z + ShadowPlane.D;
-					fi = fi & r >= -20.00d;
-					if (!fi)
+					inFront = inFront & r >= -20.00d;
+					if (!inFront)
 						break;
 				}
-				if (fi)
+				if (inFront)
 					collection.Add(pgon, null, null, null);
 			}
 			return collection;
@@ -243,28 +243,26 @@ namespace LORDETRA
 				foreach (CPoint cP in mcolLights)
 				{
 					modMain.Plane3D P = pgon.Plane;
-					double d = (double)P.a * cP.X + (double)P.B * cP.Y + (double)P.c * cP.Z + (double)P.D;
-                    bool bl = d > 0 & d < 600;
-                    if (bl)
+					double d = P.a * cP.X + P.B * cP.Y + P.c * cP.Z + P.D;
+                    if (d > 0 & d < 600)
                         return true;
                 }
             }
             else
 			{
                 modMain.Point3D[] P = pgon.GetPoints();
-                System.Drawing.PointF[] A = new System.Drawing.PointF[P.GetUpperBound(0) + 1];
+                System.Drawing.PointF[] outline = new System.Drawing.PointF[P.GetUpperBound(0) + 1];
 				for (int i = 0; i <= P.GetUpperBound(0); i++)
 				{
-					A[i].X = P[i].X;
-					A[i].Y = P[i].Z;
+					outline[i].X = P[i].X;
+					outline[i].Y = P[i].Z;
 				}
-				System.Drawing.PointF X = new System.Drawing.PointF();
+				System.Drawing.PointF lightPoint = new System.Drawing.PointF();
                 foreach (CPoint cP in mcolLights)
 				{
-					X.X = cP.X;
-					X.Y = cP.Z;
-					bool bl = modFunctions.PtNearPolygon(X, A, 1000f);
-					if (bl)
+					lightPoint.X = cP.X;
+					lightPoint.Y = cP.Z;
+					if (modFunctions.PtNearPolygon(lightPoint, outline, 1000f))
 						return true;
 				}
 			}
