@@ -136,29 +136,29 @@ namespace LORDETRA
 		{
 			// bv and tv must be the same length; n is their upper bound.
 			int n = Information.UBound(tv, 1);
-			CPolygon top = new CPolygon();
-			top.Direction = 1;
+			CPolygon face = new CPolygon();
+			face.Direction = 1;
 			checked
 			{
 				for (int i = 0; i <= n; i++)
 				{
-					top.AddPointV(tv[i]);
+					face.AddPointV(tv[i]);
 				}
 			}
-			top.SetFinish(f, false, false);
-			modMain.Scene.AddFace(top, true);
-			top = new CPolygon();
+			face.SetFinish(f, false, false);
+			modMain.Scene.AddFace(face, true);
+			face = new CPolygon();
 			checked
 			{
 				// Bottom face is added in reverse order so it faces the opposite way to the top.
 				for (int i = n; i >= 0; i--)
 				{
-					top.AddPointV(bv[i]);
+					face.AddPointV(bv[i]);
 				}
 			}
-			top.SetFinish(f, false, false);
-			top.Direction = -1;
-			modMain.Scene.AddFace(top, true);
+			face.SetFinish(f, false, false);
+			face.Direction = -1;
+			modMain.Scene.AddFace(face, true);
 			checked
 			{
 				for (int i = 0; i <= n; i++)
@@ -172,24 +172,24 @@ namespace LORDETRA
 					{
 						next = i + 1;
 					}
-					top = new CPolygon(bv[i], bv[next], tv[next], tv[i]);
+					face = new CPolygon(bv[i], bv[next], tv[next], tv[i]);
 					// Side 1 (bv[1] to bv[2]) is the front and gets the front texture.
 					if (i == 1)
 					{
-						top.Graphic = FrontGraphic;
-						top.SetFinish(f, true, false);
-						top.Flags = 132;
+						face.Graphic = FrontGraphic;
+						face.SetFinish(f, true, false);
+						face.Flags = 132;
 					}
 					else
 					{
-						top.SetFinish(f, false, false);
+						face.SetFinish(f, false, false);
 					}
 					if (f.Rotated == 2)
 					{
 						// Flag 32 is added for a finish with Rotated equal to 2.
-						top.Flags = (short)((int)top.Flags | 32);
+						face.Flags = (short)((int)face.Flags | modMain.pfROTATE_TEXTURE);
 					}
-					modMain.Scene.AddFace(top, true);
+					modMain.Scene.AddFace(face, true);
 				}
 			}
 		}
