@@ -200,38 +200,38 @@ namespace LORDETRA
 					// becomes 0.92.
 					along = 1f - along;
 				}
-				modMain.Point3D point3D = default(modMain.Point3D);
-				point3D.X = bv[midSegment].X + (bv[midSegment + 1].X - bv[midSegment].X) * along;
-				point3D.Z = bv[midSegment].Z + (bv[midSegment + 1].Z - bv[midSegment].Z) * along;
+				modMain.Point3D handlePos = default(modMain.Point3D);
+				handlePos.X = bv[midSegment].X + (bv[midSegment + 1].X - bv[midSegment].X) * along;
+				handlePos.Z = bv[midSegment].Z + (bv[midSegment + 1].Z - bv[midSegment].Z) * along;
 				// T1 is a fraction measured down from the top edge. T1=0.25 on a 720-high front
 				// puts the handle 180 below the top.
-				point3D.Y = tv[1].Y - this.HandlesA[i].T1 * (tv[lastFront].Y - bv[1].Y);
+				handlePos.Y = tv[1].Y - this.HandlesA[i].T1 * (tv[lastFront].Y - bv[1].Y);
 				if (this.HandlesA[i].Align == CItemDef.HAlign.Bottom)
 				{
-					point3D.Y += this.VADJ[handleType];
+					handlePos.Y += this.VADJ[handleType];
 				}
 				if (this.HandlesA[i].Align == CItemDef.HAlign.Top)
 				{
-					point3D.Y -= this.VADJ[handleType];
+					handlePos.Y -= this.VADJ[handleType];
 				}
 				// Converts the FindAngle result from radians to degrees (57.2958 per radian) to
 				// get the front's facing.
 				float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[lastFront].X, bv[lastFront].Z, bv[1].X, bv[1].Z));
 				if (isWCDrawer)
 				{
-					modMain.Scene.AddWCHandle(point3D.X, point3D.Y, point3D.Z, az);
+					modMain.Scene.AddWCHandle(handlePos.X, handlePos.Y, handlePos.Z, az);
 				}
 				else if (isAlDoor)
 				{
-					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, 0f, false, true, false);
+					modMain.Scene.AddHandle(handlePos.X, handlePos.Y, handlePos.Z, az, 0f, false, true, false);
 				}
 				else if (handleType == 4)
 				{
-					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, this.HandlesA[i].Az, this.HandlesA[i].DrawerHandle, true, true);
+					modMain.Scene.AddHandle(handlePos.X, handlePos.Y, handlePos.Z, az, this.HandlesA[i].Az, this.HandlesA[i].DrawerHandle, true, true);
 				}
 				else
 				{
-					modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, this.HandlesA[i].Az, this.HandlesA[i].DrawerHandle, false, false);
+					modMain.Scene.AddHandle(handlePos.X, handlePos.Y, handlePos.Z, az, this.HandlesA[i].Az, this.HandlesA[i].DrawerHandle, false, false);
 				}
 			}
 		}
@@ -359,12 +359,12 @@ namespace LORDETRA
 				}
 				handleAz = 0f;
 			}
-			modMain.Point3D point3D = default(modMain.Point3D);
-			point3D.X = bv[1].X + (bv[2].X - bv[1].X) * along;
-			point3D.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * along;
-			point3D.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
+			modMain.Point3D handlePos = default(modMain.Point3D);
+			handlePos.X = bv[1].X + (bv[2].X - bv[1].X) * along;
+			handlePos.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * along;
+			handlePos.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
 			float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[2].X, bv[2].Z, bv[1].X, bv[1].Z));
-			modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, handleAz, false, false, false);
+			modMain.Scene.AddHandle(handlePos.X, handlePos.Y, handlePos.Z, az, handleAz, false, false, false);
 			return isRobeDoor;
 		}
 
@@ -414,22 +414,22 @@ namespace LORDETRA
 				fromTop = this.HandlesA[0].T1;
 				handleAz = 0f;
 			}
-			modMain.Point3D point3D = default(modMain.Point3D);
-			point3D.X = bv[1].X + (bv[2].X - bv[1].X) * along;
-			point3D.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * along;
-			point3D.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
+			modMain.Point3D handlePos = default(modMain.Point3D);
+			handlePos.X = bv[1].X + (bv[2].X - bv[1].X) * along;
+			handlePos.Z = bv[1].Z + (bv[2].Z - bv[1].Z) * along;
+			handlePos.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
 			if (this.HandlesA[0].Align == CItemDef.HAlign.Bottom)
 			{
 				// handleType stays 0 unless the table path ran. VADJ[0] is 0, so the flag cases get no
 				// offset.
-				point3D.Y += this.VADJ[handleType];
+				handlePos.Y += this.VADJ[handleType];
 			}
 			if (this.HandlesA[0].Align == CItemDef.HAlign.Top)
 			{
-				point3D.Y -= this.VADJ[handleType];
+				handlePos.Y -= this.VADJ[handleType];
 			}
 			float az = (float)(57.29577951308238 * modFunctions.FindAngle(bv[2].X, bv[2].Z, bv[1].X, bv[1].Z));
-			modMain.Scene.AddHandle(point3D.X, point3D.Y, point3D.Z, az, handleAz, false, false, false);
+			modMain.Scene.AddHandle(handlePos.X, handlePos.Y, handlePos.Z, az, handleAz, false, false, false);
 			return hasHandle;
 		}
 
@@ -442,8 +442,8 @@ namespace LORDETRA
 			float MidX = bv[0].X + (bv[2].X - bv[0].X) * 0.5f;
 			float MidZ = bv[0].Z + (bv[2].Z - bv[0].Z) * 0.5f;
 			short BottomY = (short)Math.Round((double)bv[0].Y);
-			// Radians are converted to degrees with a literal pi.
-			double Orientation = 180.0 * modFunctions.FindAngle(bv[2].X, bv[2].Z, bv[1].X, bv[1].Z) / 3.14159265358979;
+			// Radians are converted to degrees with modMain.PI, not Math.PI.
+			double Orientation = 180.0 * modFunctions.FindAngle(bv[2].X, bv[2].Z, bv[1].X, bv[1].Z) / modMain.PI;
 			CModel cModel = new CModel();
 			cModel.CreateAsSubModel(ModelName, Width, Depth, Height, MidX, MidZ, BottomY, Orientation, -1L);
 		}
