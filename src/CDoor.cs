@@ -129,11 +129,11 @@ namespace LORDETRA
 				case 2:
 					// Handle is 60 units above mid-height; angle is converted from radians to
 					// degrees.
-					modMain.Scene.AddHandle((float)(this.point[0].X + Math.Cos(nAngle) * W * (double)HANDLE_POS), this.Height / 2f + 60f, (float)(this.point[0].Y + Math.Sin(nAngle) * W * (double)HANDLE_POS), (float)(nAngle * 180.0 / 3.1415926535897931), 0f, false, false, true);
+					modMain.Scene.AddHandle((float)(this.point[0].X + Math.Cos(nAngle) * W * (double)HANDLE_POS), this.Height / 2f + 60f, (float)(this.point[0].Y + Math.Sin(nAngle) * W * (double)HANDLE_POS), (float)(nAngle * 180.0 / Math.PI), 0f, false, false, true);
 					break;
 				case 1:
 				case 3:
-					modMain.Scene.AddHandle((float)(this.point[1].X - Math.Cos(nAngle) * W * (double)HANDLE_POS), this.Height / 2f + 60f, (float)(this.point[1].Y - Math.Sin(nAngle) * W * (double)HANDLE_POS), (float)(nAngle * 180.0 / 3.1415926535897931), 0f, false, false, true);
+					modMain.Scene.AddHandle((float)(this.point[1].X - Math.Cos(nAngle) * W * (double)HANDLE_POS), this.Height / 2f + 60f, (float)(this.point[1].Y - Math.Sin(nAngle) * W * (double)HANDLE_POS), (float)(nAngle * 180.0 / Math.PI), 0f, false, false, true);
 					break;
 				}
 			}

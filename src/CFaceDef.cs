@@ -62,21 +62,21 @@ namespace LORDETRA
 		internal void BuildFace(modMain.Point3D[] bv, modMain.Point3D[] tv, bool fHand, bool ShowReflections)
 		{
 			this.AddFiller(ref bv, ref tv);
-			IEnumerator enumerator = null;
+			IEnumerator itemEnumerator = null;
 			try
 			{
-				enumerator = this.Items.GetEnumerator();
-				while (enumerator.MoveNext())
+				itemEnumerator = this.Items.GetEnumerator();
+				while (itemEnumerator.MoveNext())
 				{
-					CItemDef Item = (CItemDef)enumerator.Current;
+					CItemDef Item = (CItemDef)itemEnumerator.Current;
 					Item.BuildFace(bv, tv, fHand, ShowReflections);
 				}
 			}
 			finally
 			{
-				if (enumerator is IDisposable)
+				if (itemEnumerator is IDisposable)
 				{
-					(enumerator as IDisposable).Dispose();
+					(itemEnumerator as IDisposable).Dispose();
 				}
 			}
 		}
