@@ -77,34 +77,34 @@ internal class CWorkTop : CItem
     /// </summary>
     public override RectangleF RubberBand(float X, float Y)
     {
-        float[] array = new float[3]
+        float[] values = new float[3]
         {
             X,
             xNew,
             Points[numPoints - 1].X
         };
-        float left = modFunctions.MinValue(array);
-        array = new float[3]
+        float left = modFunctions.MinValue(values);
+        values = new float[3]
         {
             X,
             xNew,
             Points[numPoints - 1].X
         };
-        float right = modFunctions.MaxValue(array);
-        array = new float[3]
+        float right = modFunctions.MaxValue(values);
+        values = new float[3]
         {
             Y,
             yNew,
             Points[numPoints - 1].Y
         };
-        float top = modFunctions.MinValue(array);
-        array = new float[3]
+        float top = modFunctions.MinValue(values);
+        values = new float[3]
         {
             Y,
             yNew,
             Points[numPoints - 1].Y
         };
-        float bottom = modFunctions.MaxValue(array);
+        float bottom = modFunctions.MaxValue(values);
         xNew = X;
         yNew = Y;
         return new RectangleF(left, top, right - left, bottom - top);
@@ -112,14 +112,12 @@ internal class CWorkTop : CItem
 
     private void DrawGripPoints(Graphics g)
     {
-        float num = 6f * Draw2D.PixelSize();
-        int num2 = 0;
-        int num3 = Information.UBound(PG);
-        for (int i = num2; i <= num3; i++)
+        float size = 6f * Draw2D.PixelSize();
+        for (int i = 0; i <= Information.UBound(PG); i++)
         {
-            float num4 = PG[i].X - num / 2f;
-            float num5 = PG[i].Y - num / 2f;
-            g.FillRectangle(Brushes.Blue, num4, num5, num, num);
+            float left = PG[i].X - size / 2f;
+            float top = PG[i].Y - size / 2f;
+            g.FillRectangle(Brushes.Blue, left, top, size, size);
         }
     }
 
@@ -129,57 +127,55 @@ internal class CWorkTop : CItem
     /// </summary>
     private void AdjustForInsetItems()
     {
-        bool flag = false;
+        bool allInside = false;
         cutOutIndex = 0;
         cutOutPoints = new PointF[1][];
         foreach (CHobSink insetItem in Room.InsetItems)
         {
-            flag = true;
+            allInside = true;
             PointF[] bowlPoints = insetItem.GetBowlPoints();
             // The bowl points are reversed before use so the holes wind the opposite way to the
             // outer outline.
             Array.Reverse(bowlPoints);
-            PointF[] array = bowlPoints;
-            foreach (PointF pointF in array)
+            foreach (PointF pointF in bowlPoints)
             {
                 if (!modFunctions.PtInPolygon(pointF.X, pointF.Y, PF))
                 {
-                    flag = false;
+                    allInside = false;
                 }
             }
 
-            // flag is set true again for each item before its points are tested, so one item that
-            // lies outside does not block the others.
-            if (!flag)
+            // allInside is set true again for each item before its points are tested, so one item
+            // that lies outside does not block the others.
+            if (!allInside)
             {
                 continue;
             }
 
-            int num = 0;
-            int num2 = insetItem.NumberOfBowls - 1;
-            int num3 = num;
-            while (num3 <= num2)
+            int lastBowl = insetItem.NumberOfBowls - 1;
+            int bowl = 0;
+            while (bowl <= lastBowl)
             {
                 // The jagged array grows by one slot per bowl. cutOutIndex ends up as the number
                 // of holes that are actually filled.
                 cutOutPoints = (PointF[][])Utils.CopyArray(cutOutPoints, new PointF[cutOutIndex + 1][]);
-                PointF[] array2 = new PointF[4];
+                PointF[] corners = new PointF[4];
                 float[] r = new float[4];
-                int num4 = 0;
+                int corner = 0;
                 do
                 {
                     // The bowl points are read four per bowl. For example, bowl 1 uses
                     // bowlPoints[4] through bowlPoints[7].
-                    array2[num4] = bowlPoints[num3 * 4 + num4];
-                    r[num4] = insetItem.BorderRadius;
-                    num4++;
+                    corners[corner] = bowlPoints[bowl * 4 + corner];
+                    r[corner] = insetItem.BorderRadius;
+                    corner++;
                 }
-                while (num4 <= 3);
+                while (corner <= 3);
 
                 PointF[] grips = new PointF[4];
-                cutOutPoints[cutOutIndex] = modFillet.FilletPolygon(array2, r, ref grips);
+                cutOutPoints[cutOutIndex] = modFillet.FilletPolygon(corners, r, ref grips);
                 cutOutIndex++;
-                num3++;
+                bowl++;
             }
         }
     }
@@ -189,15 +185,15 @@ internal class CWorkTop : CItem
         PointF pointF = new(X, Y);
         // The radius found here is truncated to a whole number before it is stored. PF is rebuilt
         // and the area redrawn only when the value actually changes.
-        int num2 = modFillet.FindRadius(Points, FilletRadii, mFilletPoint, pointF);
-        if (FilletRadii[mFilletPoint] != num2)
+        int radius = modFillet.FindRadius(Points, FilletRadii, mFilletPoint, pointF);
+        if (FilletRadii[mFilletPoint] != radius)
         {
-            FilletRadii[mFilletPoint] = num2;
+            FilletRadii[mFilletPoint] = radius;
             PF = modFillet.FilletPolygon(Points, FilletRadii, ref PG);
             Draw2D.Regen(BoundingBox());
         }
 
-        return num2;
+        return radius;
     }
 
     public override bool OnMe(float X, float Y, bool BBOnly = false)
@@ -207,9 +203,7 @@ internal class CWorkTop : CItem
 
     public bool OnFilletPoint(float X, float Y)
     {
-        int num = 0;
-        int num2 = Information.UBound(PG);
-        for (int i = num; i <= num2; i++)
+        for (int i = 0; i <= Information.UBound(PG); i++)
         {
             if (modFunctions.WithinDistance(X, Y, PG[i].X, PG[i].Y, SnapMan.Tolerance))
             {
@@ -223,9 +217,7 @@ internal class CWorkTop : CItem
 
     public override bool InRectangle(RectangleF R)
     {
-        int num = 0;
-        int num2 = Information.UBound(PF);
-        for (int i = num; i <= num2; i++)
+        for (int i = 0; i <= Information.UBound(PF); i++)
         {
             if (!R.Contains(PF[i]))
             {
@@ -267,14 +259,12 @@ internal class CWorkTop : CItem
     {
         numPoints = br.ReadInt32();
         Points = new PointF[numPoints - 1 + 1];
-        int num = 0;
-        int num2 = numPoints - 1;
-        int num3 = num;
-        while (num3 <= num2)
+        int i = 0;
+        while (i <= numPoints - 1)
         {
-            Points[num3].X = (float)br.ReadDouble();
-            Points[num3].Y = (float)br.ReadDouble();
-            num3++;
+            Points[i].X = (float)br.ReadDouble();
+            Points[i].Y = (float)br.ReadDouble();
+            i++;
         }
 
         mDatum = br.ReadInt16();
@@ -283,18 +273,16 @@ internal class CWorkTop : CItem
         // files keep zero radii and the current default settings.
         if (modMain.FileFormatVersion >= 8)
         {
-            int num4 = 0;
-            int num5 = numPoints - 1;
-            int num6 = num4;
-            while (num6 <= num5)
+            int j = 0;
+            while (j <= numPoints - 1)
             {
-                FilletRadii[num6] = br.ReadSingle();
-                num6++;
+                FilletRadii[j] = br.ReadSingle();
+                j++;
             }
 
-            int num7 = br.ReadInt16();
+            int defaultsFlag = br.ReadInt16();
             // A stored value of 0 means the default thickness and finish apply.
-            mUseDefaults = num7 == 0;
+            mUseDefaults = defaultsFlag == 0;
             mThickness = br.ReadInt16();
             mFinish = br.ReadFinish();
         }
@@ -318,13 +306,11 @@ internal class CWorkTop : CItem
             CreateWorktop(PF);
         }
 
-        int num = 0;
-        int num2 = cutOutIndex - 1;
-        int num3 = num;
-        while (num3 <= num2)
+        int i = 0;
+        while (i <= cutOutIndex - 1)
         {
-            CreateCutOut(cutOutPoints[num3]);
-            num3++;
+            CreateCutOut(cutOutPoints[i]);
+            i++;
         }
     }
 
@@ -334,76 +320,66 @@ internal class CWorkTop : CItem
     /// </summary>
     private void CreateCutOut(PointF[] polyPoints)
     {
-        int num = Information.UBound(polyPoints);
-        Point3D[] array = new Point3D[num + 1];
-        Point3D[] array2 = new Point3D[num + 1];
-        int num2 = 0;
-        int num3 = num;
-        int num4 = num2;
-        while (num4 <= num3)
+        int last = Information.UBound(polyPoints);
+        Point3D[] top = new Point3D[last + 1];
+        Point3D[] bottom = new Point3D[last + 1];
+        int i = 0;
+        while (i <= last)
         {
-            array2[num4] = modFunctions.SetPoint(polyPoints[num - num4].X, mDatum, polyPoints[num - num4].Y);
-            array[num4] = modFunctions.SetPoint(array2[num4].X, checked((short)(
+            bottom[i] = modFunctions.SetPoint(polyPoints[last - i].X, mDatum, polyPoints[last - i].Y);
+            top[i] = modFunctions.SetPoint(bottom[i].X, checked((short)(
                 Thickness + mDatum)),
-                array2[num4].Z);
-            num4++;
+                bottom[i].Z);
+            i++;
         }
 
-        int num5 = 0;
-        int num6 = num;
-        num4 = num5;
-        while (num4 <= num6)
+        i = 0;
+        while (i <= last)
         {
-            int num7 = num4 == num ? 0 : num4 + 1;
-            CPolygon item = new(array2[num4], array2[num7], array[num7],
-                array[num4]);
+            int next = i == last ? 0 : i + 1;
+            CPolygon item = new(bottom[i], bottom[next], top[next],
+                top[i]);
             item.SetFinish(Finish, true, true);
             item.Flags = 36;
             Scene.AddFace(item, true);
 
-            num4++;
+            i++;
         }
     }
 
     private void CreateWorktop(PointF[] polyPoints, PointF[][] cutOutPoints = null)
     {
-        int num = Information.UBound(polyPoints);
-        Point3D[] array = new Point3D[num + 1];
-        Point3D[] array2 = new Point3D[num + 1];
+        int last = Information.UBound(polyPoints);
+        Point3D[] top = new Point3D[last + 1];
+        Point3D[] bottom = new Point3D[last + 1];
         CPolygon cPolygon = new();
-        int num2 = 0;
-        int num3 = num;
-        int num4;
-        for (int i = num2; i <= num3; i++)
+        int j;
+        for (int i = 0; i <= last; i++)
         {
             // The plan points are read in reverse order. Plan Y becomes 3D Z, and the height axis
             // Y is set to mDatum for the underside or Datum+Thickness for the top.
-            array2[i] = modFunctions.SetPoint(polyPoints[num - i].X, mDatum, polyPoints[num - i].Y);
-            array[i] = modFunctions.SetPoint(array2[i].X, checked((short)(
+            bottom[i] = modFunctions.SetPoint(polyPoints[last - i].X, mDatum, polyPoints[last - i].Y);
+            top[i] = modFunctions.SetPoint(bottom[i].X, checked((short)(
                 Thickness + mDatum)),
-                array2[i].Z);
-            cPolygon.AddPointV(array[i]);
+                bottom[i].Z);
+            cPolygon.AddPointV(top[i]);
         }
 
         if (cutOutPoints != null)
         {
-            int num5 = 0;
-            int num6 = Information.UBound(cutOutPoints);
-            for (int i = num5; i <= num6; i++)
+            for (int i = 0; i <= Information.UBound(cutOutPoints); i++)
             {
-                int num7 = Information.UBound(cutOutPoints[i]);
-                Point3D[] array3 = new Point3D[num7 + 1];
-                int num8 = 0;
-                int num9 = num7;
-                num4 = num8;
-                while (num4 <= num9)
+                int lastHolePoint = Information.UBound(cutOutPoints[i]);
+                Point3D[] holePoints = new Point3D[lastHolePoint + 1];
+                j = 0;
+                while (j <= lastHolePoint)
                 {
-                    array3[num4] = modFunctions.SetPoint(cutOutPoints[i][num4].X, array[0].Y,
-                        cutOutPoints[i][num4].Y);
-                    num4++;
+                    holePoints[j] = modFunctions.SetPoint(cutOutPoints[i][j].X, top[0].Y,
+                        cutOutPoints[i][j].Y);
+                    j++;
                 }
 
-                cPolygon.AddCutOut(array3);
+                cPolygon.AddCutOut(holePoints);
             }
         }
 
@@ -417,30 +393,26 @@ internal class CWorkTop : CItem
         cPolygon = new CPolygon();
         // The underside adds its points in the opposite order to the top face, so it faces the
         // other way, matching Direction = -1.
-        for (int i = num; i >= 0; i += -1)
+        for (int i = last; i >= 0; i += -1)
         {
-            cPolygon.AddPointV(array2[i]);
+            cPolygon.AddPointV(bottom[i]);
         }
 
         if (cutOutPoints != null)
         {
-            int num10 = 0;
-            int num11 = Information.UBound(cutOutPoints);
-            for (int i = num10; i <= num11; i++)
+            for (int i = 0; i <= Information.UBound(cutOutPoints); i++)
             {
-                int num12 = Information.UBound(cutOutPoints[i]);
-                Point3D[] array3 = new Point3D[num12 + 1];
-                int num13 = 0;
-                int num14 = num12;
-                num4 = num13;
-                while (num4 <= num14)
+                int lastHolePoint = Information.UBound(cutOutPoints[i]);
+                Point3D[] holePoints = new Point3D[lastHolePoint + 1];
+                j = 0;
+                while (j <= lastHolePoint)
                 {
-                    array3[num4] = modFunctions.SetPoint(cutOutPoints[i][num4].X, array2[0].Y,
-                        cutOutPoints[i][num4].Y);
-                    num4++;
+                    holePoints[j] = modFunctions.SetPoint(cutOutPoints[i][j].X, bottom[0].Y,
+                        cutOutPoints[i][j].Y);
+                    j++;
                 }
 
-                cPolygon.AddCutOut(array3);
+                cPolygon.AddCutOut(holePoints);
             }
         }
 
@@ -451,21 +423,19 @@ internal class CWorkTop : CItem
         cPolygon.Direction = -1;
         Scene.AddFace(cPolygon, true);
         cPolygon = null;
-        int num15 = 0;
-        int num16 = num;
-        num4 = num15;
-        // Each side face joins edge i to i+1 and wraps from the last point to point 0, closing the
+        j = 0;
+        // Each side face joins edge j to j+1 and wraps from the last point to point 0, closing the
         // band of edge faces.
-        while (num4 <= num16)
+        while (j <= last)
         {
-            int num17 = num4 == num ? 0 : num4 + 1;
-            cPolygon = new CPolygon(array2[num4], array2[num17], array[num17],
-                array[num4]);
+            int next = j == last ? 0 : j + 1;
+            cPolygon = new CPolygon(bottom[j], bottom[next], top[next],
+                top[j]);
             cPolygon.SetFinish(Finish, true, true);
             cPolygon.Flags = 36;
             Scene.AddFace(cPolygon, true);
             cPolygon = null;
-            num4++;
+            j++;
         }
     }
 
@@ -479,10 +449,10 @@ internal class CWorkTop : CItem
 
         if (numPoints > 1)
         {
-            double num = modFunctions.FindAngle(X, Y, Points[numPoints - 1].X, Points[numPoints - 1].Y);
+            double angle = modFunctions.FindAngle(X, Y, Points[numPoints - 1].X, Points[numPoints - 1].Y);
             // A new point that would turn straight back along the previous edge (an angle
             // difference of about pi) is refused. Such a point would fold the outline onto itself.
-            if (Math.Abs(Math.Abs(num - ax) - Math.PI) < 0.001)
+            if (Math.Abs(Math.Abs(angle - ax) - Math.PI) < 0.001)
             {
                 return false;
             }
@@ -519,8 +489,8 @@ internal class CWorkTop : CItem
 
             // A last click placed back on the first point closes the shape. That duplicate corner
             // is dropped so the outline keeps no zero-length edge.
-            int num = numPoints - 1;
-            if (Points[num].X == Points[0].X & (Points[num].Y == Points[0].Y))
+            int last = numPoints - 1;
+            if (Points[last].X == Points[0].X & (Points[last].Y == Points[0].Y))
             {
                 numPoints--;
                 Points = (PointF[])Utils.CopyArray(
@@ -551,27 +521,25 @@ internal class CWorkTop : CItem
     /// </summary>
     private double Area()
     {
-        int num = 0;
-        int num2 = numPoints - 1;
         double result = 0.0;
-        for (int i = num; i <= num2; i++)
+        for (int i = 0; i <= numPoints - 1; i++)
         {
             double x = Points[i].X;
             double y = Points[i].Y;
-            double num3;
-            double num4;
+            double nextX;
+            double nextY;
             if (i == numPoints - 1)
             {
-                num3 = Points[0].X;
-                num4 = Points[0].Y;
+                nextX = Points[0].X;
+                nextY = Points[0].Y;
             }
             else
             {
-                num3 = Points[i + 1].X;
-                num4 = Points[i + 1].Y;
+                nextX = Points[i + 1].X;
+                nextY = Points[i + 1].Y;
             }
 
-            result = result + (x + num3) * (y - num4);
+            result = result + (x + nextX) * (y - nextY);
         }
 
         result /= 2.0;
@@ -585,7 +553,7 @@ internal class CWorkTop : CItem
     /// </summary>
     private float TextureRotation()
     {
-        float num = 0f;
+        float longest = 0f;
         float result = 0f;
         string textureFile = Finish.Texture;
         if (Operators.CompareString(textureFile, "\\ash", false) != 0
@@ -599,15 +567,13 @@ internal class CWorkTop : CItem
             return 0f;
         }
 
-        int num2 = 0;
-        int num3 = numPoints - 1;
-        for (int i = num2; i <= num3; i++)
+        for (int i = 0; i <= numPoints - 1; i++)
         {
             int index = i == numPoints - 1 ? 0 : i + 1;
-            float num4 = modFunctions.Distance(Points[i], Points[index]);
-            if (num4 > num)
+            float length = modFunctions.Distance(Points[i], Points[index]);
+            if (length > longest)
             {
-                num = num4;
+                longest = length;
                 result = (float)(Math.PI / 2.0 -
                                  modFunctions.FindAngle(Points[i].X, Points[i].Y, Points[index].X, Points[index].Y));
             }
