@@ -210,8 +210,7 @@ namespace LORDETRA
         {
             get
             {
-                string argstr = this.mU.UserCode;
-                string UserCodeRet = Microsoft.VisualBasic.Strings.Trim(argstr);
+                string UserCodeRet = Microsoft.VisualBasic.Strings.Trim(this.mU.UserCode);
                 return UserCodeRet;
             }
         }
@@ -220,8 +219,7 @@ namespace LORDETRA
         {
             get
             {
-                string argstr = this.mU.Description;
-                string DescriptionRet = Microsoft.VisualBasic.Strings.Trim(argstr);
+                string DescriptionRet = Microsoft.VisualBasic.Strings.Trim(this.mU.Description);
                 return DescriptionRet;
             }
         }
@@ -297,8 +295,7 @@ namespace LORDETRA
         {
             get
             {
-                string argstr = this.mU.Code;
-                string CodeRet = Microsoft.VisualBasic.Strings.Trim(argstr);
+                string CodeRet = Microsoft.VisualBasic.Strings.Trim(this.mU.Code);
                 return CodeRet;
             }
         }
@@ -495,13 +492,13 @@ namespace LORDETRA
                 this.Y -= this.mU.OverallDepth() / 2f;
             }
             this.mDatum = br.ReadInt16();
-            double o1 = br.ReadDouble();
+            double angle = br.ReadDouble();
             // This 32-bit value is read only to keep the stream position; nothing uses it.
             br.ReadInt32();
             // Resize must run before Rotate so the outline exists at angle zero before the saved
             // angle is put on it.
             this.Resize();
-            this.Rotate(o1);
+            this.Rotate(angle);
         }
 
         private void GetSinkPoints()
@@ -514,8 +511,8 @@ namespace LORDETRA
             // back; second bowls use this, less GAP for the two-bowl-with-drainer form.
             depD = this.mU.Depth - 160f;
             this.nBowls = 1;
-            string localExpression = newU.ToUpper();
-            if (localExpression == "1000 SL" || localExpression == "1000 SR")
+            string upperCode = newU.ToUpper();
+            if (upperCode == "1000 SL" || upperCode == "1000 SR")
             {
                 // A code ending in R puts the bowl on the right and the drainer at the left edge.
                 this.mfHand = Microsoft.VisualBasic.Strings.Right(newU, 1).ToUpper() == "R";
@@ -537,7 +534,7 @@ namespace LORDETRA
                     drainX = bowlX + bowlW + GAP;
                 }
             }
-            else if (localExpression == "1000 SBL" || localExpression == "1000 SBR")
+            else if (upperCode == "1000 SBL" || upperCode == "1000 SBR")
             {
                 this.mfHand = Microsoft.VisualBasic.Strings.Right(newU, 1).ToUpper() == "R";
                 this.nBowls = 2;
@@ -561,14 +558,14 @@ namespace LORDETRA
                     drainX = bowl2X + bowl2W + GAP;
                 }
             }
-            else if (localExpression == "S1B")
+            else if (upperCode == "S1B")
             {
                 bowlW = this.mU.Width - 20f - 100f;
                 bowlX = 60;
                 this.nBowls = 1;
                 this.mfDrainer = false;
             }
-            else if (localExpression == "S2B")
+            else if (upperCode == "S2B")
             {
                 bowlW = (this.mU.Width - 20f - 150f) / 2f;
                 bowl2W = bowlW;
@@ -577,7 +574,7 @@ namespace LORDETRA
                 this.nBowls = 2;
                 this.mfDrainer = false;
             }
-            else if (localExpression == "S2BDL" || localExpression == "S2BDR")
+            else if (upperCode == "S2BDL" || upperCode == "S2BDR")
             {
                 // Here the hand is true for a code ending in L, unlike the SL/SR and SBL/SBR
                 // forms, and puts the drainer at the left.
@@ -695,8 +692,8 @@ namespace LORDETRA
             }
 
             // Create bowl points
-            string localExpression = newU.ToUpper();
-            if (localExpression == "SRBDL" || localExpression == "SRBDR")
+            string upperCode = newU.ToUpper();
+            if (upperCode == "SRBDL" || upperCode == "SRBDR")
             {
                 this.nBowls = 2;
                 this.dlPoints = new PointF[6];
@@ -715,7 +712,7 @@ namespace LORDETRA
                 this.dlPoints[5].X = xDR + 360 - 25;
                 this.dlPoints[5].Y = this.dlPoints[4].Y;
             }
-            else if (localExpression == "SRB")
+            else if (upperCode == "SRB")
             {
                 this.nBowls = 1;
             }
