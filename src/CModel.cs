@@ -371,8 +371,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				bool result = mSelected;
-				return result;
+				return mSelected;
 			}
 			set
 			{
@@ -384,8 +383,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				short result = mDatum;
-				return result;
+				return mDatum;
 			}
 			set
 			{
@@ -432,8 +430,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				double result = unitOrientation;
-				return result;
+				return unitOrientation;
 			}
 		}
 
@@ -520,8 +517,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				float result = mOldPrice;
-				return result;
+				return mOldPrice;
 			}
 			set
 			{
@@ -533,8 +529,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				float result = X;
-				return result;
+				return X;
 			}
 		}
 
@@ -542,8 +537,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				float result = Y;
-				return result;
+				return Y;
 			}
 		}
 
@@ -564,8 +558,7 @@ namespace LORDETRA
 				// plus a fixed 120. For Chair, it is half the height. For StoolB, it is 680/800 of
 				// the height, so an 800 high stool gives datum + 680. Everything else uses the
 				// full height.
-				int num = (!(Strings.InStr(Code, "SHOWER ", CompareMethod.Text) > 0)) ? ((string.Compare(Code, "Chair", true) != 0) ? ((string.Compare(Code, "StoolB", true) != 0) ? (mDatum + mU.Height) : (mDatum + (int)Math.Round((double)(int)mU.Height * 680.0 / 800.0))) : (mDatum + (int)Math.Round((double)mU.Height / 2.0))) : (mDatum + 120);
-				int result = num;
+				int result = (!(Strings.InStr(Code, "SHOWER ", CompareMethod.Text) > 0)) ? ((string.Compare(Code, "Chair", true) != 0) ? ((string.Compare(Code, "StoolB", true) != 0) ? (mDatum + mU.Height) : (mDatum + (int)Math.Round((double)(int)mU.Height * 680.0 / 800.0))) : (mDatum + (int)Math.Round((double)mU.Height / 2.0))) : (mDatum + 120);
 				return result;
 			}
 		}
@@ -574,8 +567,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				bool result = mfGlazed;
-				return result;
+				return mfGlazed;
 			}
 		}
 
@@ -784,8 +776,7 @@ namespace LORDETRA
 			{
 				int cnt = Information.UBound(iP);
 				PointF[] posP = new PointF[cnt + 1];
-				int loopTo = cnt;
-				for (int i = 0; i <= loopTo; i++)
+				for (int i = 0; i <= cnt; i++)
 				{
 					posP[i].X = iP[i].X + X;
 					posP[i].Y = iP[i].Y + Y;
@@ -901,15 +892,15 @@ namespace LORDETRA
 						P[3] = modFunctions.SetPoint((float)mU.Depth / 2f, BottomEdge, (float)mU.Width / 2f - (float)mU.Width * 0.1f);
 					}
 					int loopTo = Information.UBound(P);
-					for (int i3 = 0; i3 <= loopTo; i3++)
+					for (int i = 0; i <= loopTo; i++)
 					{
 						// Side points are made in a frame turned 90 degrees from the unit's. They
 						// are rotated by 90 plus the unit angle, then moved to the unit's position
 						// and datum.
-						modFunctions.Rotate3D(ref P[i3], 90.0 + unitOrientation);
-						P[i3].X += X;
-						P[i3].Y += mDatum;
-						P[i3].Z += Y;
+						modFunctions.Rotate3D(ref P[i], 90.0 + unitOrientation);
+						P[i].X += X;
+						P[i].Y += mDatum;
+						P[i].Z += Y;
 					}
 					CPolygon Face = new CPolygon(P[0], P[1], P[2], P[3]);
 					Face.Graphic = mU.Face1;
@@ -981,24 +972,24 @@ namespace LORDETRA
 					{
 						Sign = 1;
 					}
-					modMain.Point3D handle2;
+					modMain.Point3D handle;
 					double Spin;
 					if ((mOptionFlags & 1) > 0)
 					{
 						// On the flipped hinge, a curved panel's handle sits a quarter width off
 						// centre and is spun 45 degrees. Otherwise it is at the half-width edge
 						// with no spin.
-						handle2 = modFunctions.SetPoint((float)(short)(-mU.Depth) / 2f + 50f, (float)mDatum + (float)mU.Height / 2f, (float)(short)((int)(short)(-Sign) * mU.Width) * 0.25f);
+						handle = modFunctions.SetPoint((float)(short)(-mU.Depth) / 2f + 50f, (float)mDatum + (float)mU.Height / 2f, (float)(short)((int)(short)(-Sign) * mU.Width) * 0.25f);
 						Spin = Sign * 45;
 					}
 					else
 					{
-						handle2 = modFunctions.SetPoint((float)mU.Depth / 2f - 50f, (float)mDatum + (float)mU.Height / 2f, (float)(short)(Sign * mU.Width) / 2f);
+						handle = modFunctions.SetPoint((float)mU.Depth / 2f - 50f, (float)mDatum + (float)mU.Height / 2f, (float)(short)(Sign * mU.Width) / 2f);
 						Spin = 0.0;
 					}
-					modFunctions.Rotate3D(ref handle2, unitOrientation - 90.0);
-					modMain.Scene.AddHandle(X + handle2.X, handle2.Y, Y + handle2.Z, (float)unitOrientation + (float)Spin + 90f);
-					modMain.Scene.AddHandle(X + handle2.X, handle2.Y, Y + handle2.Z, (float)unitOrientation + (float)Spin - 90f);
+					modFunctions.Rotate3D(ref handle, unitOrientation - 90.0);
+					modMain.Scene.AddHandle(X + handle.X, handle.Y, Y + handle.Z, (float)unitOrientation + (float)Spin + 90f);
+					modMain.Scene.AddHandle(X + handle.X, handle.Y, Y + handle.Z, (float)unitOrientation + (float)Spin - 90f);
 					modMain.Point3D[] BasePts2 = new modMain.Point3D[4];
 					modMain.Point3D[] TopPts2 = new modMain.Point3D[4];
 					float Width2 = 50f;
@@ -1021,18 +1012,18 @@ namespace LORDETRA
 						yRef = Y - (float)(short)(Sign * mU.Width) / 2f + Depth2;
 						Spin = Sign * 70;
 					}
-					int i2 = 0;
+					int i = 0;
 					do
 					{
-						modFunctions.Rotate3D(ref BasePts2[i2], Spin);
-						BasePts2[i2].X += xRef;
-						BasePts2[i2].Z += yRef;
-						modFunctions.Rotate3D(ref BasePts2[i2], unitOrientation - 90.0, X, Y);
-						TopPts2[i2] = BasePts2[i2];
-						TopPts2[i2].Y = (int)mDatum + (int)mU.Height;
-						i2++;
+						modFunctions.Rotate3D(ref BasePts2[i], Spin);
+						BasePts2[i].X += xRef;
+						BasePts2[i].Z += yRef;
+						modFunctions.Rotate3D(ref BasePts2[i], unitOrientation - 90.0, X, Y);
+						TopPts2[i] = BasePts2[i];
+						TopPts2[i].Y = (int)mDatum + (int)mU.Height;
+						i++;
 					}
-					while (i2 <= 3);
+					while (i <= 3);
 					CUnit v = new CUnit();
 					v.AddObjectPlain(BasePts2, TopPts2, true, true, false, true, modMain.colType.colSTEEL);
 				}
@@ -1409,10 +1400,9 @@ namespace LORDETRA
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
 					// Any parse or draw failure is shown to the user instead of being thrown. Note
 					// that glEnd may not have run in that case.
-					Interaction.MsgBox(ex2.ToString());
+					Interaction.MsgBox(ex.ToString());
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -1897,9 +1887,9 @@ namespace LORDETRA
 					int loopTo = Information.UBound(Pts);
 					for (int i = 0; i <= loopTo; i++)
 					{
-						bool option1 = false;
-						bool option2 = false;
-						modMain.SnapMan.AddPoint(Pts[i].X, Pts[i].Y, ref option1, ref option2);
+						bool fPriority = false;
+						bool fWall = false;
+						modMain.SnapMan.AddPoint(Pts[i].X, Pts[i].Y, ref fPriority, ref fWall);
 					}
 				}
 			}
