@@ -310,20 +310,20 @@ namespace LORDETRA
         /// <summary>
         /// This method changes the inside points
         /// </summary>
-        public void setInsidePoints(int num, double inpX, double inpY)
+        public void setInsidePoints(int index, double inpX, double inpY)
         {
-            // num must be 0 or 1, or the array index throws.
-            insidePoints[num].X = (float)inpX;
-            insidePoints[num].Y = (float)inpY;
+            // index must be 0 or 1, or the array index throws.
+            insidePoints[index].X = (float)inpX;
+            insidePoints[index].Y = (float)inpY;
         }
 
         /// <summary>
         /// This method changes the outside points
         /// </summary>
-        public void setOutsidePoints(int num, double inpX, double inpY)
+        public void setOutsidePoints(int index, double inpX, double inpY)
         {
-            outsidePoints[num].X = (float)inpX;
-            outsidePoints[num].Y = (float)inpY;
+            outsidePoints[index].X = (float)inpX;
+            outsidePoints[index].Y = (float)inpY;
         }
 
         /// <summary>
