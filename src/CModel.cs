@@ -89,7 +89,7 @@ namespace LORDETRA
 			{
 				// A hinge can be flipped only when there are two shower positions to choose
 				// between, or for codes starting with "PANEL G".
-				return (((int)mU.ShowerOptions() > 1) || Code.StartsWith("PANEL G"));
+				return ((mU.ShowerOptions() > 1) || Code.StartsWith("PANEL G"));
 			}
 		}
 
@@ -105,14 +105,13 @@ namespace LORDETRA
 		{
 			get
 			{
-				bool result = ((mOptionFlags & 4) > 0);
-				return result;
+				return ((mOptionFlags & ofLIGHT) > 0);
 			}
 			set
 			{
 				if (value)
 				{
-					mOptionFlags |= 4;
+					mOptionFlags |= ofLIGHT;
 				}
 				else
 				{
@@ -136,7 +135,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				return ((mU.Flags & 2) > 0);
+				return ((mU.Flags & modUnit.ufWALLU) > 0);
 			}
 		}
 
@@ -256,7 +255,7 @@ namespace LORDETRA
 				}
 				// ShowerPos has two slots, one per hinge side. The loop reads ShowerOptions()
 				// lines, so that value must not exceed 2.
-				int loopTo = (int)mU.ShowerOptions() - 1;
+				int loopTo = mU.ShowerOptions() - 1;
 				for (int iVal = 0; iVal <= loopTo; iVal++)
 				{
 					parts = Strings.Split(file.ReadLine(), " ", 4, CompareMethod.Text);
@@ -330,8 +329,7 @@ namespace LORDETRA
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception e = ex;
-				modMain.ReportFileReadError(File, e.Message);
+				modMain.ReportFileReadError(File, ex.Message);
 				ProjectData.ClearProjectError();
 			}
 			finally
@@ -396,8 +394,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				int result = mU.Flags;
-				return result;
+				return mU.Flags;
 			}
 		}
 
@@ -405,8 +402,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				modUnit.TUnit result = mU;
-				return result;
+				return mU;
 			}
 		}
 
@@ -450,8 +446,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				string result = Strings.Trim(mU.Code);
-				return result;
+				return Strings.Trim(mU.Code);
 			}
 		}
 
@@ -459,8 +454,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				string result = Strings.Trim(mU.UserCode);
-				return result;
+				return Strings.Trim(mU.UserCode);
 			}
 		}
 
@@ -468,8 +462,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				string result = Strings.Trim(mU.Description);
-				return result;
+				return Strings.Trim(mU.Description);
 			}
 		}
 
@@ -477,8 +470,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				short result = mU.Width;
-				return result;
+				return mU.Width;
 			}
 		}
 
@@ -486,8 +478,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				short result = mU.Depth;
-				return result;
+				return mU.Depth;
 			}
 		}
 
@@ -495,8 +486,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				short result = mU.Height;
-				return result;
+				return mU.Height;
 			}
 		}
 
@@ -504,8 +494,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				float result = mU.Price;
-				return result;
+				return mU.Price;
 			}
 			set
 			{
@@ -545,8 +534,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				string result = mU.Face1;
-				return result;
+				return mU.Face1;
 			}
 		}
 
@@ -558,8 +546,7 @@ namespace LORDETRA
 				// plus a fixed 120. For Chair, it is half the height. For StoolB, it is 680/800 of
 				// the height, so an 800 high stool gives datum + 680. Everything else uses the
 				// full height.
-				int result = (!(Strings.InStr(Code, "SHOWER ", CompareMethod.Text) > 0)) ? ((string.Compare(Code, "Chair", true) != 0) ? ((string.Compare(Code, "StoolB", true) != 0) ? (mDatum + mU.Height) : (mDatum + (int)Math.Round((double)(int)mU.Height * 680.0 / 800.0))) : (mDatum + (int)Math.Round((double)mU.Height / 2.0))) : (mDatum + 120);
-				return result;
+				return (!(Strings.InStr(Code, "SHOWER ", CompareMethod.Text) > 0)) ? ((string.Compare(Code, "Chair", true) != 0) ? ((string.Compare(Code, "StoolB", true) != 0) ? (mDatum + mU.Height) : (mDatum + (int)Math.Round((double)(int)mU.Height * 680.0 / 800.0))) : (mDatum + (int)Math.Round((double)mU.Height / 2.0))) : (mDatum + 120);
 			}
 		}
 
@@ -575,7 +562,7 @@ namespace LORDETRA
 		{
 			get
 			{
-				return (mU.Flags & 1) > 0;
+				return (mU.Flags & modUnit.ufBASEU) > 0;
 			}
 		}
 
@@ -591,7 +578,7 @@ namespace LORDETRA
 				{
 					return true;
 				}
-				return (mU.Flags & 0x100) > 0;
+				return (mU.Flags & modUnit.ufWORKTOP_LEVEL) > 0;
 			}
 		}
 
@@ -812,12 +799,12 @@ namespace LORDETRA
 			LoadShowerHead();
 			LoadTaps();
 			Gl.glPushMatrix();
-			// SetGLScale applies the translate, rotate and scale. GL_NORMALIZE (2977) is enabled
+			// SetGLScale applies the translate, rotate and scale. GL_NORMALIZE is enabled
 			// only while scaled, because non-uniform scaling distorts normals.
 			bool useScale = SetGLScale();
 			if (useScale)
 			{
-				Gl.glEnable(2977);
+				Gl.glEnable(Gl.GL_NORMALIZE);
 			}
 			string File3D = this.File3D();
 			// Paths containing \OBJ\ are loaded as .obj with the \OBJ folder removed from the
@@ -832,7 +819,7 @@ namespace LORDETRA
 			}
 			if (useScale)
 			{
-				Gl.glDisable(2977);
+				Gl.glDisable(Gl.GL_NORMALIZE);
 			}
 			// The mask is drawn with colour writes switched off, so it only fills depth. It must
 			// stay inside the pushed matrix so it lines up with the model.
@@ -870,7 +857,7 @@ namespace LORDETRA
 		{
 			checked
 			{
-				bool fCompany = (mU.Flags & 0x800000) > 0;
+				bool fCompany = (mU.Flags & modUnit.ufOVERRIDE_FINISH) > 0;
 				string code = mU.Code;
 				if (string.Compare(code, "BATH 15 DL", true) == 0 || string.Compare(code, "BATH 17 DL", true) == 0 || string.Compare(code, "BATH 15 DR", true) == 0 || string.Compare(code, "BATH 17 DR", true) == 0)
 				{
@@ -922,7 +909,7 @@ namespace LORDETRA
 				else if (string.Compare(code, "PANEL GS", true) == 0 || string.Compare(code, "PANEL GDS", true) == 0)
 				{
 					modMain.Point3D handle;
-					if ((mOptionFlags & 1) > 0)
+					if ((mOptionFlags & ofHAND) > 0)
 					{
 						handle = modFunctions.SetPoint(X + (float)(int)mU.Depth / 2f - 50f, (float)mDatum + (float)mU.Height / 2f, Y);
 					}
@@ -946,7 +933,7 @@ namespace LORDETRA
 						int i = 0;
 						do
 						{
-							if ((mOptionFlags & 1) > 0)
+							if ((mOptionFlags & ofHAND) > 0)
 							{
 								BasePts[i].X += X - (float)(int)mU.Depth / 2f;
 							}
@@ -974,7 +961,7 @@ namespace LORDETRA
 					}
 					modMain.Point3D handle;
 					double Spin;
-					if ((mOptionFlags & 1) > 0)
+					if ((mOptionFlags & ofHAND) > 0)
 					{
 						// On the flipped hinge, a curved panel's handle sits a quarter width off
 						// centre and is spun 45 degrees. Otherwise it is at the half-width edge
@@ -1000,7 +987,7 @@ namespace LORDETRA
 					BasePts2[3] = modFunctions.SetPoint(Width2, mDatum, 0f);
 					float xRef;
 					float yRef;
-					if ((mOptionFlags & 1) > 0)
+					if ((mOptionFlags & ofHAND) > 0)
 					{
 						xRef = X + (float)(int)mU.Depth / 2f - Width2;
 						yRef = Y + (float)(short)(Sign * mU.Width) / 2f - Depth2 / 2f;
@@ -1032,7 +1019,7 @@ namespace LORDETRA
 
 		private void SetGLColour(int Layer)
 		{
-			bool fCompany = (mU.Flags & 0x800000) > 0;
+			bool fCompany = (mU.Flags & modUnit.ufOVERRIDE_FINISH) > 0;
 			int colOut = 0;
 			switch (Layer)
 			{
@@ -1291,18 +1278,18 @@ namespace LORDETRA
 					}
 					else if (string.Compare(Code, "Lamp", true) == 0)
 					{
-						// Back-face culling (2884) is switched off for these models. It is
+						// Back-face culling is switched off for these models. It is
 						// switched back on after drawing, even when UseColor is false.
-						Gl.glDisable(2884);
+						Gl.glDisable(Gl.GL_CULL_FACE);
 						untex = true;
 					}
 					else if (string.Compare(Code, "Kettle", true) == 0)
 					{
-						Gl.glDisable(2884);
+						Gl.glDisable(Gl.GL_CULL_FACE);
 						SwitchColour(Information.RGB(122, 242, 246));
 						Gl.glPushMatrix();
 						Gl.glTranslatef((float)(short)(-mWidth) * 0.8f, (float)mDepth * 0.1f, 0f);
-						Gl.glBegin(7);
+						Gl.glBegin(Gl.GL_QUADS);
 						Gl.glVertex3f((float)mWidth * 0.5f, 0f, (float)mHeight * 0.8f);
 						Gl.glVertex3f((float)mWidth * 0.5f, 0f, 0f);
 						Gl.glVertex3f(0f, 0f, 0f);
@@ -1314,7 +1301,7 @@ namespace LORDETRA
 					{
 						if (newColour == -1)
 						{
-							bool fFinish = (mU.Flags & 0x800000) > 0;
+							bool fFinish = (mU.Flags & modUnit.ufOVERRIDE_FINISH) > 0;
 							newColour = ((!fFinish) ? (string.Compare(mU.Code, "Bear", true) == 0 ? modMain.cMan.get_Colour(modMain.colType.colBEAR) : ((string.Compare(mU.Code, "DoubleBed", true) == 0 | string.Compare(mU.Code, "SingleBed", true) == 0) ? modMain.cMan.get_Colour(modMain.colType.colBED) : ((string.Compare(mU.Code, "Curtains", true) == 0) ? modMain.cMan.get_Colour(modMain.colType.colCURTAINS) : ((string.Compare(mU.Code, "Vase", true) == 0) ? modMain.cMan.get_Colour(modMain.colType.colGLASS) : ((string.Compare(mU.Code, "Towel", true) == 0) ? modMain.cMan.get_Colour(modMain.colType.colWHITE) : ((!mU.Code.StartsWith("SHead")) ? modMain.cMan.get_Colour(modMain.colType.colAPP) : modMain.cMan.get_Colour(modMain.colType.colOVEN))))))) : mU.Finish.Colour);
 						}
 						SwitchColour(newColour);
@@ -1324,7 +1311,7 @@ namespace LORDETRA
 					// handled like an untextured model.
 					if (UseColor && !(string.Compare(mU.Face1, "", true) == 0))
 					{
-						Gl.glEnable(3553);
+						Gl.glEnable(Gl.GL_TEXTURE_2D);
 						SwitchColour(modMain.cMan.get_Colour(modMain.colType.colWHITE));
 						untex = true;
 					}
@@ -1334,7 +1321,7 @@ namespace LORDETRA
 					{
 						// Each group is drawn as one triangle batch, so faces are assumed to be
 						// triangles.
-						Gl.glBegin(4);
+						Gl.glBegin(Gl.GL_TRIANGLES);
 						foreach (LORDETRA.ObjReader.IObjItem item in group.Items)
 						{
 							if (item is LORDETRA.ObjReader.ObjFace)
@@ -1383,18 +1370,18 @@ namespace LORDETRA
 							else if (item is LORDETRA.ObjReader.ObjMaterial & UseColor)
 							{
 								currentMat = (LORDETRA.ObjReader.ObjMaterial)item;
-								Gl.glMaterialfv(1028, 4608, ref currentMat.Ambient[0]);
-								Gl.glMaterialfv(1028, 4609, ref currentMat.Diffuse[0]);
-								Gl.glMaterialfv(1028, 4610, ref currentMat.Specular[0]);
+								Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_AMBIENT, ref currentMat.Ambient[0]);
+								Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_DIFFUSE, ref currentMat.Diffuse[0]);
+								Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_SPECULAR, ref currentMat.Specular[0]);
 							}
 						}
 						Gl.glEnd();
 					}
 					if (UseColor)
 					{
-						Gl.glDisable(3553);
+						Gl.glDisable(Gl.GL_TEXTURE_2D);
 					}
-					Gl.glEnable(2884);
+					Gl.glEnable(Gl.GL_CULL_FACE);
 					reader = null;
 				}
 				catch (Exception ex)
@@ -1490,11 +1477,11 @@ namespace LORDETRA
 			{
 				if (nVerts == 3)
 				{
-					Gl.glBegin(4);
+					Gl.glBegin(Gl.GL_TRIANGLES);
 				}
 				else
 				{
-					Gl.glBegin(7);
+					Gl.glBegin(Gl.GL_QUADS);
 				}
 				int i = 0;
 				int loopTo = nFaces - 1;
@@ -1519,7 +1506,7 @@ namespace LORDETRA
 		{
 			checked
 			{
-				if ((int)mU.TapOptions() != 0 && (int)mU.TapOption != 0)
+				if (mU.TapOptions() != 0 && mU.TapOption != 0)
 				{
 					string strModel = GetTapModel();
 					if (strModel.Length > 0)
@@ -1588,12 +1575,12 @@ namespace LORDETRA
 		{
 			checked
 			{
-				if ((int)mU.ShowerOptions() != 0 && (int)mU.ShowerOption != 0)
+				if (mU.ShowerOptions() != 0 && mU.ShowerOption != 0)
 				{
 					int iVal = 0;
 					// Hinge bit 1 selects the second shower position, read as the second shower
 					// line in Plans.def.
-					if ((mOptionFlags & 1) > 0)
+					if ((mOptionFlags & ofHAND) > 0)
 					{
 						iVal = 1;
 					}
@@ -1682,17 +1669,17 @@ namespace LORDETRA
 		{
 			if (FlipHinge)
 			{
-				if ((mOptionFlags & 1) > 0)
+				if ((mOptionFlags & ofHAND) > 0)
 				{
 					mOptionFlags &= -2;
 				}
 				else
 				{
-					mOptionFlags |= 1;
+					mOptionFlags |= ofHAND;
 				}
 				// The shower outline is rebuilt in local space for the new hinge side and then
 				// rotated by the current angle to match the rest of the geometry.
-				if ((int)mU.ShowerOptions() > 0)
+				if (mU.ShowerOptions() > 0)
 				{
 					GetShowerHeadPoints();
 					modFunctions.Rotate2D(ref PolyShower.P, unitOrientation);
@@ -1705,18 +1692,18 @@ namespace LORDETRA
 		{
 			checked
 			{
-				if ((int)mU.TapOptions() != 0 && (int)mU.TapOption != 0)
+				if (mU.TapOptions() != 0 && mU.TapOption != 0)
 				{
 					PointF[] TP = GetPoints(ref TapPoints);
 					Pen br = (!mSelected) ? modMain.Draw2D.BlackPen : modMain.Draw2D.BluePen;
 					// Options 2 and 3 show two heads 85 either side of the centre. Options 4-6
 					// show a square, and all others a single circle. Each mark is 30 across.
-					if ((int)mU.TapOption == 2 | (int)mU.TapOption == 3)
+					if (mU.TapOption == 2 | mU.TapOption == 3)
 					{
 						g.DrawEllipse(br, TP[1].X - 15f, TP[1].Y - 15f, 30f, 30f);
 						g.DrawEllipse(br, TP[2].X - 15f, TP[2].Y - 15f, 30f, 30f);
 					}
-					else if ((int)mU.TapOption == 4 | (int)mU.TapOption == 6 | (int)mU.TapOption == 5)
+					else if (mU.TapOption == 4 | mU.TapOption == 6 | mU.TapOption == 5)
 					{
 						g.DrawRectangle(br, TP[0].X - 15f, TP[0].Y - 15f, 30f, 30f);
 					}
@@ -1732,7 +1719,7 @@ namespace LORDETRA
 		{
 			checked
 			{
-				if ((int)mU.ShowerOptions() != 0 && (int)mU.ShowerOption != 0)
+				if (mU.ShowerOptions() != 0 && mU.ShowerOption != 0)
 				{
 					PointF[] SH = GetPoints(ref PolyShower.P);
 					Pen br = (!mSelected) ? modMain.Draw2D.BlackPen : modMain.Draw2D.BluePen;
@@ -1751,7 +1738,7 @@ namespace LORDETRA
 
 		private void GetShowerHeadPoints()
 		{
-			if ((int)mU.ShowerOptions() != 0)
+			if (mU.ShowerOptions() != 0)
 			{
 				string File = "\\Models\\Shower1.2dp";
 				if (!modMain.AssetExists(File))
@@ -1774,7 +1761,7 @@ namespace LORDETRA
 				{
 					r.Close();
 				}
-				if ((mOptionFlags & 1) > 0)
+				if ((mOptionFlags & ofHAND) > 0)
 				{
 					iVal = 1;
 				}
@@ -1795,7 +1782,7 @@ namespace LORDETRA
 
 		private void GetTapPoints()
 		{
-			if ((int)mU.TapOptions() != 0)
+			if (mU.TapOptions() != 0)
 			{
 				TapPoints[0].X = TapPos.X * (float)mU.Width / (float)mWidth;
 				TapPoints[0].Y = TapPos.Z * (float)mU.Depth / (float)mDepth;
@@ -2007,27 +1994,27 @@ namespace LORDETRA
 				{
 					if (string.Compare(mU.File1, "\\GlassShelf", true) == 0)
 					{
-						// The glass shelf is drawn with culling on and one-sided lighting (light
-						// model 2898 set to 0). Both are restored after drawing.
-						Gl.glEnable(2884);
-						Gl.glLightModeli(2898, 0);
+						// The glass shelf is drawn with culling on and one-sided lighting (two-sided
+						// light model set to 0). Both are restored after drawing.
+						Gl.glEnable(Gl.GL_CULL_FACE);
+						Gl.glLightModeli(Gl.GL_LIGHT_MODEL_TWO_SIDE, 0);
 					}
 					Gl.glPushMatrix();
 					bool useScale = SetGLScale();
 					if (useScale)
 					{
-						Gl.glEnable(2977);
+						Gl.glEnable(Gl.GL_NORMALIZE);
 					}
 					Load3DFile(FileGlazing(), false);
 					if (useScale)
 					{
-						Gl.glDisable(2977);
+						Gl.glDisable(Gl.GL_NORMALIZE);
 					}
 					Gl.glPopMatrix();
 					if (string.Compare(mU.File1, "\\GlassShelf", true) == 0)
 					{
-						Gl.glDisable(2884);
-						Gl.glLightModeli(2898, 1);
+						Gl.glDisable(Gl.GL_CULL_FACE);
+						Gl.glLightModeli(Gl.GL_LIGHT_MODEL_TWO_SIDE, 1);
 					}
 				}
 			}
@@ -2038,7 +2025,7 @@ namespace LORDETRA
 			checked
 			{
 				int Colour = modMain.cMan.get_Colour(modMain.colType.colSTEEL);
-				if ((mU.Flags & 0x800000) > 0)
+				if ((mU.Flags & modUnit.ufOVERRIDE_FINISH) > 0)
 				{
 					Colour = mU.Finish.Colour;
 				}
@@ -2254,7 +2241,7 @@ namespace LORDETRA
 			string strFile = "\\Models" + mU.File1.Trim().Replace("\\OBJ", "");
 			// Flag 0x400000 picks the alternative P-suffixed asset set for the 3D and glazing
 			// files.
-			if ((mU.Flags & 0x400000) > 0)
+			if ((mU.Flags & modUnit.ufPIVOT) > 0)
 			{
 				strFile += "P";
 			}
@@ -2265,7 +2252,7 @@ namespace LORDETRA
 		private string File3D()
 		{
 			string strFile = "\\Models" + mU.File1.Trim();
-			if ((mU.Flags & 0x400000) > 0)
+			if ((mU.Flags & modUnit.ufPIVOT) > 0)
 			{
 				strFile += "P";
 			}
@@ -2273,7 +2260,7 @@ namespace LORDETRA
 			{
 				// ShowerSS has separate left and right assets, chosen by hinge bit 1. The file
 				// names must end in L or R.
-				strFile += (((mOptionFlags & 1) <= 0) ? "L" : "R");
+				strFile += (((mOptionFlags & ofHAND) <= 0) ? "L" : "R");
 			}
 			return strFile;
 		}
@@ -2283,7 +2270,7 @@ namespace LORDETRA
 			string strFile = "\\Models" + mU.File1.Trim().Replace("\\OBJ", "");
 			if (string.Compare(mU.File1, "\\ShowerSS", true) == 0)
 			{
-				strFile += (((mOptionFlags & 1) <= 0) ? "L" : "R");
+				strFile += (((mOptionFlags & ofHAND) <= 0) ? "L" : "R");
 			}
 			strFile += ".2dp";
 			return strFile;
