@@ -419,13 +419,13 @@ namespace LORDETRA
             Datum = this.mDatum;
             // This flag lowers the model by the worktop height under the inner outline, so the
             // unit sits set into the worktop rather than on top of it.
-            if ((this.mU.Flags & 536870912) > 0)
+            if ((this.mU.Flags & modUnit.ufINSET) > 0)
             {
                 Datum = (short)(Datum - modMain.Room.GetWorktopHeight(this.InnerBoundingBox()));
             }
             // This flag makes the model take the unit's finish colour; otherwise -1 is passed for
             // the colour.
-            if ((this.mU.Flags & 8388608) > 0)
+            if ((this.mU.Flags & modUnit.ufOVERRIDE_FINISH) > 0)
             {
                 clsN = new LORDETRA.CModel();
                 clsN.CreateAsSubModel(TopFace, this.mU.Width, this.mU.Depth, 160, this.CentreUnitX, this.CentreUnitY, Datum, this.unitOrientation, this.mU.Finish.Colour);
@@ -435,7 +435,7 @@ namespace LORDETRA
                 clsN = new LORDETRA.CModel();
                 clsN.CreateAsSubModel(TopFace, this.mU.Width, this.mU.Depth, 160, this.CentreUnitX, this.CentreUnitY, Datum, this.unitOrientation, -1L);
             }
-            if ((this.mU.Flags & 262144) > 0)
+            if ((this.mU.Flags & modUnit.ufSPLASHBACK) > 0)
             {
                 this.AddSplashBack();
             }
