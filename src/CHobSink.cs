@@ -51,8 +51,8 @@ namespace LORDETRA
             this.Resize();
             // Placing the top-left at minus the centre puts the unit's centre on the origin until
             // it is moved.
-            this.X = (float)-this.centreX;
-            this.Y = (float)-this.centreY;
+            this.X = -this.centreX;
+            this.Y = -this.centreY;
             this.unitOrientation = 0d;
             this.Selected = true;
         }
@@ -324,7 +324,7 @@ namespace LORDETRA
                 // A round bowl is stored as one centre point per bowl, so a square of four
                 // corners, BorderRadius out from each centre, is built for callers that want a
                 // polygon.
-                var bb = new PointF[(int)(this.nBowls * 4) - 1 + 1];
+                var bb = new PointF[this.nBowls * 4 - 1 + 1];
                 n = this.nBowls - 1;
                 for (i = 0; i <= n; i += 1)
                 {
@@ -382,7 +382,7 @@ namespace LORDETRA
         private bool ShowRefPoint()
         {
             // Sink/Hob
-            if (this.DiagCornerSink & (modMain.Selection.Dragging & modMain.Selection.CurrentItem == (LORDETRA.CItem)this))
+            if (this.DiagCornerSink & (modMain.Selection.Dragging & modMain.Selection.CurrentItem == this))
             {
                 return true;
             }
@@ -395,7 +395,7 @@ namespace LORDETRA
         private PointF[] GetPoints(ref PointF[] iP, float dx = 0f, float dy = 0f)
         {
             int i, n = Information.UBound(iP);
-            PointF[] P = new PointF[(int)(n + 1)];
+            PointF[] P = new PointF[n + 1];
             n = Information.UBound(iP);
             for (i = 0; i <= n; i += 1)
             {
@@ -503,19 +503,19 @@ namespace LORDETRA
 
         private void GetSinkPoints()
         {
-            string newU;
+            string code;
             float depD;
             float bowlW = 0f, drainW = 0f, bowlX = 0f, drainX = 0f, bowl2W = 0f, bowl2X = 0f;
-            newU = Microsoft.VisualBasic.Strings.Trim(this.mU.Code);
+            code = Microsoft.VisualBasic.Strings.Trim(this.mU.Code);
             // depD is the bowl depth with 160 taken off the unit depth, so 80 is left at front and
             // back; second bowls use this, less GAP for the two-bowl-with-drainer form.
             depD = this.mU.Depth - 160f;
             this.nBowls = 1;
-            string upperCode = newU.ToUpper();
+            string upperCode = code.ToUpper();
             if (upperCode == "1000 SL" || upperCode == "1000 SR")
             {
                 // A code ending in R puts the bowl on the right and the drainer at the left edge.
-                this.mfHand = Microsoft.VisualBasic.Strings.Right(newU, 1).ToUpper() == "R";
+                this.mfHand = Microsoft.VisualBasic.Strings.Right(code, 1).ToUpper() == "R";
                 this.nBowls = 1;
                 this.mfDrainer = true;
                 // For the single bowl with drainer, the width less 20 and 150 is shared equally by
@@ -536,7 +536,7 @@ namespace LORDETRA
             }
             else if (upperCode == "1000 SBL" || upperCode == "1000 SBR")
             {
-                this.mfHand = Microsoft.VisualBasic.Strings.Right(newU, 1).ToUpper() == "R";
+                this.mfHand = Microsoft.VisualBasic.Strings.Right(code, 1).ToUpper() == "R";
                 this.nBowls = 2;
                 this.mfDrainer = true;
                 bowl2W = 150f;
@@ -578,7 +578,7 @@ namespace LORDETRA
             {
                 // Here the hand is true for a code ending in L, unlike the SL/SR and SBL/SBR
                 // forms, and puts the drainer at the left.
-                this.mfHand = Microsoft.VisualBasic.Strings.Right(newU, 1).ToUpper() == "L";
+                this.mfHand = Microsoft.VisualBasic.Strings.Right(code, 1).ToUpper() == "L";
                 this.nBowls = 2;
                 this.mfDrainer = true;
                 // Each bowl takes width/2 less 110, over 1.5; the drainer gets what is left after
@@ -602,7 +602,7 @@ namespace LORDETRA
             }
 
             // Create bowl points
-            this.bPoints = new PointF[(int)(this.nBowls * 4) - 1 + 1];
+            this.bPoints = new PointF[this.nBowls * 4 - 1 + 1];
             this.bPoints[0].X = bowlX;
             this.bPoints[0].Y = 80;
             this.bPoints[1].X = bowlX + bowlW;
@@ -673,13 +673,13 @@ namespace LORDETRA
 
         private void GetSinkPointsR()
         {
-            string newU;
+            string code;
             float xDR;
-            newU = Microsoft.VisualBasic.Strings.Trim(this.mU.Code);
+            code = Microsoft.VisualBasic.Strings.Trim(this.mU.Code);
             this.mfDrainer = false;
             // Round sinks have no drainer outline, only ribs; a code ending in L puts the ribs on
             // the left at 75 from the edge.
-            this.mfHand = Microsoft.VisualBasic.Strings.Right(newU, 1).ToUpper() == "L";
+            this.mfHand = Microsoft.VisualBasic.Strings.Right(code, 1).ToUpper() == "L";
             if (this.mfHand)
             {
                 xDR = 75;
@@ -692,7 +692,7 @@ namespace LORDETRA
             }
 
             // Create bowl points
-            string upperCode = newU.ToUpper();
+            string upperCode = code.ToUpper();
             if (upperCode == "SRBDL" || upperCode == "SRBDR")
             {
                 this.nBowls = 2;
