@@ -892,8 +892,7 @@ namespace LORDETRA
 					CPolygon Face = new CPolygon(P[0], P[1], P[2], P[3]);
 					Face.Graphic = mU.Face1;
 					Face.FaceType = CPolygon.FaceTypeEnum.ftLIGHT;
-					// The OR combines to 0x91. The bit values have no names here, so keep them
-					// exactly as they are.
+					// The OR combines to 0x91.
 					Face.Flags = 17 | 0x10 | 0x80;
 					if (modMain.cMan.UseFasciaColourBP)
 					{
