@@ -220,7 +220,7 @@ namespace LORDETRA
                     GetBlock(ref bv, ref tv, 0.0f, 25.0f, mDatum + SPLAY, mU.Width, mU.Depth - 25, 150.0f);
                 }
                 AddObjectPlain(bv, tv, false, true);
-                for (int j = 0, loopTo2 = 3; j <= loopTo2; j++)
+                for (int j = 0; j <= 3; j++)
                 {
                     // The last block's corners are reset to run from datum + 300 to the full
                     // height for the mattress.
@@ -238,8 +238,7 @@ namespace LORDETRA
         {
             get
             {
-                string Code = Strings.Trim(mU.Code);
-                return Code;
+                return Strings.Trim(mU.Code);
             }
         }
 
@@ -247,8 +246,7 @@ namespace LORDETRA
         {
             get
             {
-                string Code = Strings.Trim(mU.UserCode);
-                return Code;
+                return Strings.Trim(mU.UserCode);
             }
         }
 
@@ -259,8 +257,7 @@ namespace LORDETRA
         {
             get
             {
-                string Description = Strings.Trim(mU.Description);
-                return Description;
+                return Strings.Trim(mU.Description);
             }
         }
 
@@ -326,8 +323,7 @@ namespace LORDETRA
         {
             get
             {
-                TUnit U = mU;
-                return U;
+                return mU;
             }
         }
 
@@ -335,8 +331,7 @@ namespace LORDETRA
         {
             get
             {
-                short Datum = mDatum;
-                return Datum;
+                return mDatum;
             }
             set
             {
@@ -349,7 +344,7 @@ namespace LORDETRA
         {
             get
             {
-                bool functionReturnValue = default;
+                bool flips = default;
                 // These codes, L-shaped units and the tall unit plan always flip. A single-hinge
                 // unit flips unless it is electrical (flag 8). The tall unit test runs last and
                 // wins.
@@ -360,23 +355,23 @@ namespace LORDETRA
                     case "700 F/F":
                     case "RF1V":
                         {
-                            functionReturnValue = true;
+                            flips = true;
                             break;
                         }
                 }
 
                 if (LShapedUnit)
-                { functionReturnValue = true; }
+                { flips = true; }
                 else if (noOfHinges == 1)
                 {
-                    functionReturnValue = (mU.Flags & 8) == 0;
+                    flips = (mU.Flags & 8) == 0;
                 }
 
                 if (Strings.Trim(mU.File1).ToUpper() == @"\tallUnit".ToUpper())
                 {
-                    functionReturnValue = true;
+                    flips = true;
                 }
-                return functionReturnValue;
+                return flips;
             }
         }
 
@@ -406,8 +401,7 @@ namespace LORDETRA
         {
             get
             {
-                float CentreUnitX = centreX + X;
-                return CentreUnitX;
+                return centreX + X;
             }
         }
 
@@ -415,8 +409,7 @@ namespace LORDETRA
         {
             get
             {
-                float CentreUnitY = centreY + Y;
-                return CentreUnitY;
+                return centreY + Y;
             }
         }
 
@@ -427,8 +420,7 @@ namespace LORDETRA
         {
             get
             {
-                bool functionReturnValue = mU.SquareCorner();
-                return functionReturnValue;
+                return mU.SquareCorner();
             }
         }
 
@@ -439,8 +431,7 @@ namespace LORDETRA
         {
             get
             {
-                double Angle = unitOrientation;
-                return Angle;
+                return unitOrientation;
             }
         }
 
@@ -451,8 +442,7 @@ namespace LORDETRA
         {
             get
             {
-                bool Selected = mSelected;
-                return Selected;
+                return mSelected;
             }
 
             set
@@ -513,8 +503,7 @@ namespace LORDETRA
         {
             get
             {
-                int Flags = mU.Flags;
-                return Flags;
+                return mU.Flags;
             }
         }
 
@@ -522,8 +511,7 @@ namespace LORDETRA
         {
             get
             {
-                float Price = mU.Price;
-                return Price;
+                return mU.Price;
             }
 
             set
@@ -536,8 +524,7 @@ namespace LORDETRA
         {
             get
             {
-                float OldPrice = mOldPrice;
-                return OldPrice;
+                return mOldPrice;
             }
 
             set
@@ -550,8 +537,7 @@ namespace LORDETRA
         {
             get
             {
-                short Width = mU.Width;
-                return Width;
+                return mU.Width;
             }
         }
 
@@ -559,8 +545,7 @@ namespace LORDETRA
         {
             get
             {
-                short Depth = mU.Depth;
-                return Depth;
+                return mU.Depth;
             }
         }
 
@@ -568,8 +553,7 @@ namespace LORDETRA
         {
             get
             {
-                short Height = mU.Height;
-                return Height;
+                return mU.Height;
             }
         }
 
@@ -577,8 +561,7 @@ namespace LORDETRA
         {
             get
             {
-                bool Worktop = (mOptionFlags & ofWORKTOP) > 0;
-                return Worktop;
+                return (mOptionFlags & ofWORKTOP) > 0;
             }
 
             set
@@ -600,8 +583,7 @@ namespace LORDETRA
         {
             get
             {
-                bool HandDoor = (mOptionFlags & ofHAND) > 0;
-                return HandDoor;
+                return (mOptionFlags & ofHAND) > 0;
             }
         }
 
@@ -617,8 +599,7 @@ namespace LORDETRA
         {
             get
             {
-                bool DownLight = (mOptionFlags & ofLIGHT) > 0;
-                return DownLight;
+                return (mOptionFlags & ofLIGHT) > 0;
             }
 
             set
@@ -902,7 +883,7 @@ namespace LORDETRA
             float rH = Bott;
             // The loop runs Shelves + 1 times, so there is a base board and a top board. The last
             // board's top is textured only when there are no shelves.
-            for (int i = 0, loopTo1 = Shelves; i <= loopTo1; i++)
+            for (int i = 0; i <= Shelves; i++)
             {
                 checked
                 {
@@ -944,7 +925,7 @@ namespace LORDETRA
             }
 
             // Create the vertical separators
-            for (int i = 0, loopTo2 = rBV - 1; i <= loopTo2; i++)
+            for (int i = 0; i <= rBV - 1; i++)
             {
                 rX = rX + rDX;
                 checked
@@ -960,10 +941,10 @@ namespace LORDETRA
                 rH = Bott + CABTH; // Height of current shelf
                 // Each bay between dividers has a 50% random chance of holding a bottle, so the
                 // rendered scene differs from run to run.
-                for (int i = 0, loopTo3 = Shelves - 1; i <= loopTo3; i++)
+                for (int i = 0; i <= Shelves - 1; i++)
                 {
                     rX = CABTH + (rDX - CABTH) / 2.0f;
-                    for (int j = 0, loopTo4 = rBV; j <= loopTo4; j++)
+                    for (int j = 0; j <= rBV; j++)
                     {
                         // VBMath.Rnd returns a value in [0, 1), so the test succeeds for values of
                         // 0.5 and above.
@@ -1021,12 +1002,12 @@ namespace LORDETRA
             bv[2] = checked(SetPoint(mU.Width - 100, Bott, mU.Depth + 100));
             bv[3] = SetPoint(mU.Width, Bott, mU.Depth);
             Transform3D(ref bv, X, Y, unitOrientation, centreX, centreY);
-            for (int j = 0, loopTo5 = 3; j <= loopTo5; j++)
+            for (int j = 0; j <= 3; j++)
             {
                 tv[j] = SetPoint(bv[j].X, Bott + mU.Height / 5.0f, bv[j].Z);
             }
             AddObjectPlain(bv, tv, false, true, false, true);
-            for (int j = 0, loopTo6 = 3; j <= loopTo6; j++)
+            for (int j = 0; j <= 3; j++)
             {
                 bv[j] = tv[j];
             }
@@ -1050,7 +1031,7 @@ namespace LORDETRA
             // Create footprint polygons
             var bv = new Point3D[4];
             var tv = new Point3D[4];
-            for (int j = 0, loopTo7 = 3; j <= loopTo7; j++)
+            for (int j = 0; j <= 3; j++)
             {
                 // These footprint points are offset by X and Y directly rather than passed through
                 // Transform3D, unlike the blocks built with GetBlock.
@@ -1059,7 +1040,7 @@ namespace LORDETRA
                 bv[j].Y = mDatum;
             }
             AddObjectPlain(bv, tv, false, true, false, true, colType.colSTEEL);
-            for (int j = 0, loopTo8 = 3; j <= loopTo8; j++)
+            for (int j = 0; j <= 3; j++)
             {
                 bv[j] = tv[j];
             }
@@ -1081,7 +1062,7 @@ namespace LORDETRA
 
             Transform3D(ref tv, X, Y, unitOrientation, centreX, centreY);
             AddObjectPlain(bv, tv, false, false, false, true, colType.colSTEEL);
-            for (int j = 0, loopTo9 = 3; j <= loopTo9; j++)
+            for (int j = 0; j <= 3; j++)
             {
                 bv[j] = tv[j];
                 if (mU.ExtraDim == 0)
@@ -1290,21 +1271,20 @@ namespace LORDETRA
         // Does this unit require a filler strip at the top
         bool Filler()
         {
-            bool functionReturnValue = default;
-            functionReturnValue = false;
+            bool needsFiller = false;
             // Only middle-hung units get a filler, and only when room flag 4, 8 or 16 is set.
             if ((mU.Flags & 131072) > 0)
             {
                 // \midairHung
                 if ((Room.Flags & 4) > 0)
-                { functionReturnValue = true; }
+                { needsFiller = true; }
                 if ((Room.Flags & 8) > 0)
-                { functionReturnValue = true; }
+                { needsFiller = true; }
                 if ((Room.Flags & 16) > 0)
-                { functionReturnValue = true; }
+                { needsFiller = true; }
             }
 
-            return functionReturnValue;
+            return needsFiller;
         }
 
         public override void FileRead(CBinaryReader br)
@@ -1376,8 +1356,8 @@ namespace LORDETRA
                     // Each plan point is a fraction of the overall width or depth plus a named
                     // offset. For example, with W = 600, fX = 0.5 and an X offset of "DOORTH", X =
                     // 300 + 20 = 320.
-                    Points[j].X = (float)(W * fX + GetAdj(sXAdj));
-                    Points[j].Y = (float)(D * fY + GetAdj(sYAdj));
+                    Points[j].X = W * fX + GetAdj(sXAdj);
+                    Points[j].Y = D * fY + GetAdj(sYAdj);
                     // When the unit changes depth, the carcass corners take absolute depths
                     // instead of scaled ones. The front corners (2, 4, 7) sit at ExtraDim plus the
                     // offset, and the rear corners (1, 5, 6) sit at Depth plus the offset. The
@@ -1494,16 +1474,16 @@ namespace LORDETRA
 
         string ReadLine(StringReader sr)
         {
-            string strTmp;
+            string line;
             {
                 while (true)
                 {
-                    strTmp = sr.ReadLine();
-                    if (strTmp == null) // Unexpected EOF
+                    line = sr.ReadLine();
+                    if (line == null) // Unexpected EOF
                     {
                         throw new Exception();
                     }
-                    else if (!(strTmp.StartsWith("'") | strTmp.Trim().Equals("")))
+                    else if (!(line.StartsWith("'") | line.Trim().Equals("")))
                     {
                         break;
                     }
@@ -1511,124 +1491,122 @@ namespace LORDETRA
             }
 
             // Remove inline comments
-            if (strTmp.IndexOf("'") != -1)
+            if (line.IndexOf("'") != -1)
             {
-                strTmp = strTmp.Substring(0, strTmp.IndexOf("'")).Trim();
+                line = line.Substring(0, line.IndexOf("'")).Trim();
             }
 
-            string ReadLine = strTmp;
-            return ReadLine;
+            return line;
         }
 
         int GetAdj(string strAdj)
         {
             // Unknown or empty offset names give 0. Names are matched without regard to case.
-            int functionReturnValue = 0;
-            string argexpression = strAdj;
-            if (Operators.CompareString(argexpression, "DEPTH+DOORTH", true) == 0)
+            int adj = 0;
+            if (Operators.CompareString(strAdj, "DEPTH+DOORTH", true) == 0)
             {
-                functionReturnValue = checked(mU.Depth + DOORTH);
+                adj = checked(mU.Depth + DOORTH);
             }
-            else if (Operators.CompareString(argexpression, "DEPTH+POST", true) == 0)
+            else if (Operators.CompareString(strAdj, "DEPTH+POST", true) == 0)
             {
-                functionReturnValue = checked(mU.Depth + FRAME);
+                adj = checked(mU.Depth + FRAME);
             }
-            else if (Operators.CompareString(argexpression, "-DOORTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "-DOORTH", true) == 0)
             {
-                functionReturnValue = -20;
+                adj = -DOORTH;
             }
-            else if (Operators.CompareString(argexpression, "DOORTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "DOORTH", true) == 0)
             {
-                functionReturnValue = DOORTH;
+                adj = DOORTH;
             }
-            else if (Operators.CompareString(argexpression, "-DEPTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "-DEPTH", true) == 0)
             {
-                functionReturnValue = checked((short)unchecked(-mU.Depth));
+                adj = checked((short)unchecked(-mU.Depth));
             }
-            else if (Operators.CompareString(argexpression, "DEPTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "DEPTH", true) == 0)
             {
-                functionReturnValue = mU.Depth;
+                adj = mU.Depth;
             }
-            else if (Operators.CompareString(argexpression, "-DOORSIZE", true) == 0)
+            else if (Operators.CompareString(strAdj, "-DOORSIZE", true) == 0)
             {
-                functionReturnValue = checked((short)unchecked(-mU.ExtraDim));
+                adj = checked((short)unchecked(-mU.ExtraDim));
             }
-            else if (Operators.CompareString(argexpression, "DOORSIZE", true) == 0)
+            else if (Operators.CompareString(strAdj, "DOORSIZE", true) == 0)
             {
-                functionReturnValue = mU.ExtraDim;
+                adj = mU.ExtraDim;
             }
-            else if (Operators.CompareString(argexpression, "-SPLAY", true) == 0)
+            else if (Operators.CompareString(strAdj, "-SPLAY", true) == 0)
             {
-                functionReturnValue = -150;
+                adj = -SPLAY;
             }
-            else if (Operators.CompareString(argexpression, "SPLAY", true) == 0)
+            else if (Operators.CompareString(strAdj, "SPLAY", true) == 0)
             {
-                functionReturnValue = SPLAY;
+                adj = SPLAY;
             }
-            else if (Operators.CompareString(argexpression, "-FRAME", true) == 0)
+            else if (Operators.CompareString(strAdj, "-FRAME", true) == 0)
             {
-                functionReturnValue = -50;
+                adj = -FRAME;
             }
-            else if (Operators.CompareString(argexpression, "FRAME", true) == 0)
+            else if (Operators.CompareString(strAdj, "FRAME", true) == 0)
             {
-                functionReturnValue = FRAME;
+                adj = FRAME;
             }
-            else if (Operators.CompareString(argexpression, "FRAME+DOORTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "FRAME+DOORTH", true) == 0)
             {
                 // 70 here equals FRAME + DOORTH (50 + 20).
-                functionReturnValue = 70;
+                adj = 70;
             }
-            else if (Operators.CompareString(argexpression, "-FRAME-DOORTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "-FRAME-DOORTH", true) == 0)
             {
-                functionReturnValue = -70;
+                adj = -70;
             }
-            else if (Operators.CompareString(argexpression, "WTOP", true) == 0)
+            else if (Operators.CompareString(strAdj, "WTOP", true) == 0)
             {
-                functionReturnValue = Room.WorktopOverhang;
+                adj = Room.WorktopOverhang;
             }
-            else if (Operators.CompareString(argexpression, "-WTOP", true) == 0)
+            else if (Operators.CompareString(strAdj, "-WTOP", true) == 0)
             {
-                functionReturnValue = checked(-Room.WorktopOverhang);
+                adj = checked(-Room.WorktopOverhang);
             }
-            else if (Operators.CompareString(argexpression, "WTOP-DOORTH", true) == 0)
+            else if (Operators.CompareString(strAdj, "WTOP-DOORTH", true) == 0)
             {
-                functionReturnValue = checked(Room.WorktopOverhang - DOORTH);
+                adj = checked(Room.WorktopOverhang - DOORTH);
             }
-            else if (Operators.CompareString(argexpression, "DEPTH+WTOP", true) == 0)
+            else if (Operators.CompareString(strAdj, "DEPTH+WTOP", true) == 0)
             {
-                functionReturnValue = checked(mU.Depth + Room.WorktopOverhang);
+                adj = checked(mU.Depth + Room.WorktopOverhang);
             }
-            else if (Operators.CompareString(argexpression, "WTOP-SPLAY", true) == 0)
+            else if (Operators.CompareString(strAdj, "WTOP-SPLAY", true) == 0)
             {
-                functionReturnValue = checked(Room.WorktopOverhang - SPLAY);
+                adj = checked(Room.WorktopOverhang - SPLAY);
             }
-            else if (Operators.CompareString(argexpression, "DOORTH-SPLAY", true) == 0)
+            else if (Operators.CompareString(strAdj, "DOORTH-SPLAY", true) == 0)
             {
                 // -130 here equals DOORTH - SPLAY (20 - 150).
-                functionReturnValue = -130;
+                adj = -130;
             }
-            else if (Operators.CompareString(argexpression, "BSW", true) == 0)
+            else if (Operators.CompareString(strAdj, "BSW", true) == 0)
             {
-                functionReturnValue = 130;
+                adj = 130;
             }
-            else if (Operators.CompareString(argexpression, "BST", true) == 0)
+            else if (Operators.CompareString(strAdj, "BST", true) == 0)
             {
-                functionReturnValue = 40;
+                adj = 40;
             }
-            else if (Operators.CompareString(argexpression, "-BST", true) == 0)
+            else if (Operators.CompareString(strAdj, "-BST", true) == 0)
             {
-                functionReturnValue = -40;
+                adj = -40;
             }
-            else if (Operators.CompareString(argexpression, "WTOP+DOORBOW", true) == 0)
+            else if (Operators.CompareString(strAdj, "WTOP+DOORBOW", true) == 0)
             {
-                functionReturnValue = checked(Room.WorktopOverhang + FRAME);
+                adj = checked(Room.WorktopOverhang + FRAME);
             }
 
-            else if (Operators.CompareString(argexpression, "DOORTH+DOORBOW", true) == 0)
+            else if (Operators.CompareString(strAdj, "DOORTH+DOORBOW", true) == 0)
             {
-                functionReturnValue = 70;
+                adj = 70;
             }
-            return functionReturnValue;
+            return adj;
         }
 
         public override void TranslateBy(float dx, float dy)
@@ -1682,8 +1660,7 @@ namespace LORDETRA
         {
             // Hit testing always uses the full plan outline, even when snapping is set to the
             // carcass.
-            bool functionReturnValue = PtInPolygon(X, Y, GetBorderPoints(polyPoints));
-            return functionReturnValue;
+            return PtInPolygon(X, Y, GetBorderPoints(polyPoints));
         }
 
         /// <summary>
@@ -1776,12 +1753,12 @@ namespace LORDETRA
             // Fascia polygons are stored back to back in four-corner groups. Index 0 is the first
             // fascia and index 1 the second; a missing index returns false and leaves bv and tv
             // unchanged.
-            var nestedArray = SplitPoints(fasciaPoints);
-            if (index > Information.UBound(nestedArray, 1))
+            var fascias = SplitPoints(fasciaPoints);
+            if (index > Information.UBound(fascias, 1))
             {
                 return false;
             }
-            PointF[] BP = GetBorderPoints(nestedArray[index]);
+            PointF[] BP = GetBorderPoints(fascias[index]);
             tv = new Point3D[Information.UBound(BP, 1) + 1];
             bv = new Point3D[Information.UBound(BP, 1) + 1];
             int loopTo = Information.UBound(BP, 1);
@@ -2052,16 +2029,16 @@ namespace LORDETRA
             Point3D[] tv = new Point3D[1];
 
             // First do frame
-            int Shelves;
+            int panels;
             if (Operators.CompareString(Code, "MIRROR3", true) == 0)
             {
-                Shelves = 3;
+                panels = 3;
             }
             else
-                Shelves = 1;
+                panels = 1;
 
             int rX, rY;
-            if (Shelves == 1)
+            if (panels == 1)
             {
                 rX = 0;
                 rY = checked((int)Math.Round(mU.Height / 2.0));
@@ -2106,13 +2083,13 @@ namespace LORDETRA
             int rDX = default;
             // Panel 1 is the main glass, and panels 2 and 3 are the lower side wings on MIRROR3.
             // Each gets four frame bars, a backing face and a mirror face.
-            for (int i = 1, loopTo = Shelves; i <= loopTo; i++)
+            for (int i = 1, loopTo = panels; i <= loopTo; i++)
             {
                 switch (i - 1)
                 {
                     case 0:
                         {
-                            if (Shelves == 1)
+                            if (panels == 1)
                             {
                                 rX = 75;
                                 rDX = checked(mU.Width - SPLAY);
@@ -2360,7 +2337,7 @@ namespace LORDETRA
             Scene.AddFace(currPgon, true);
             currPgon = null; // Build planes on sides of ObjectC
             int nPoint = Information.UBound(fTV, 1);
-            for (int nCurPoint = 0, loopTo = nPoint; nCurPoint <= loopTo; nCurPoint++)
+            for (int nCurPoint = 0; nCurPoint <= nPoint; nCurPoint++)
             {
                 int lNextPointNo;
                 if (nCurPoint == nPoint)
@@ -2393,7 +2370,7 @@ namespace LORDETRA
             AddBase(bv, colType.colBLACK, true, "");
 
             int nPoint = Information.UBound(tv, 1);
-            for (int nCurPoint = 0, loopTo = nPoint; nCurPoint <= loopTo; nCurPoint++)
+            for (int nCurPoint = 0; nCurPoint <= nPoint; nCurPoint++)
             {
                 int lNextPointNo;
                 if (nCurPoint == nPoint)
@@ -2450,7 +2427,7 @@ namespace LORDETRA
             Scene.AddFace(currPgon, true);
             currPgon = null; // Build planes on sides of ObjectC
             int nPoint = Information.UBound(fTV, 1);
-            for (int nCurPoint = 0, loopTo = nPoint; nCurPoint <= loopTo; nCurPoint++)
+            for (int nCurPoint = 0; nCurPoint <= nPoint; nCurPoint++)
             {
                 int lNextPointNo;
                 if (nCurPoint == nPoint)
