@@ -30,7 +30,7 @@ namespace LORDETRA
 		private void Transpose(PointF[] P)
 		{
 			int i;
-			int loopTo = Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Information.UBound(P, 1));
+			int loopTo = Information.UBound(P, 1);
 			for (i = 0; i <= loopTo; i++)
 				P[i].X = mU.Width - P[i].X;
 
@@ -99,11 +99,11 @@ namespace LORDETRA
 			A = GetAlignPoints();
 			// always remove right hand corner
 			if (mU.ExtraDim > 0)
-				modFunctions.RemovePoint(ref A, Conversions.ToInteger(RHUnit ? 2 : 1));
+				modFunctions.RemovePoint(ref A, RHUnit ? 2 : 1);
 			if (mU.ExtraDim2 > 0)
-				modFunctions.RemovePoint(ref A, Conversions.ToInteger(RHUnit ? 0 : 3));
+				modFunctions.RemovePoint(ref A, RHUnit ? 0 : 3);
 
-			int loopTo = (int)Information.UBound(A, 1);
+			int loopTo = Information.UBound(A, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
@@ -122,7 +122,7 @@ namespace LORDETRA
 			CSnap S;
 			bool f1, f2;
 
-			int loopTo = (int)Information.UBound(PW, 1);
+			int loopTo = Information.UBound(PW, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
@@ -143,7 +143,7 @@ namespace LORDETRA
 			// The marker is 3 pixels wide whatever the zoom, and it is centred on each point by
 			// taking off half its size.
 			S = 3 * modMain.Draw2D.PixelSize();
-			int loopTo = (int)Information.UBound(PW, 1);
+			int loopTo = Information.UBound(PW, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				X = PW[i].X + this.X - S / 2;
@@ -159,7 +159,7 @@ namespace LORDETRA
 			CSnap S;
 			bool f1, f2;
 
-			int loopTo = (int)Information.UBound(PF, 1);
+			int loopTo = Information.UBound(PF, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
@@ -178,7 +178,7 @@ namespace LORDETRA
 			float S;
 
 			S = 3 * modMain.Draw2D.PixelSize();
-			int loopTo = (int)Information.UBound(PF, 1);
+			int loopTo = Information.UBound(PF, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				X = PF[i].X + this.X - S / 2;
@@ -190,14 +190,11 @@ namespace LORDETRA
 
 		public override bool OnMe(float X, float Y, bool BBOnly = false)
 		{
-			bool result;
-			result = modFunctions.PtInPolygon(X, Y, GetPoints(PF));
-			return result;
+			return modFunctions.PtInPolygon(X, Y, GetPoints(PF));
 		}
 
 		internal override bool OnEdge(ref float X, ref float Y, ref PointF L1, ref PointF L2)
 		{
-			bool result;
 			PointF[] A;
 			int i;
 			PointF P1, P2, P = default(PointF);
@@ -205,7 +202,7 @@ namespace LORDETRA
 
 			A = GetAlignPoints();
 
-			int loopTo = (int)Information.UBound(A, 1);
+			int loopTo = Information.UBound(A, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				P1 = A[i];
@@ -216,12 +213,11 @@ namespace LORDETRA
 				// check X,Y lies on the line connecting these points
 				if (modFunctions.PtToLine(X, Y, P1, P2, ref P, ref f) < modMain.SnapMan.Tolerance & f)
 				{
-					result = true;
 					X = P.X;
 					Y = P.Y;
 					L1 = P1;
 					L2 = P2;
-					return result;
+					return true;
 				}
 			}
 			return false;
@@ -229,21 +225,19 @@ namespace LORDETRA
 
 		public override bool OnPoint(ref float X, ref float Y)
 		{
-			bool result;
 			PointF[] A;
 			int i;
 
 			A = GetAlignPoints();
 
-			int loopTo = (int)Information.UBound(A, 1);
+			int loopTo = Information.UBound(A, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				if (modFunctions.WithinDistance(X, Y, A[i].X, A[i].Y, modMain.SnapMan.Tolerance))
 				{
 					X = A[i].X;
 					Y = A[i].Y;
-					result = true;
-					return result;
+					return true;
 				}
 			}
 			return false;
@@ -263,7 +257,7 @@ namespace LORDETRA
 			PointF[] T;
 
 			T = GetPoints(PF);
-			int loopTo = (int)Information.UBound(T, 1);
+			int loopTo = Information.UBound(T, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				if (!R.Contains(T[i]))
@@ -278,10 +272,9 @@ namespace LORDETRA
 			int i, Ub;
 			PointF[] T;
 
-			Ub = (int)Information.UBound(P, 1);
+			Ub = Information.UBound(P, 1);
 			T = new PointF[Ub + 1];
-			int loopTo = Ub;
-			for (i = 0; i <= loopTo; i++)
+			for (i = 0; i <= Ub; i++)
 			{
 				T[i].X = P[i].X + X + dx;
 				T[i].Y = P[i].Y + Y + dy;
@@ -339,8 +332,8 @@ namespace LORDETRA
 		private void AddCarcassFaces()
 		{
 			colType S = colType.colBASE;
-			Point3D[] T = new Point3D[Conversions.ToInteger(Information.UBound(PD, 1) + 1)];
-			Point3D[] B = new Point3D[Conversions.ToInteger(Information.UBound(PD, 1) + 1)];
+			Point3D[] T = new Point3D[Information.UBound(PD, 1) + 1];
+			Point3D[] B = new Point3D[Information.UBound(PD, 1) + 1];
 			float tbTop, tbBottom;
 			int i, j, k;
 			CPolygon P;
@@ -360,7 +353,7 @@ namespace LORDETRA
 				if (mU.ShowPlinth()) S = colType.colRAIL;
 			}
 
-			int loopTo = (int)Information.UBound(PD, 1);
+			int loopTo = Information.UBound(PD, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				T[i] = modFunctions.SetPoint(PD[i].X + X, tbBottom, PD[i].Y + Y);
@@ -370,7 +363,7 @@ namespace LORDETRA
 			// Need to swap B and T
 			Array.Reverse(T); Array.Reverse(B);
 
-			int loopTo1 = (int)Information.UBound(PD, 1);
+			int loopTo1 = Information.UBound(PD, 1);
 			for (j = 0; j <= loopTo1; j++)
 			{
 				if (j == Information.UBound(PD, 1))
@@ -387,7 +380,7 @@ namespace LORDETRA
 				// padding runs from the carcass bottom down by PlinthHeight.
 				T[0].Y = Conversions.ToSingle(Interaction.IIf(BaseUnit, mDatum, tbBottom - PlinthHeight()));
 				B[0].Y = tbBottom;
-				int loopTo2 = (int)Information.UBound(PD, 1);
+				int loopTo2 = Information.UBound(PD, 1);
 				for (j = 0; j <= loopTo2; j++)
 				{
 					if (j == Information.UBound(PD, 1))
@@ -407,8 +400,8 @@ namespace LORDETRA
 		private void AddTopAndBase()
 		{
 			colType S = colType.colBASE;
-			Point3D[] T = new Point3D[Conversions.ToInteger(Information.UBound(PD, 1) + 1)];
-			Point3D[] B = new Point3D[Conversions.ToInteger(Information.UBound(PD, 1) + 1)];
+			Point3D[] T = new Point3D[Information.UBound(PD, 1) + 1];
+			Point3D[] B = new Point3D[Information.UBound(PD, 1) + 1];
 			float tbHeight;
 			float plHeight;
 			int i;
@@ -438,7 +431,7 @@ namespace LORDETRA
 					plHeight = tbHeight - mU.Height;
 			}
 
-			int loopTo = (int)Information.UBound(PD, 1);
+			int loopTo = Information.UBound(PD, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				T[i] = modFunctions.SetPoint(PD[i].X + X, plHeight, PD[i].Y + Y);
@@ -452,7 +445,7 @@ namespace LORDETRA
 			{
 				P = new CPolygon();
 				P.Direction = 1;
-				int loopTo1 = (int)Information.UBound(B, 1);
+				int loopTo1 = Information.UBound(B, 1);
 				for (j = 0; j <= loopTo1; j++)
 					P.AddPointV(B[j]);
 				AddFace(P, colType.colBASE, 4);
@@ -461,7 +454,7 @@ namespace LORDETRA
 
 			P = new CPolygon();
 			P.Direction = -1;
-			int loopTo2 = (int)Information.UBound(T, 1);
+			int loopTo2 = Information.UBound(T, 1);
 			for (k = 0; k <= loopTo2; k++)
 				P.AddPointV(T[k]);
 			AddFace(P, S, 4);
@@ -470,8 +463,8 @@ namespace LORDETRA
 
 		private void AddFacia(PointF[] P, Point3D[] N, PointF[] PI, float[] SegStart, bool fStrip = false, bool ShowReflections = false)
 		{
-			Point3D[] T = new Point3D[Conversions.ToInteger(Information.UBound(P, 1) + 1)];
-			Point3D[] B = new Point3D[Conversions.ToInteger(Information.UBound(P, 1) + 1)];
+			Point3D[] T = new Point3D[Information.UBound(P, 1) + 1];
+			Point3D[] B = new Point3D[Information.UBound(P, 1) + 1];
 			string D = "\\Door72";
 			Point3D[] L = (Point3D[])N.Clone();
 			modUnit.TFinish F;
@@ -518,7 +511,7 @@ namespace LORDETRA
 				}
 			}
 
-			int loopTo = (int)Information.UBound(P, 1);
+			int loopTo = Information.UBound(P, 1);
 			for (i = 0; i <= loopTo; i++)
 			{
 				T[i] = modFunctions.SetPoint(P[i].X + X, tbBottom, P[i].Y + Y);
@@ -526,7 +519,7 @@ namespace LORDETRA
 			}
 
 			// One face per curve segment, so this stops one short of the last point.
-			int loopTo1 = Conversions.ToInteger(Information.UBound(P, 1) - 1);
+			int loopTo1 = Information.UBound(P, 1) - 1;
 			for (i1 = 0; i1 <= loopTo1; i1++)
 			{
 				// With two doors, texture positions are rescaled per door at the midpoint segment
@@ -566,7 +559,7 @@ namespace LORDETRA
 			// Out of tbTop - add handle bits
 			T = new Point3D[4];
 			B = new Point3D[4];
-			int loopTo2 = Conversions.ToInteger(Information.UBound(P, 1) - 1);
+			int loopTo2 = Information.UBound(P, 1) - 1;
 			for (i = 0; i <= loopTo2; i++)
 			{
 				B[0] = modFunctions.SetPoint(P[i].X + X, tbTop, P[i].Y + Y);
@@ -618,11 +611,10 @@ namespace LORDETRA
 			int i;
 			CPolygon P;
 
-			Ub = Conversions.ToInteger(Information.UBound(PW, 1));
+			Ub = Information.UBound(PW, 1);
 			T = new Point3D[Ub + 1];
 			B = new Point3D[Ub + 1];
-			int loopTo = Ub;
-			for (i = 0; i <= loopTo; i++)
+			for (i = 0; i <= Ub; i++)
 			{
 				T[i].X = X + PW[i].X;
 				T[i].Z = Y + PW[i].Y;
@@ -636,8 +628,7 @@ namespace LORDETRA
 			P.Direction = 1;
 			P.Shine = 3;
 			P.TextureRotation = TextureRotation(colType.colWORKTOP);
-			int loopTo1 = Conversions.ToInteger(Ub);
-			for (i = 0; i <= loopTo1; i++)
+			for (i = 0; i <= Ub; i++)
 				P.AddPointV(B[i]);
 			AddFace(P, colType.colWORKTOP, 4+512, "", false);
 			P = null;
@@ -645,7 +636,7 @@ namespace LORDETRA
 			P = new CPolygon();
 			P.Direction = -1;
 			P.TextureRotation = TextureRotation(colType.colWORKTOP);
-			for (i = (int)Information.UBound(T, 1); i >= 0; i -= 1)
+			for (i = Information.UBound(T, 1); i >= 0; i -= 1)
 				P.AddPointV(T[i]);
 			AddFace(P, colType.colWORKTOP, 4);
 			P = null;
@@ -665,7 +656,7 @@ namespace LORDETRA
 			// Both tests are strict, so an Sx that falls exactly on a segment boundary places no
 			// handle.
 			if (RHUnit && HandDoor || !RHUnit && !HandDoor) Sx = 1 - Sx;
-			int loopTo = Conversions.ToInteger(Information.UBound(P, 1) - 1);
+			int loopTo = Information.UBound(P, 1) - 1;
 			for (i = 0; i <= loopTo; i++)
 			{
 				if (Sx > SS[i] && Sx < SS[i + 1])
@@ -698,7 +689,7 @@ namespace LORDETRA
 
 			Sx1 = 1 - Sx;
 			M = Conversions.ToInteger(Math.Round(Math.Floor(Conversions.ToDouble(Information.UBound(P, 1)) / 2)));
-			int loopTo = Conversions.ToInteger(Information.UBound(P, 1) - 1);
+			int loopTo = Information.UBound(P, 1) - 1;
 			for (i = 0; i <= loopTo; i++)
 			{
 				Sx2 = 0;
