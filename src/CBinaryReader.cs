@@ -74,11 +74,11 @@ namespace LORDETRA
             {
                 unit.ExtraDim2 = ReadInt16();
                 unit.ExtraDim3 = ReadInt16();
-                var dummy = ReadBytes(6);
+                ReadBytes(6);
             }
             else
             {
-                var dummy = ReadBytes(10);
+                ReadBytes(10);
             }
 
             // convert from V1.0/1.1 flags to new TapOption
@@ -162,11 +162,11 @@ namespace LORDETRA
             {
                 // The padding makes the header exactly one record: 8 + 10*19 + 202 = 400, or 6 +
                 // 10*19 + 104 = 300.
-                var dummy = ReadBytes(202);
+                ReadBytes(202);
             }
             else
             {
-                var dummy = ReadBytes(104);
+                ReadBytes(104);
             }
 
             return header;
@@ -187,7 +187,7 @@ namespace LORDETRA
             extra.Description = ReadByteString(50);
             extra.Cost = ReadSingle();
             extra.FixedCost = ReadInt16() != 0;
-            var dummy = ReadBytes(9);
+            ReadBytes(9);
             return extra;
         }
 
@@ -198,7 +198,7 @@ namespace LORDETRA
             header.VerMajor = ReadInt16();
             header.VerMinor = ReadInt16();
             // unused bytes up to size of header (for compatibilty with later versions)
-            var dummy = ReadBytes(76);
+            ReadBytes(76);
 
             return header;
         }
@@ -208,7 +208,7 @@ namespace LORDETRA
         {
             modMain.TPolylineF poly = new modMain.TPolylineF();
             poly.cPts = ReadInt32();
-            var dummy = ReadBytes(10);
+            ReadBytes(10);
             // each point is stored as two doubles (16 bytes)
             long remaining = BaseStream.Length - BaseStream.Position;
             // The point count is checked against the bytes left before allocating, so a corrupt
@@ -219,8 +219,7 @@ namespace LORDETRA
             }
             poly.P = new System.Drawing.PointF[poly.cPts];
             {
-                int n, loopTo = poly.cPts - 1;
-                for (n = 0; n <= loopTo; n++)
+                for (int n = 0; n <= poly.cPts - 1; n++)
                 {
                     poly.P[n].X = (float)ReadDouble();
                     poly.P[n].Y = (float)ReadDouble();
