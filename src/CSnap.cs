@@ -250,13 +250,12 @@ namespace LORDETRA {
 				float x = P[N].X;
 				float y = P[N].Y;
 				for (int S = 0; S <= numPts - 1; S++) {
-					int i = S;
-					if (x > SnapPoints[i].X - mTolerance & x < SnapPoints[i].X + mTolerance & y > SnapPoints[i].Y - mTolerance & y < SnapPoints[i].Y + mTolerance) {
+					if (x > SnapPoints[S].X - mTolerance & x < SnapPoints[S].X + mTolerance & y > SnapPoints[S].Y - mTolerance & y < SnapPoints[S].Y + mTolerance) {
 						float d = modFunctions.Distance(P[N], SnapPoints[S]);
 						if (d < Nearest) {
 							Nearest = d;
-							dx = SnapPoints[i].X - x;
-							dy = SnapPoints[i].Y - y;
+							dx = SnapPoints[S].X - x;
+							dy = SnapPoints[S].Y - y;
 						}
 					}
 				}
@@ -292,17 +291,16 @@ namespace LORDETRA {
 				float x = P[N].X;
 				float y = P[N].Y;
 				for (int S = 0; S <= numPts - 1; S++) {
-					int i = S;
-					if (x > SnapPoints[i].X - mTolerance & x < SnapPoints[i].X + mTolerance & y > SnapPoints[i].Y - mTolerance & y < SnapPoints[i].Y + mTolerance) {
+					if (x > SnapPoints[S].X - mTolerance & x < SnapPoints[S].X + mTolerance & y > SnapPoints[S].Y - mTolerance & y < SnapPoints[S].Y + mTolerance) {
 						float d = modFunctions.Distance(P[N], SnapPoints[S]);
 						// The small margin keeps the first of two equally near candidates, so
 						// stored points beat grid positions at the same distance.
 						if (d < Nearest - 0.001) {
 							Nearest = d;
-							dx = SnapPoints[i].X - x;
-							dy = SnapPoints[i].Y - y;
-							xSnap = SnapPoints[i].X;
-							ySnap = SnapPoints[i].Y;
+							dx = SnapPoints[S].X - x;
+							dy = SnapPoints[S].Y - y;
+							xSnap = SnapPoints[S].X;
+							ySnap = SnapPoints[S].Y;
 						}
 					}
 				}
@@ -330,7 +328,7 @@ namespace LORDETRA {
 			
 			bool ret = false;
 			
-			if (Nearest < (float)mTolerance) {
+			if (Nearest < mTolerance) {
 				ret = true;
 			}
 			return ret;
@@ -338,31 +336,29 @@ namespace LORDETRA {
 		
 		public int Tolerance{
 			get {
-				int Tolerance = mTolerance;
-				return Tolerance;
+				return mTolerance;
 			}
 		}
 
         private bool SnapPriority(ref float X, ref float Y)
         {
             
-            bool B = false;
+            bool found = false;
             // Priority points reach half again as far as ordinary ones, and the first match is
             // taken rather than the nearest.
             float Tolerance = mTolerance * 1.5f;
-            var loopTo = numPriorityPts - 1;
-            for (int i = 0; i <= loopTo; i++)
+            for (int i = 0; i <= numPriorityPts - 1; i++)
             {
                 if (X > PriorityPoints[i].X - Tolerance & X < PriorityPoints[i].X + Tolerance & Y > PriorityPoints[i].Y - Tolerance & Y < PriorityPoints[i].Y + Tolerance)
                 {
                     X = PriorityPoints[i].X;
                     Y = PriorityPoints[i].Y;
-                    B = true;
+                    found = true;
                     break;
                 }
             }
             
-            return B;
+            return found;
         }
 		
 		/// <summary>
@@ -373,10 +369,9 @@ namespace LORDETRA {
 		{
 			
 			for (int i = 0; i <= numWallPts - 1; i++) {
-				int w = i;
-				if (X > WallPoints[w].X - mTolerance & X < WallPoints[w].X + mTolerance & Y > WallPoints[w].Y - mTolerance & Y < WallPoints[w].Y + mTolerance) {
-					dx = WallPoints[w].X - X;
-					dy = WallPoints[w].Y - Y;
+				if (X > WallPoints[i].X - mTolerance & X < WallPoints[i].X + mTolerance & Y > WallPoints[i].Y - mTolerance & Y < WallPoints[i].Y + mTolerance) {
+					dx = WallPoints[i].X - X;
+					dy = WallPoints[i].Y - Y;
 					return true;
 				}
 			}
