@@ -332,17 +332,17 @@ namespace LORDETRA
 		/// </summary>
 		public void ClearSelectedWorktops()
 		{
-			Microsoft.VisualBasic.Collection bang = new Microsoft.VisualBasic.Collection();
+			Microsoft.VisualBasic.Collection worktops = new Microsoft.VisualBasic.Collection();
 			foreach (CItem r in mSelection)
 			{
 				if (r is LORDETRA.CWorkTop)
 				{
-					bang.Add(r, null, null, null);
+					worktops.Add(r, null, null, null);
 				}
 			}
-			foreach (CItem mem in bang)
+			foreach (CItem worktop in worktops)
 			{
-				RemoveItem(mem);
+				RemoveItem(worktop);
 			}
 		}
 		
@@ -375,7 +375,7 @@ namespace LORDETRA
 
 		public bool ActiveWallItem
 		{
-			get { return (mWallItem != (object)null); }
+			get { return (mWallItem != null); }
 		}
 		
 		public CItem CurrentItem
