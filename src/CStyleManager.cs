@@ -162,11 +162,10 @@ namespace LORDETRA {
 			// Paths with these prefixes are ordinary images resized to the box; others name a .tex
 			// file under the styles folder.
 			if (TexFile.StartsWith("[APP_PATH]") | TexFile.StartsWith("[USER_PATH]")) {
-				string PFile = TexFile;
-				if (!modMain.AssetExists(PFile)) {
+				if (!modMain.AssetExists(TexFile)) {
 					return null;
 				}
-				BMP = CImage.ResizeImage(new Bitmap(modMain.GetAsset(PFile)), W, H);
+				BMP = CImage.ResizeImage(new Bitmap(modMain.GetAsset(TexFile)), W, H);
 				
 			} else {
 				
@@ -433,8 +432,7 @@ namespace LORDETRA {
             int R = 225;
             int G = 245;
             int B = 245;
-            int RET = Information.RGB(R, G, B);
-            return RET;
+            return Information.RGB(R, G, B);
         }
 				
 		/// <summary>
