@@ -112,9 +112,8 @@ namespace LORDETRA
 			if (Contents.Count == 0) {
 				Contents.Add(o);
 			} else {
-				int n = 0;
 				int max = Contents.Count - 1;
-				for (int i = n; i <= max; i++) {
+				for (int i = 0; i <= max; i++) {
 					if (o.Top < Contents[i].Top) {
 						Contents.Insert(i, o);
 						FAdded = true;
@@ -131,9 +130,7 @@ namespace LORDETRA
 		private void CalculateOuterPoints()
 		{
 			PointF[] pP = new PointF[colWalls.Count - 1 + 1];
-			int n = 0;
-			int max = colWalls.Count - 1;
-			for (int i = n; i <= max; i++) {
+			for (int i = 0; i <= colWalls.Count - 1; i++) {
 				pP[i].X = colWalls[i][0];
 				pP[i].Y = colWalls[i].get_insidePointY(0);
 			}
@@ -143,21 +140,18 @@ namespace LORDETRA
 			// no walls.
 			modFunctions.ShrinkPolygon(ref pP, (int)Math.Round(System.Convert.ToDouble(colWalls[0].Width)));
 			
-			int n2 = 0;
-			int max2 = colWalls.Count - 1;
-			int i2 = n2;
 			int j = default(int);
 			// Each wall's outside end is the next wall's outside start, and the last wall wraps
 			// round to index 0. j starts at 0, so with exactly one wall the first pass already
 			// wraps and both ends come from point 0.
-			for (; i2 <= max2; i2++) {
+			for (int i = 0; i <= colWalls.Count - 1; i++) {
 				if (j == colWalls.Count - 1) {
 					j = 0; // loop back
 				} else {
-					j = i2 + 1;
+					j = i + 1;
 				}
-				colWalls[i2].setOutsidePoints(0, pP[i2].X, pP[i2].Y);
-				colWalls[i2].setOutsidePoints(1, pP[j].X, pP[j].Y);
+				colWalls[i].setOutsidePoints(0, pP[i].X, pP[i].Y);
+				colWalls[i].setOutsidePoints(1, pP[j].X, pP[j].Y);
 			}
 		}
 		
@@ -351,10 +345,7 @@ namespace LORDETRA
 			{
 				float CorniceLengthRet = default(float);
 				
-				CItem o;
-				
-				foreach (CItem currentO in Contents) {
-				    o = currentO;
+				foreach (CItem o in Contents) {
 				    if (o is CCornice) {
 				        CorniceLengthRet += ((CCornice)o).Length;
 				    }
@@ -592,7 +583,7 @@ namespace LORDETRA
 		public void FileRead(CBinaryReader br, bool fMerge = false)
 		{
 			
-			byte[] bdelete = new byte[536];
+			byte[] skipped = new byte[536];
 			int cItems = 0;
 			
 			// A merge skips the 536 bytes of customer details and room settings, so the open
@@ -602,7 +593,7 @@ namespace LORDETRA
 			if (fMerge) {
 				
 				//don't load the colour file etc.. as this is kept from old document
-				bdelete = br.ReadBytes(536);
+				skipped = br.ReadBytes(536);
 			} else {
 				
 				mCustomer.FileRead(br);
@@ -656,7 +647,7 @@ namespace LORDETRA
 				for (int Count = 1; Count <= cItems; Count++) {
 					CScheduleEntry sE = new CScheduleEntry();
 					sE.FileRead(br);
-					colExtras.Add((object)sE, null, null, null);
+					colExtras.Add(sE, null, null, null);
 				}
 				
 				CalculateExtents();
@@ -864,9 +855,8 @@ namespace LORDETRA
 		
 		private void EmptyCollection(ref Microsoft.VisualBasic.Collection col)
 		{
-			int i = 1;
 			int max = col.Count;
-			for (int count = i; count <= max; count++) {
+			for (int count = 1; count <= max; count++) {
 				// The collection is 1-based, so removing index 1 Count times empties it. Count is
 				// read once before the loop starts.
 				col.Remove(1);
