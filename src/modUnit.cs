@@ -124,7 +124,7 @@ namespace LORDETRA
                     // Depth even though they appear in the square-corner list.
                     if (!this.SquareCorner())
                         return this.Depth;
-                    if ((this.Flags & 32768) > 0)
+                    if ((this.Flags & ufMODEL) > 0)
                         return this.Depth;
                     if (this.CornerPost())
                         return this.Depth;
@@ -143,22 +143,22 @@ namespace LORDETRA
 
             public bool ShowPlinth()
             {
-                if ((this.Flags & 2) > 0)
+                if ((this.Flags & ufWALLU) > 0)
                 {
                     if (modMain.Room.lRailHeight == 0)
                         return false;
-                    if ((this.Flags & 16) > 0)
+                    if ((this.Flags & ufDRESSER) > 0)
                         return false;
-                    if ((this.Flags & 32) > 0)
+                    if ((this.Flags & ufMIDWAY) > 0)
                         return false;
                     // A wall unit shows a plinth (pelmet) only when it is not a dresser or midway
                     // unit, the room has a rail height, and PelmetOption holds. With
                     // ufOVERRIDE_PLINTH (0x2000000) set, the unit's own ufPLINTH_NONE bit decides.
                     // Otherwise bit 1 of the room flags decides, so the item follows the room
                     // default.
-                    return this.PelmetOption() && ((this.Flags & 33554432) > 0 ? (this.Flags & 134217728) <= 0 : (modMain.Room.Flags & 1) != 0);
+                    return this.PelmetOption() && ((this.Flags & ufOVERRIDE_PLINTH) > 0 ? (this.Flags & ufPLINTH_NONE) <= 0 : (modMain.Room.Flags & modMain.rfLRAIL) != 0);
                 }
-                if ((this.Flags & 1) <= 0)
+                if ((this.Flags & ufBASEU) <= 0)
                     return false;
                 if (modMain.Room.PLHeight == 0)
                     return false;
@@ -175,7 +175,7 @@ namespace LORDETRA
                 // A base unit with ufOVERRIDE_PLINTH set shows a plinth unless it also carries
                 // ufPLINTH_NONE. Without the override, room flag bit 512 set hides plinths on
                 // every base unit that follows the room.
-                return (this.Flags & 33554432) > 0 ? (this.Flags & 134217728) <= 0 : (modMain.Room.Flags & 512) <= 0;
+                return (this.Flags & ufOVERRIDE_PLINTH) > 0 ? (this.Flags & ufPLINTH_NONE) <= 0 : (modMain.Room.Flags & modMain.rfPLINTH_NONE) <= 0;
             }
 
             public bool ShowLegs()
@@ -187,7 +187,7 @@ namespace LORDETRA
                 // The override bit works as in ShowPlinth: with it set, the unit's ufLEGS bit
                 // (0x4000000) decides, otherwise room flag bit 2 does. A zero plinth height means
                 // neither legs nor plinth are ever shown.
-                return (this.Flags & 33554432) > 0 ? (this.Flags & 67108864) > 0 : (modMain.Room.Flags & 2) > 0;
+                return (this.Flags & ufOVERRIDE_PLINTH) > 0 ? (this.Flags & ufLEGS) > 0 : (modMain.Room.Flags & modMain.rfLEGS) > 0;
             }
 
             private bool MidHeight()
@@ -202,14 +202,13 @@ namespace LORDETRA
             /// </summary>
             private float ApertureHeight()
             {
-                string coll = this.Face1;
-                if (Operators.CompareString(coll, "\\SOvenM", true) == 0 || Operators.CompareString(coll, "\\SOven2DM", true) == 0)
+                if (Operators.CompareString(this.Face1, "\\SOvenM", true) == 0 || Operators.CompareString(this.Face1, "\\SOven2DM", true) == 0)
                     return SOH;
-                if (Operators.CompareString(coll, "\\DOvenM", true) == 0 || Operators.CompareString(coll, "\\DOven1DM", true) == 0)
+                if (Operators.CompareString(this.Face1, "\\DOvenM", true) == 0 || Operators.CompareString(this.Face1, "\\DOven1DM", true) == 0)
                     return DOH;
-                if (Operators.CompareString(coll, "\\MWaveM", true) == 0 || Operators.CompareString(coll, "\\MWave2DM", true) == 0 || Operators.CompareString(coll, "\\MWave3DM", true) == 0 || Operators.CompareString(coll, "\\CMakerM", true) == 0 || Operators.CompareString(coll, "\\CMaker2DM", true) == 0 || Operators.CompareString(coll, "\\CMaker3DM", true) == 0)
+                if (Operators.CompareString(this.Face1, "\\MWaveM", true) == 0 || Operators.CompareString(this.Face1, "\\MWave2DM", true) == 0 || Operators.CompareString(this.Face1, "\\MWave3DM", true) == 0 || Operators.CompareString(this.Face1, "\\CMakerM", true) == 0 || Operators.CompareString(this.Face1, "\\CMaker2DM", true) == 0 || Operators.CompareString(this.Face1, "\\CMaker3DM", true) == 0)
                     return MWH;
-                if (Operators.CompareString(coll, "\\OvenMWM", true) == 0 || Operators.CompareString(coll, "\\OvenCMM", true) == 0)
+                if (Operators.CompareString(this.Face1, "\\OvenMWM", true) == 0 || Operators.CompareString(this.Face1, "\\OvenCMM", true) == 0)
                     return OMH;
                 return 0.0f;
             }
@@ -219,14 +218,14 @@ namespace LORDETRA
                 // Legs are offered only on plain floor units. Wall, appliance, hob/sink,
                 // miscellaneous, canopy, model and light items are all excluded, and ShowLegs and
                 // ShowPlinth both rely on this.
-                return (this.Flags & 2) <= 0 && (this.Flags & 8) <= 0 && ((this.Flags & 4) <= 0 && (this.Flags & 64) <= 0) && ((this.Flags & 32768) <= 0 && (this.Flags & 268435456) <= 0 && (this.Flags & 128) <= 0);
+                return (this.Flags & ufWALLU) <= 0 && (this.Flags & ufAPPLIANCE) <= 0 && ((this.Flags & ufHOBSINK) <= 0 && (this.Flags & ufMISC) <= 0) && ((this.Flags & ufMODEL) <= 0 && (this.Flags & ufLIGHT) <= 0 && (this.Flags & ufCANOPY) <= 0);
             }
 
             public bool PelmetOption()
             {
                 // Only wall units qualify, and never miscellaneous, canopy or "BATHDR" items.
                 // StartsWith here is case-sensitive, unlike the CompareString tests.
-                return (this.Flags & 2) != 0 && (this.Flags & 64) <= 0 && ((this.Flags & 128) <= 0 && !this.Code.StartsWith("BATHDR"));
+                return (this.Flags & ufWALLU) != 0 && (this.Flags & ufMISC) <= 0 && ((this.Flags & ufCANOPY) <= 0 && !this.Code.StartsWith("BATHDR"));
             }
 
             public bool BlindCorner()
@@ -243,8 +242,7 @@ namespace LORDETRA
 
             public bool Hob()
             {
-                string coll = this.Code;
-                return Operators.CompareString(coll, "C4P", true) == 0 || Operators.CompareString(coll, "C5P", true) == 0 || (Operators.CompareString(coll, "C6P", true) == 0 || Operators.CompareString(coll, "C4B", true) == 0) || (Operators.CompareString(coll, "C5B", true) == 0 || Operators.CompareString(coll, "C6B", true) == 0 || (Operators.CompareString(coll, "1000 A", true) == 0 || Operators.CompareString(coll, "1100 RC", true) == 0)) || Operators.CompareString(coll, "H4P", true) == 0 || Operators.CompareString(coll, "H4B", true) == 0 || Operators.CompareString(coll, "H4C", true) == 0 || (Operators.CompareString(coll, "H5P", true) == 0 || Operators.CompareString(coll, "H5B", true) == 0) || Operators.CompareString(coll, "H6P", true) == 0 || Operators.CompareString(coll, "H6B", true) == 0;
+                return Operators.CompareString(this.Code, "C4P", true) == 0 || Operators.CompareString(this.Code, "C5P", true) == 0 || (Operators.CompareString(this.Code, "C6P", true) == 0 || Operators.CompareString(this.Code, "C4B", true) == 0) || (Operators.CompareString(this.Code, "C5B", true) == 0 || Operators.CompareString(this.Code, "C6B", true) == 0 || (Operators.CompareString(this.Code, "1000 A", true) == 0 || Operators.CompareString(this.Code, "1100 RC", true) == 0)) || Operators.CompareString(this.Code, "H4P", true) == 0 || Operators.CompareString(this.Code, "H4B", true) == 0 || Operators.CompareString(this.Code, "H4C", true) == 0 || (Operators.CompareString(this.Code, "H5P", true) == 0 || Operators.CompareString(this.Code, "H5B", true) == 0) || Operators.CompareString(this.Code, "H6P", true) == 0 || Operators.CompareString(this.Code, "H6B", true) == 0;
             }
 
             public bool CornerPost()
@@ -254,21 +252,18 @@ namespace LORDETRA
 
             public bool SquareCorner()
             {
-                string coll = this.Code;
-                return Operators.CompareString(coll, "925 C DDL", true) == 0 || Operators.CompareString(coll, "925 C DDL LH", true) == 0 || (Operators.CompareString(coll, "925 C DDL RH", true) == 0 || Operators.CompareString(coll, "925 C HL", true) == 0) || (Operators.CompareString(coll, "925 C HL LH", true) == 0 || Operators.CompareString(coll, "925 C HL RH", true) == 0 || (Operators.CompareString(coll, "900 LCS", true) == 0 || Operators.CompareString(coll, "925 DC", true) == 0)) || (Operators.CompareString(coll, "625 DC FH", true) == 0 || Operators.CompareString(coll, "625 C FH", true) == 0 || (Operators.CompareString(coll, "625 C FH LH", true) == 0 || Operators.CompareString(coll, "625 C FH RH", true) == 0)) || (Operators.CompareString(coll, "CP", true) == 0 || Operators.CompareString(coll, "CSHELF", true) == 0 || Operators.CompareString(coll, "900 MC", true) == 0) || (Operators.CompareString(coll, "SHOWER PT", true) == 0 || Operators.CompareString(coll, "SHOWER QU", true) == 0 || (Operators.CompareString(coll, "CABIN QU", true) == 0 || Operators.CompareString(coll, "SHOWER CQ", true) == 0) || (Operators.CompareString(coll, "SHOWER SQ", true) == 0 || Operators.CompareString(coll, "BATH TC", true) == 0 || (Operators.CompareString(coll, "BASIN CP", true) == 0 || Operators.CompareString(coll, "BASIN CBT", true) == 0))) || Operators.CompareString(coll, "WC CN", true) == 0 || Operators.CompareString(coll, "WC CN D", true) == 0;
+                return Operators.CompareString(this.Code, "925 C DDL", true) == 0 || Operators.CompareString(this.Code, "925 C DDL LH", true) == 0 || (Operators.CompareString(this.Code, "925 C DDL RH", true) == 0 || Operators.CompareString(this.Code, "925 C HL", true) == 0) || (Operators.CompareString(this.Code, "925 C HL LH", true) == 0 || Operators.CompareString(this.Code, "925 C HL RH", true) == 0 || (Operators.CompareString(this.Code, "900 LCS", true) == 0 || Operators.CompareString(this.Code, "925 DC", true) == 0)) || (Operators.CompareString(this.Code, "625 DC FH", true) == 0 || Operators.CompareString(this.Code, "625 C FH", true) == 0 || (Operators.CompareString(this.Code, "625 C FH LH", true) == 0 || Operators.CompareString(this.Code, "625 C FH RH", true) == 0)) || (Operators.CompareString(this.Code, "CP", true) == 0 || Operators.CompareString(this.Code, "CSHELF", true) == 0 || Operators.CompareString(this.Code, "900 MC", true) == 0) || (Operators.CompareString(this.Code, "SHOWER PT", true) == 0 || Operators.CompareString(this.Code, "SHOWER QU", true) == 0 || (Operators.CompareString(this.Code, "CABIN QU", true) == 0 || Operators.CompareString(this.Code, "SHOWER CQ", true) == 0) || (Operators.CompareString(this.Code, "SHOWER SQ", true) == 0 || Operators.CompareString(this.Code, "BATH TC", true) == 0 || (Operators.CompareString(this.Code, "BASIN CP", true) == 0 || Operators.CompareString(this.Code, "BASIN CBT", true) == 0))) || Operators.CompareString(this.Code, "WC CN", true) == 0 || Operators.CompareString(this.Code, "WC CN D", true) == 0;
             }
 
             public bool ChimneyHood()
             {
-                string coll = this.Code;
-                return Operators.CompareString(coll, "600 ICH", true) == 0 || Operators.CompareString(coll, "600 WCH", true) == 0 || (Operators.CompareString(coll, "900 CG WCH", true) == 0 || Operators.CompareString(coll, "900 CG ICH", true) == 0) || (Operators.CompareString(coll, "600 G WCH", true) == 0 || Operators.CompareString(coll, "900 G WCH", true) == 0 || (Operators.CompareString(coll, "1000 G ICH", true) == 0 || Operators.CompareString(coll, "600 HR CH", true) == 0)) || Operators.CompareString(coll, "900 HR CH", true) == 0;
+                return Operators.CompareString(this.Code, "600 ICH", true) == 0 || Operators.CompareString(this.Code, "600 WCH", true) == 0 || (Operators.CompareString(this.Code, "900 CG WCH", true) == 0 || Operators.CompareString(this.Code, "900 CG ICH", true) == 0) || (Operators.CompareString(this.Code, "600 G WCH", true) == 0 || Operators.CompareString(this.Code, "900 G WCH", true) == 0 || (Operators.CompareString(this.Code, "1000 G ICH", true) == 0 || Operators.CompareString(this.Code, "600 HR CH", true) == 0)) || Operators.CompareString(this.Code, "900 HR CH", true) == 0;
             }
 
             public bool SteelFinish()
             {
-                string coll = this.Code;
                 // Chimney hoods always take the steel finish along with the listed items.
-                return Operators.CompareString(coll, "BBLeg", true) == 0 || Operators.CompareString(coll, "900 DH", true) == 0 || (Operators.CompareString(coll, "Radiator", true) == 0 || Operators.CompareString(coll, "RadiatorS", true) == 0) || this.ChimneyHood();
+                return Operators.CompareString(this.Code, "BBLeg", true) == 0 || Operators.CompareString(this.Code, "900 DH", true) == 0 || (Operators.CompareString(this.Code, "Radiator", true) == 0 || Operators.CompareString(this.Code, "RadiatorS", true) == 0) || this.ChimneyHood();
             }
 
             public bool FittingFinish()
@@ -283,8 +278,7 @@ namespace LORDETRA
                     return true;
                 if (this.Code.StartsWith("TAP"))
                     return true;
-                string coll = this.Code;
-                return Operators.CompareString(coll, "HTRT", true) == 0 || Operators.CompareString(coll, "HTRS", true) == 0 || (Operators.CompareString(coll, "TRS", true) == 0 || Operators.CompareString(coll, "TRING", true) == 0) || (Operators.CompareString(coll, "TROLL", true) == 0 || Operators.CompareString(coll, "SHOWER", true) == 0 || (Operators.CompareString(coll, "SHOWER X", true) == 0 || Operators.CompareString(coll, "GRID WR", true) == 0));
+                return Operators.CompareString(this.Code, "HTRT", true) == 0 || Operators.CompareString(this.Code, "HTRS", true) == 0 || (Operators.CompareString(this.Code, "TRS", true) == 0 || Operators.CompareString(this.Code, "TRING", true) == 0) || (Operators.CompareString(this.Code, "TROLL", true) == 0 || Operators.CompareString(this.Code, "SHOWER", true) == 0 || (Operators.CompareString(this.Code, "SHOWER X", true) == 0 || Operators.CompareString(this.Code, "GRID WR", true) == 0));
             }
 
             public bool FasciaItem()
@@ -292,13 +286,13 @@ namespace LORDETRA
                 // Models, hob/sink, appliances and lights never take a fascia. The corner post
                 // always does, even with an empty Face1. Any other item needs a Face1 that is not
                 // one of the listed fronts.
-                if ((this.Flags & 32768) > 0)
+                if ((this.Flags & ufMODEL) > 0)
                     return false;
-                if ((this.Flags & 4) > 0)
+                if ((this.Flags & ufHOBSINK) > 0)
                     return false;
-                if ((this.Flags & 8) > 0)
+                if ((this.Flags & ufAPPLIANCE) > 0)
                     return false;
-                if ((this.Flags & 268435456) > 0)
+                if ((this.Flags & ufLIGHT) > 0)
                     return false;
                 if (Operators.CompareString(this.File1, "\\baseNoFront", true) == 0)
                     return false;
@@ -310,33 +304,30 @@ namespace LORDETRA
                 // Any Face1 containing "DoorAG" is excluded, whatever its prefix.
                 if (Microsoft.VisualBasic.Strings.InStr(this.Face1, "DoorAG", CompareMethod.Text) > 0)
                     return false;
-                string coll1 = this.Face1;
-                return Operators.CompareString(coll1, "\\DOvenB", true) != 0 && Operators.CompareString(coll1, "\\gDoorU", true) != 0 && (Operators.CompareString(coll1, "\\BedSide", true) != 0 && Operators.CompareString(coll1, "\\Divan", true) != 0) && (Operators.CompareString(coll1, "\\Mirror", true) != 0 && Operators.CompareString(coll1, "\\MirrorFL", true) != 0 && (Operators.CompareString(coll1, "\\TopBoxAG", true) != 0 && Operators.CompareString(coll1, "\\TopBoxBAG", true) != 0)) && (Operators.CompareString(coll1, "\\RadiatorF", true) != 0 && Operators.CompareString(coll1, "\\BathMat", true) != 0);
+                return Operators.CompareString(this.Face1, "\\DOvenB", true) != 0 && Operators.CompareString(this.Face1, "\\gDoorU", true) != 0 && (Operators.CompareString(this.Face1, "\\BedSide", true) != 0 && Operators.CompareString(this.Face1, "\\Divan", true) != 0) && (Operators.CompareString(this.Face1, "\\Mirror", true) != 0 && Operators.CompareString(this.Face1, "\\MirrorFL", true) != 0 && (Operators.CompareString(this.Face1, "\\TopBoxAG", true) != 0 && Operators.CompareString(this.Face1, "\\TopBoxBAG", true) != 0)) && (Operators.CompareString(this.Face1, "\\RadiatorF", true) != 0 && Operators.CompareString(this.Face1, "\\BathMat", true) != 0);
             }
 
             public bool RoomItem()
             {
-                string coll = this.Code;
-                return Operators.CompareString(coll, "WALLP", true) == 0 || Operators.CompareString(coll, "ARCHW", true) == 0 || (Operators.CompareString(coll, "SLOPEC", true) == 0 || Operators.CompareString(coll, "TILEP", true) == 0 || Operators.CompareString(coll, "BRICKP", true) == 0);
+                return Operators.CompareString(this.Code, "WALLP", true) == 0 || Operators.CompareString(this.Code, "ARCHW", true) == 0 || (Operators.CompareString(this.Code, "SLOPEC", true) == 0 || Operators.CompareString(this.Code, "TILEP", true) == 0 || Operators.CompareString(this.Code, "BRICKP", true) == 0);
             }
 
             public bool CostedItem()
             {
                 // Appliances are never costed, and neither are room surfaces nor the listed props
                 // and furnishings. Every other code is costed.
-                if ((this.Flags & 8) > 0)
+                if ((this.Flags & ufAPPLIANCE) > 0)
                     return false;
                 if (this.RoomItem())
                     return false;
-                string coll = this.Code;
-                return Operators.CompareString(coll, "BED", true) != 0 && Operators.CompareString(coll, "DIVAN", true) != 0 && (Operators.CompareString(coll, "Table", true) != 0 && Operators.CompareString(coll, "TableR", true) != 0) && (Operators.CompareString(coll, "Chair", true) != 0 && Operators.CompareString(coll, "StoolB", true) != 0 && (Operators.CompareString(coll, "Bowl", true) != 0 && Operators.CompareString(coll, "ChoppingB", true) != 0) && (Operators.CompareString(coll, "Bottle", true) != 0 && Operators.CompareString(coll, "WineGlass", true) != 0 && (Operators.CompareString(coll, "Bread", true) != 0 && Operators.CompareString(coll, "Kettle", true) != 0)) && (Operators.CompareString(coll, "Toaster", true) != 0 && Operators.CompareString(coll, "TV", true) != 0 && (Operators.CompareString(coll, "Radio", true) != 0 && Operators.CompareString(coll, "Vase", true) != 0) && (Operators.CompareString(coll, "Boiler", true) != 0 && Operators.CompareString(coll, "CutleryRack", true) != 0 && (Operators.CompareString(coll, "Radiator", true) != 0 && Operators.CompareString(coll, "RadiatorS", true) != 0)) && ((Operators.CompareString(coll, "DentistC", true) != 0 && Operators.CompareString(coll, "Towel", true) != 0 && (Operators.CompareString(coll, "RubberD", true) != 0 && Operators.CompareString(coll, "BathMat", true) != 0) && (Operators.CompareString(coll, "ShampooB", true) != 0 && Operators.CompareString(coll, "SoapDish", true) != 0) && ((Operators.CompareString(coll, "ShowerBoard", true) != 0 && Operators.CompareString(coll, "BathMat", true) != 0 && (Operators.CompareString(coll, "TowelR", true) != 0 && Operators.CompareString(coll, "Plant", true) != 0)) && Operators.CompareString(coll, "SCurtain", true) != 0)))));
+                return Operators.CompareString(this.Code, "BED", true) != 0 && Operators.CompareString(this.Code, "DIVAN", true) != 0 && (Operators.CompareString(this.Code, "Table", true) != 0 && Operators.CompareString(this.Code, "TableR", true) != 0) && (Operators.CompareString(this.Code, "Chair", true) != 0 && Operators.CompareString(this.Code, "StoolB", true) != 0 && (Operators.CompareString(this.Code, "Bowl", true) != 0 && Operators.CompareString(this.Code, "ChoppingB", true) != 0) && (Operators.CompareString(this.Code, "Bottle", true) != 0 && Operators.CompareString(this.Code, "WineGlass", true) != 0 && (Operators.CompareString(this.Code, "Bread", true) != 0 && Operators.CompareString(this.Code, "Kettle", true) != 0)) && (Operators.CompareString(this.Code, "Toaster", true) != 0 && Operators.CompareString(this.Code, "TV", true) != 0 && (Operators.CompareString(this.Code, "Radio", true) != 0 && Operators.CompareString(this.Code, "Vase", true) != 0) && (Operators.CompareString(this.Code, "Boiler", true) != 0 && Operators.CompareString(this.Code, "CutleryRack", true) != 0 && (Operators.CompareString(this.Code, "Radiator", true) != 0 && Operators.CompareString(this.Code, "RadiatorS", true) != 0)) && ((Operators.CompareString(this.Code, "DentistC", true) != 0 && Operators.CompareString(this.Code, "Towel", true) != 0 && (Operators.CompareString(this.Code, "RubberD", true) != 0 && Operators.CompareString(this.Code, "BathMat", true) != 0) && (Operators.CompareString(this.Code, "ShampooB", true) != 0 && Operators.CompareString(this.Code, "SoapDish", true) != 0) && ((Operators.CompareString(this.Code, "ShowerBoard", true) != 0 && Operators.CompareString(this.Code, "BathMat", true) != 0 && (Operators.CompareString(this.Code, "TowelR", true) != 0 && Operators.CompareString(this.Code, "Plant", true) != 0)) && Operators.CompareString(this.Code, "SCurtain", true) != 0)))));
             }
 
             public int TapOptions()
             {
                 // Only models (ufMODEL) have tap options. The order matters: "BASIN CTKH" must be
                 // tested before the "BASIN CT" prefix, and that prefix before "BASIN".
-                if ((this.Flags & 32768) <= 0)
+                if ((this.Flags & ufMODEL) <= 0)
                     return 0;
                 // The non-short-circuit | still evaluates both comparisons, which is harmless
                 // here.
@@ -357,39 +348,36 @@ namespace LORDETRA
 
             public int ShowerOptions()
             {
-                string coll = this.Code;
                 // Shower enclosures get two shower choices, while shower baths and the remaining
                 // trays get one. Any other code gets 0.
-                if (Operators.CompareString(coll, "SHOWER PT", true) == 0 || Operators.CompareString(coll, "SHOWER QU", true) == 0 || (Operators.CompareString(coll, "SHOWER CQ", true) == 0 || Operators.CompareString(coll, "SHOWER SQ", true) == 0) || (Operators.CompareString(coll, "SHOWER WL", true) == 0 || Operators.CompareString(coll, "SHOWER WR", true) == 0))
+                if (Operators.CompareString(this.Code, "SHOWER PT", true) == 0 || Operators.CompareString(this.Code, "SHOWER QU", true) == 0 || (Operators.CompareString(this.Code, "SHOWER CQ", true) == 0 || Operators.CompareString(this.Code, "SHOWER SQ", true) == 0) || (Operators.CompareString(this.Code, "SHOWER WL", true) == 0 || Operators.CompareString(this.Code, "SHOWER WR", true) == 0))
                     return 2;
-                if (Operators.CompareString(coll, "BATH SHL", true) == 0 || Operators.CompareString(coll, "BATH SHR", true) == 0 || (Operators.CompareString(coll, "BATH CSL", true) == 0 || Operators.CompareString(coll, "BATH CSR", true) == 0) || (Operators.CompareString(coll, "BATH LSL", true) == 0 || Operators.CompareString(coll, "BATH LSR", true) == 0 || (Operators.CompareString(coll, "BATH SYL", true) == 0 || Operators.CompareString(coll, "BATH SYR", true) == 0)) || (Operators.CompareString(coll, "SHOWER RC", true) == 0 || Operators.CompareString(coll, "SHOWER SQ3", true) == 0 || Operators.CompareString(coll, "SHOWER DS", true) == 0))
+                if (Operators.CompareString(this.Code, "BATH SHL", true) == 0 || Operators.CompareString(this.Code, "BATH SHR", true) == 0 || (Operators.CompareString(this.Code, "BATH CSL", true) == 0 || Operators.CompareString(this.Code, "BATH CSR", true) == 0) || (Operators.CompareString(this.Code, "BATH LSL", true) == 0 || Operators.CompareString(this.Code, "BATH LSR", true) == 0 || (Operators.CompareString(this.Code, "BATH SYL", true) == 0 || Operators.CompareString(this.Code, "BATH SYR", true) == 0)) || (Operators.CompareString(this.Code, "SHOWER RC", true) == 0 || Operators.CompareString(this.Code, "SHOWER SQ3", true) == 0 || Operators.CompareString(this.Code, "SHOWER DS", true) == 0))
                     return 1;
                 return 0;
             }
 
             public bool HandShower()
             {
-                string coll = this.Code;
                 // Only the right-handed shower baths carry a hand shower.
-                return Operators.CompareString(coll, "BATH SHR", true) == 0 || Operators.CompareString(coll, "BATH CSR", true) == 0 || Operators.CompareString(coll, "BATH LSR", true) == 0 || Operators.CompareString(coll, "BATH SYR", true) == 0;
+                return Operators.CompareString(this.Code, "BATH SHR", true) == 0 || Operators.CompareString(this.Code, "BATH CSR", true) == 0 || Operators.CompareString(this.Code, "BATH LSR", true) == 0 || Operators.CompareString(this.Code, "BATH SYR", true) == 0;
             }
 
             public modUnit.UnitTypes UType()
             {
-                string coll = this.Code;
                 // UType tests run in priority order. "900 LCS" and "CP" are square corners for
                 // SquareCorner and OverallDepth, but here they fall to utFixedSink and
                 // utCornerPost. "WC CN" is absent, so it becomes utBlindCorner only if its code
                 // does not start with "WC CN", which it does, and so it ends as utNormal.
-                if (Operators.CompareString(coll, "925 C DDL", true) == 0 || Operators.CompareString(coll, "925 C DDL LH", true) == 0 || (Operators.CompareString(coll, "925 C DDL RH", true) == 0 || Operators.CompareString(coll, "925 C HL", true) == 0) || (Operators.CompareString(coll, "925 C HL LH", true) == 0 || Operators.CompareString(coll, "925 C HL RH", true) == 0 || (Operators.CompareString(coll, "925 DC", true) == 0 || Operators.CompareString(coll, "625 DC FH", true) == 0)) || (Operators.CompareString(coll, "625 C FH", true) == 0 || Operators.CompareString(coll, "625 C FH LH", true) == 0 || Operators.CompareString(coll, "625 C FH RH", true) == 0))
+                if (Operators.CompareString(this.Code, "925 C DDL", true) == 0 || Operators.CompareString(this.Code, "925 C DDL LH", true) == 0 || (Operators.CompareString(this.Code, "925 C DDL RH", true) == 0 || Operators.CompareString(this.Code, "925 C HL", true) == 0) || (Operators.CompareString(this.Code, "925 C HL LH", true) == 0 || Operators.CompareString(this.Code, "925 C HL RH", true) == 0 || (Operators.CompareString(this.Code, "925 DC", true) == 0 || Operators.CompareString(this.Code, "625 DC FH", true) == 0)) || (Operators.CompareString(this.Code, "625 C FH", true) == 0 || Operators.CompareString(this.Code, "625 C FH LH", true) == 0 || Operators.CompareString(this.Code, "625 C FH RH", true) == 0))
                     return modUnit.UnitTypes.utSquareCorner;
-                if (Operators.CompareString(coll, "1000 DCS", true) == 0)
+                if (Operators.CompareString(this.Code, "1000 DCS", true) == 0)
                     return modUnit.UnitTypes.utDiagCornerSink;
-                if (Operators.CompareString(coll, "900 LCS", true) == 0 || Operators.CompareString(coll, "SRB", true) == 0 || (Operators.CompareString(coll, "SRBDL", true) == 0 || Operators.CompareString(coll, "SRBDR", true) == 0))
+                if (Operators.CompareString(this.Code, "900 LCS", true) == 0 || Operators.CompareString(this.Code, "SRB", true) == 0 || (Operators.CompareString(this.Code, "SRBDL", true) == 0 || Operators.CompareString(this.Code, "SRBDR", true) == 0))
                     return modUnit.UnitTypes.utFixedSink;
-                if (Operators.CompareString(coll, "SLOPEC", true) == 0)
+                if (Operators.CompareString(this.Code, "SLOPEC", true) == 0)
                     return modUnit.UnitTypes.utSlope;
-                if (Operators.CompareString(coll, "CP", true) == 0)
+                if (Operators.CompareString(this.Code, "CP", true) == 0)
                     return modUnit.UnitTypes.utCornerPost;
                 if (this.DepthChange())
                     return modUnit.UnitTypes.utDepthChange;
