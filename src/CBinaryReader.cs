@@ -87,15 +87,15 @@ namespace LORDETRA
                 // The first matching bit wins, so the order of these tests sets precedence. For
                 // example, a unit with both 524288 and 1048576 set gets TapOption 1. With none set
                 // it gets 2.
-                if ((unit.Flags & 2097152) > 0)
+                if ((unit.Flags & modUnit.ufTAP_NONE) > 0)
                 {
                     unit.TapOption = 0;
                 }
-                else if ((unit.Flags & 524288) > 0)
+                else if ((unit.Flags & modUnit.ufTAP_MM) > 0)
                 {
                     unit.TapOption = 1;
                 }
-                else if ((unit.Flags & 1048576) > 0)
+                else if ((unit.Flags & modUnit.ufTAP_DM) > 0)
                 {
                     unit.TapOption = 3;
                 }
@@ -105,20 +105,20 @@ namespace LORDETRA
                 }
                 // The old tap bits are cleared so they are not read later as other meanings once
                 // TapOption holds the value.
-                unit.Flags = unit.Flags & ~ 2097152;
-                unit.Flags = unit.Flags & ~ 524288;
-                unit.Flags = unit.Flags & ~ 1048576;
+                unit.Flags = unit.Flags & ~ modUnit.ufTAP_NONE;
+                unit.Flags = unit.Flags & ~ modUnit.ufTAP_MM;
+                unit.Flags = unit.Flags & ~ modUnit.ufTAP_DM;
 
                 // convert from V1.0/1.1 flags to new ShowerOption
-                if ((unit.Flags & 2048) > 0)
+                if ((unit.Flags & modUnit.ufSHOWER_NONE) > 0)
                 {
                     unit.ShowerOption = 0;
                 }
-                else if ((unit.Flags & 8192) > 0)
+                else if ((unit.Flags & modUnit.ufSHOWER_ELECTRIC) > 0)
                 {
                     unit.ShowerOption = 3;
                 }
-                else if ((unit.Flags & 4096) > 0)
+                else if ((unit.Flags & modUnit.ufSHOWER_EXPOSED) > 0)
                 {
                     unit.ShowerOption = 2;
                 }
@@ -126,9 +126,9 @@ namespace LORDETRA
                 {
                     unit.ShowerOption = 1;
                 }
-                unit.Flags = unit.Flags & ~ 2048;
-                unit.Flags = unit.Flags & ~ 8192;
-                unit.Flags = unit.Flags & ~ 4096;
+                unit.Flags = unit.Flags & ~ modUnit.ufSHOWER_NONE;
+                unit.Flags = unit.Flags & ~ modUnit.ufSHOWER_ELECTRIC;
+                unit.Flags = unit.Flags & ~ modUnit.ufSHOWER_EXPOSED;
             }
 
             return unit;
