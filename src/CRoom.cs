@@ -206,7 +206,7 @@ namespace LORDETRA
 			get
 			{
 				float TopDrawerHeightRet = default(float);
-				if ((Flags & 32) > 0) {
+				if ((Flags & modMain.rfTD175) > 0) {
 					TopDrawerHeightRet = 180;
 				} else {
 					TopDrawerHeightRet = 144;
@@ -274,7 +274,7 @@ namespace LORDETRA
 				foreach (CItem o in Contents) {
 				    // Only hob/sink items whose unit has flag 0x20000000 set are returned. A new
 				    // list is built on each read.
-				    if (o is CHobSink && (o.U.Flags&0x20000000)>0) {
+				    if (o is CHobSink && (o.U.Flags&modUnit.ufINSET)>0) {
 				        oIn.Add((CHobSink)o);
 				    }
 				}
@@ -776,11 +776,11 @@ namespace LORDETRA
 			// The order of the flag tests matters: an item flagged as a model is made a CModel
 			// even if the hob/sink or light flags are also set, and the file name is only compared
 			// when none of these flags is set.
-			if ((u.Flags & 0x8000) > 0) {
+			if ((u.Flags & modUnit.ufMODEL) > 0) {
 				co = new CModel();
-			} else if ((u.Flags & 0x4) > 0) {
+			} else if ((u.Flags & modUnit.ufHOBSINK) > 0) {
 				co = new CHobSink();
-			} else if ((u.Flags & 0x10000000) > 0) {
+			} else if ((u.Flags & modUnit.ufLIGHT) > 0) {
 				co = new CLight();
 			} else if (string.Compare(u.File1, "\\Quadrant", true) == 0) {
 				//Quadrant Hob
