@@ -272,9 +272,9 @@ namespace LORDETRA
                 // ceiling less the cornice height. A wall unit that is not a chimney hood hangs
                 // from the room's wall unit datum plus its own datum. Everything else stands on
                 // its datum.
-                if ((mU.Flags & 131072) > 0 && (Room.Flags & 16) > 0) // \MiddleHang
+                if ((mU.Flags & ufFILLER) > 0 && (Room.Flags & rfROBE_FULLHT) > 0) // \MiddleHang
                     return checked((int)Math.Round((double)Room.Height) - Room.CornHeight);
-                else if ((mU.Flags & 2) > 0 & !mU.ChimneyHood()) // \walldatum + \ChimneyHood = raise up
+                else if ((mU.Flags & ufWALLU) > 0 & !mU.ChimneyHood()) // \walldatum + \ChimneyHood = raise up
                     return checked(Room.wUnitDFL + mDatum);
                 else
                     return checked((short)unchecked(mDatum + mU.Height));
@@ -296,7 +296,7 @@ namespace LORDETRA
                 // asked for and the unit stands on legs. For other units the bottom is measured
                 // down from Top, and plinth height is included only when the plinth shows and the
                 // carcass was not asked for.
-                if ((mU.Flags & 1) > 0)
+                if ((mU.Flags & ufBASEU) > 0)
                 {
                     Bottom = mDatum;
                     if (fCarcass & mU.LegOption())
@@ -364,7 +364,7 @@ namespace LORDETRA
                 { flips = true; }
                 else if (noOfHinges == 1)
                 {
-                    flips = (mU.Flags & 8) == 0;
+                    flips = (mU.Flags & ufAPPLIANCE) == 0;
                 }
 
                 if (Strings.Trim(mU.File1).ToUpper() == @"\tallUnit".ToUpper())
@@ -455,7 +455,7 @@ namespace LORDETRA
         {
             get
             {
-                return (mU.Flags & 1) > 0; /* BaseUnit */
+                return (mU.Flags & ufBASEU) > 0; /* BaseUnit */
             }
         }
 
@@ -463,7 +463,7 @@ namespace LORDETRA
         {
             get
             {
-                return (mU.Flags & 2) > 0; /* WallUnit */
+                return (mU.Flags & ufWALLU) > 0; /* WallUnit */
             }
         }
 
@@ -627,7 +627,7 @@ namespace LORDETRA
                     return false;
                 }
                 else
-                    return (mU.Flags & 256) > 0; /* \SnapWorktop */
+                    return (mU.Flags & ufWORKTOP_LEVEL) > 0; /* \SnapWorktop */
             }
         }
 
@@ -1218,7 +1218,7 @@ namespace LORDETRA
                 GetBlock(ref bv, ref tv, 0.0f, 0.0f, mDatum, mU.Width, mU.Depth, mU.Height);
                 AddObjectPlain(bv, tv, true, true, false, true, mColourIndex);
             }
-            else if ((mU.Flags & 8) > 0) // \Electrical
+            else if ((mU.Flags & ufAPPLIANCE) > 0) // \Electrical
             {
                 AddAppliance();
             }
@@ -1237,7 +1237,7 @@ namespace LORDETRA
             if (Worktop)
                 AddWorktop();
 
-            if ((mU.Flags & 32) > 0) // \Midway
+            if ((mU.Flags & ufMIDWAY) > 0) // \Midway
                 AddMidway();
 
             if (cMan.InsetFrame(GetDoorStyleIndex())) // Add frame around fascia
@@ -1260,7 +1260,7 @@ namespace LORDETRA
 
         protected int PlinthHeight()
         {
-            if ((mU.Flags & 1) > 0)
+            if ((mU.Flags & ufBASEU) > 0)
             {
                 return Room.PLHeight;
             }
@@ -1273,14 +1273,14 @@ namespace LORDETRA
         {
             bool needsFiller = false;
             // Only middle-hung units get a filler, and only when room flag 4, 8 or 16 is set.
-            if ((mU.Flags & 131072) > 0)
+            if ((mU.Flags & ufFILLER) > 0)
             {
                 // \midairHung
-                if ((Room.Flags & 4) > 0)
+                if ((Room.Flags & rfROBE_FILLU) > 0)
                 { needsFiller = true; }
-                if ((Room.Flags & 8) > 0)
+                if ((Room.Flags & rfROBE_FILLW) > 0)
                 { needsFiller = true; }
-                if ((Room.Flags & 16) > 0)
+                if ((Room.Flags & rfROBE_FULLHT) > 0)
                 { needsFiller = true; }
             }
 
@@ -2529,7 +2529,7 @@ namespace LORDETRA
             if (Top > Room.Height)
                 return;
             colType iCol;
-            if ((Room.Flags & 8) > 0) // \WallMid
+            if ((Room.Flags & rfROBE_FILLW) > 0) // \WallMid
             {
                 iCol = colType.colWALL;
             }
@@ -2538,7 +2538,7 @@ namespace LORDETRA
             GetSliceP(ref bv, ref tv);
             SetSlice(ref bv, ref tv, Top, checked((int)Math.Round(Room.Height)));
             AddTop(tv, iCol, false);
-            AddSides(bv, tv, iCol, (Room.Flags & 16) > 0);
+            AddSides(bv, tv, iCol, (Room.Flags & rfROBE_FULLHT) > 0);
         }
 
         // Add arch or wall arch
@@ -2690,19 +2690,19 @@ namespace LORDETRA
                     face = Strings.Left(face, checked(Strings.Len(face) - 1));
                 }
 
-                if ((mU.Flags & 2048) > 0)
+                if ((mU.Flags & ufMIRROR) > 0)
                 {
                     face = face + "MH$";
                 }
-                else if ((mU.Flags & 16384) > 0)
+                else if ((mU.Flags & ufMIRRORF) > 0)
                 {
                     face = face + "MF$";
                 }
-                else if ((mU.Flags & 4096) > 0)
+                else if ((mU.Flags & ufGLASS) > 0)
                 {
                     face = face + "GH$";
                 }
-                else if ((mU.Flags & 8192) > 0)
+                else if ((mU.Flags & ufGLASS8) > 0)
                 {
                     face = face + "G8$";
                 }
@@ -2756,11 +2756,11 @@ namespace LORDETRA
             switch (iCol)
             {
                 case colType.colSTEEL:
-                    if (mU.ChimneyHood() && (mU.Flags & 8388608) > 0)
+                    if (mU.ChimneyHood() && (mU.Flags & ufOVERRIDE_FINISH) > 0)
                         return mU.Finish;
                     break;
                 case colType.colRAIL:
-                    if (Operators.CompareString(mU.Code, "ARCH", true) == 0 && (mU.Flags & 8388608) > 0)
+                    if (Operators.CompareString(mU.Code, "ARCH", true) == 0 && (mU.Flags & ufOVERRIDE_FINISH) > 0)
                         return mU.Finish;
                     break;
                 case colType.colBASE:
@@ -2770,11 +2770,11 @@ namespace LORDETRA
                 case colType.colBOARD:
                 case colType.colSOCKETS:
                 case colType.colRADIATOR:
-                    if ((mU.Flags & 8388608) > 0)
+                    if ((mU.Flags & ufOVERRIDE_FINISH) > 0)
                         return mU.Finish;
                     break;
                 case colType.colUDOOR:
-                    if ((mU.Flags & 16777216) > 0)
+                    if ((mU.Flags & ufOVERRIDE_FASCIA) > 0)
                         return mU.FinishF;
                     break;
             }
@@ -2786,7 +2786,7 @@ namespace LORDETRA
             // Codes containing BF or starting with TG use style index -1.
             if (Code.Contains("BF") | Code.StartsWith("TG"))
                 return -1;
-            if ((mU.Flags & 16777216) > 0)
+            if ((mU.Flags & ufOVERRIDE_FASCIA) > 0)
                 return mU.DoorStyleIndex;
             return cMan.DoorStyleIndex;
         }
@@ -2935,7 +2935,7 @@ namespace LORDETRA
                 colType iCol;
                 // Base units get a plinth from the datum. Wall units get a light rail directly
                 // below the carcass.
-                if ((mU.Flags & 1) > 0)
+                if ((mU.Flags & ufBASEU) > 0)
                 {
                     bot = mDatum;
                     top = checked(mDatum + Room.PLHeight);
@@ -3057,14 +3057,14 @@ namespace LORDETRA
             CModel Md = new CModel();
             // Under flag 8388608 the model is tinted with the unit colour; -1 keeps the model's
             // own colour.
-            if ((mU.Flags & 8388608) > 0)
+            if ((mU.Flags & ufOVERRIDE_FINISH) > 0)
             {
                 Md.CreateAsSubModel(model, mU.Width, mU.Depth, mU.Height, CentreUnitX, CentreUnitY, mDatum, unitOrientation, mU.Finish.Colour);
             }
             else
                 Md.CreateAsSubModel(model, mU.Width, mU.Depth, mU.Height, CentreUnitX, CentreUnitY, mDatum, unitOrientation, -1L);
 
-            if ((mU.Flags & 262144) > 0)
+            if ((mU.Flags & ufSPLASHBACK) > 0)
                 AddSplashBack();
         }
 
