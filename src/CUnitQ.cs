@@ -93,7 +93,7 @@ namespace LORDETRA
 			PointF[] A;
 			int i;
 			CSnap S;
-			float I, J;
+			float x, y;
 			bool f1, f2;
 
 			A = GetAlignPoints();
@@ -107,18 +107,18 @@ namespace LORDETRA
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
-				I = A[i].X;
-				J = A[i].Y;
+				x = A[i].X;
+				y = A[i].Y;
 				f1 = false;
 				f2 = false;
-				S.AddPoint(I, J, ref f1, ref f2);
+				S.AddPoint(x, y, ref f1, ref f2);
 			}
 		}
 
 		public override void GetWorktopSnapPoints()
 		{
 			int i;
-			float I, J;
+			float x, y;
 			CSnap S;
 			bool f1, f2;
 
@@ -126,11 +126,11 @@ namespace LORDETRA
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
-				I = PW[i].X + X;
-				J = PW[i].Y + Y;
+				x = PW[i].X + X;
+				y = PW[i].Y + Y;
 				f1 = false;
 				f2 = false;
-				S.AddPoint(I, J, ref f1, ref f2);
+				S.AddPoint(x, y, ref f1, ref f2);
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace LORDETRA
 		public override void GetCorniceSnapPoints()
 		{
 			int i;
-			float I, J;
+			float x, y;
 			CSnap S;
 			bool f1, f2;
 
@@ -163,11 +163,11 @@ namespace LORDETRA
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
-				I = PF[i].X + X;
-				J = PF[i].Y + Y;
+				x = PF[i].X + X;
+				y = PF[i].Y + Y;
 				f1 = false;
 				f2 = false;
-				S.AddPoint(I, J, ref f1, ref f2);
+				S.AddPoint(x, y, ref f1, ref f2);
 			}
 		}
 
@@ -336,7 +336,6 @@ namespace LORDETRA
 			Point3D[] B = new Point3D[Information.UBound(PD, 1) + 1];
 			float tbTop, tbBottom;
 			int i, j, k;
-			CPolygon P;
 
 			if (BaseUnit)
 			{
