@@ -772,30 +772,30 @@ namespace LORDETRA
 			var u = br.ReadUnit();
 			br.BaseStream.Position = p;
 			
-			CItem co;
+			CItem item;
 			// The order of the flag tests matters: an item flagged as a model is made a CModel
 			// even if the hob/sink or light flags are also set, and the file name is only compared
 			// when none of these flags is set.
 			if ((u.Flags & modUnit.ufMODEL) > 0) {
-				co = new CModel();
+				item = new CModel();
 			} else if ((u.Flags & modUnit.ufHOBSINK) > 0) {
-				co = new CHobSink();
+				item = new CHobSink();
 			} else if ((u.Flags & modUnit.ufLIGHT) > 0) {
-				co = new CLight();
+				item = new CLight();
 			} else if (string.Compare(u.File1, "\\Quadrant", true) == 0) {
 				//Quadrant Hob
-				co = new CUnitQ();
+				item = new CUnitQ();
 			} else {
-				co = new CUnit();
+				item = new CUnit();
 			}
 			
-			co.FileRead(br);
+			item.FileRead(br);
 			
 			if (fMerge) {
-				modMain.Selection.AddItem(co);
+				modMain.Selection.AddItem(item);
 			}
 			
-			AddUnit(co);
+			AddUnit(item);
 		}
 		
 		public short GetWorktopHeight(RectangleF R)
