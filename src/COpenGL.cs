@@ -87,7 +87,7 @@ namespace LORDETRA
         {
             // fov2 is half the vertical field of view in radians, and top = near · tan(fov2). For
             // example, fovy 45 and near 1000 give top ≈ 414.2, and with aspect 1.5, right ≈ 621.3.
-            double fov2 = fovy * 3.14159265358979d / 180.0d / 2.0d;
+            double fov2 = fovy * modMain.PI / 180.0d / 2.0d;
             double top = near / (Math.Cos(fov2) / Math.Sin(fov2));
             double bottom = -top;
             double right = top * Aspect;
@@ -109,20 +109,18 @@ namespace LORDETRA
         /// </summary>
         private void DrawFaces(Collection Faces, float Alpha = 1f, bool DisableReflection = false)
         {
-            Collection Collection1 = new Collection();
-            Collection Collection2 = new Collection();
-            Collection Collection3 = new Collection();
-            Collection Collection4 = new Collection();
-            Collection Collection5 = new Collection();
-            Collection Collection6 = new Collection();
-            Collection Collection7 = new Collection();
-            Collection Collection8 = new Collection();
-            Collection Collection9 = new Collection();
+            Collection untexturedFaces = new Collection();
+            Collection texturedFaces = new Collection();
+            Collection maskedGraphicFaces = new Collection();
+            Collection unitFaces = new Collection();
+            Collection graphicFaces = new Collection();
+            Collection blendedFaces = new Collection();
+            Collection glassFaces = new Collection();
+            Collection cutoutFaces = new Collection();
 
             if (Faces.Count == 0)
                 return;
 
-            string t = "";
             foreach (CPolygon PolyRef in Faces)
             {
                 // mDetail 1 draws flat colour and cut-outs only. Detail 2 adds flag-128 units,
@@ -133,11 +131,11 @@ namespace LORDETRA
                         {
                             if (PolyRef.HasCutOut)
                             {
-                                Collection9.Add(PolyRef);
+                                cutoutFaces.Add(PolyRef);
                             }
                             else
                             {
-                                Collection1.Add(PolyRef);
+                                untexturedFaces.Add(PolyRef);
                             }
 
                             break;
@@ -145,28 +143,28 @@ namespace LORDETRA
 
                     case 1:
                         {
-                            if ((PolyRef.Flags & 128) > 0)
+                            if ((PolyRef.Flags & modMain.pfFACE) > 0)
                             {
-                                Collection4.Add(PolyRef, PolyRef.ID);
+                                unitFaces.Add(PolyRef, PolyRef.ID);
                             }
                             else if (PolyRef.HasCutOut)
                             {
-                                Collection9.Add(PolyRef);
+                                cutoutFaces.Add(PolyRef);
                             }
                             else if (Operators.CompareString(PolyRef.Graphic, "", true) != 0)
                             {
-                                if ((PolyRef.Flags & 2048) > 0)
+                                if ((PolyRef.Flags & modMain.pfGLASS) > 0)
                                 {
-                                    Collection8.Add(PolyRef, PolyRef.ID);
+                                    glassFaces.Add(PolyRef, PolyRef.ID);
                                 }
                                 else
                                 {
-                                    Collection5.Add(PolyRef, PolyRef.ID);
+                                    graphicFaces.Add(PolyRef, PolyRef.ID);
                                 }
                             }
                             else
                             {
-                                Collection1.Add(PolyRef);
+                                untexturedFaces.Add(PolyRef);
                             }
 
                             break;
@@ -174,40 +172,40 @@ namespace LORDETRA
 
                     default:
                         {
-                            if ((PolyRef.Flags & 128) > 0)
+                            if ((PolyRef.Flags & modMain.pfFACE) > 0)
                             {
-                                Collection4.Add(PolyRef, PolyRef.ID);
+                                unitFaces.Add(PolyRef, PolyRef.ID);
                             }
                             else if (PolyRef.HasCutOut)
                             {
-                                Collection9.Add(PolyRef);
+                                cutoutFaces.Add(PolyRef);
                             }
                             else if (Operators.CompareString(PolyRef.Texture, "", true) == 0 && Operators.CompareString(PolyRef.Graphic, "", true) == 0)
                             {
-                                Collection1.Add(PolyRef);
+                                untexturedFaces.Add(PolyRef);
                             }
                             else if (Operators.CompareString(PolyRef.Graphic, "", true) != 0 && Operators.CompareString(PolyRef.Texture, "", true) != 0)
                             {
-                                Collection6.Add(PolyRef, PolyRef.ID);
+                                blendedFaces.Add(PolyRef, PolyRef.ID);
                             }
                             else if (Operators.CompareString(PolyRef.Texture, "", true) == 0)
                             {
-                                if ((PolyRef.Flags & 2048) > 0)
+                                if ((PolyRef.Flags & modMain.pfGLASS) > 0)
                                 {
-                                    Collection8.Add(PolyRef, PolyRef.ID);
+                                    glassFaces.Add(PolyRef, PolyRef.ID);
                                 }
-                                else if ((PolyRef.Flags & 64) > 0)
+                                else if ((PolyRef.Flags & modMain.pfMASK) > 0)
                                 {
-                                    Collection3.Add(PolyRef, PolyRef.ID);
+                                    maskedGraphicFaces.Add(PolyRef, PolyRef.ID);
                                 }
                                 else
                                 {
-                                    Collection5.Add(PolyRef, PolyRef.ID);
+                                    graphicFaces.Add(PolyRef, PolyRef.ID);
                                 }
                             }
                             else
                             {
-                                Collection2.Add(PolyRef, PolyRef.ID);
+                                texturedFaces.Add(PolyRef, PolyRef.ID);
                             }
 
                             break;
@@ -215,22 +213,22 @@ namespace LORDETRA
                 }
             }
 
-            DrawUnTexturedFaces(Collection1, Alpha);
+            DrawUnTexturedFaces(untexturedFaces, Alpha);
             // Textured buckets are only drawn above detail 1. Cut-outs come last because they
             // write depth after their colour.
             if (mDetail > 1)
             {
                 Gl.glEnable(Gl.GL_TEXTURE_2D);
-                DrawTexturedFaces(Collection2, Alpha);
-                DrawGraphicFaces(Collection5);
-                DrawGraphicFaces(Collection3);
-                DrawGlassFaces(Collection8);
-                DrawBlendedFaces(Collection6);
-                DrawUnitFaces(Collection4, Alpha, DisableReflection);
+                DrawTexturedFaces(texturedFaces, Alpha);
+                DrawGraphicFaces(graphicFaces);
+                DrawGraphicFaces(maskedGraphicFaces);
+                DrawGlassFaces(glassFaces);
+                DrawBlendedFaces(blendedFaces);
+                DrawUnitFaces(unitFaces, Alpha, DisableReflection);
                 Gl.glDisable(Gl.GL_TEXTURE_2D);
             }
 
-            DrawCutoutFaces(Collection9, Alpha);
+            DrawCutoutFaces(cutoutFaces, Alpha);
         }
 
         /// <summary>
@@ -419,7 +417,7 @@ namespace LORDETRA
                 Gl.glBlendFunc(Gl.GL_ONE, Gl.GL_ZERO);
                 // Faces without flag 64 write depth from here. Masked ones wait for the depth-only
                 // pass after the mask.
-                if ((PolyRef.Flags & 64) == 0)
+                if ((PolyRef.Flags & modMain.pfMASK) == 0)
                 {
                     Gl.glDepthMask(true);
                 }
@@ -427,7 +425,7 @@ namespace LORDETRA
                 // Specular and a colour-tinted ambient are only applied above detail 3, for
                 // flag-512 faces outside a reflection. The matching reset at the end of the loop
                 // uses the same test.
-                if (mDetail > 3 & !DisableReflection & (PolyRef.Flags & 512) > 0)
+                if (mDetail > 3 & !DisableReflection & (PolyRef.Flags & modMain.pfSHOW_SPOTS) > 0)
                 {
                     EnableSpecular(200f, 128f);
                     {
@@ -460,12 +458,12 @@ namespace LORDETRA
                 }
 
                 Gl.glDisable(Gl.GL_BLEND);
-                if ((PolyRef.Flags & 64) > 0)
+                if ((PolyRef.Flags & modMain.pfMASK) > 0)
                 {
                     Gl.glEnable(Gl.GL_ALPHA_TEST);
                     TM.BindTexture(PolyRef.Graphic, CTextureManager.TextureType.ttMASK, PolyRef.DoorStyleIndex);
                     // Flag 2048 masks are coloured with the glass colour from the colour manager.
-                    if ((PolyRef.Flags & 2048) > 0)
+                    if ((PolyRef.Flags & modMain.pfGLASS) > 0)
                     {
                         if (mDetail > 3)
                         {
@@ -481,7 +479,7 @@ namespace LORDETRA
                     }
                     else
                     {
-                        if ((PolyRef.Flags & 1024) > 0)
+                        if ((PolyRef.Flags & modMain.pfMIRROR) > 0)
                         {
                             ToggleColor(vbWHITE, Alpha);
                         }
@@ -498,7 +496,7 @@ namespace LORDETRA
 
                 // Restores black specular and ambient so the next face does not inherit this
                 // face's shine.
-                if (mDetail > 3 & !DisableReflection & (PolyRef.Flags & 512) > 0)
+                if (mDetail > 3 & !DisableReflection & (PolyRef.Flags & modMain.pfSHOW_SPOTS) > 0)
                 {
                     DisableSpecular();
                     Gl.glMaterialfv(Gl.GL_FRONT, Gl.GL_AMBIENT, ref Black[0]);
@@ -518,7 +516,7 @@ namespace LORDETRA
             {
                 var withBlock3 = pgon;
 
-                float Layers;
+                float intensity;
 
                 if (withBlock3.Shine == 0)
                 {
@@ -557,8 +555,8 @@ namespace LORDETRA
                 Gl.glBlendFunc(Gl.GL_ONE, Gl.GL_ONE);
                 Gl.glEnable(Gl.GL_LIGHTING);
                 // Shine 0 gives specular intensity 0.25, any other value 0.35.
-                Layers = Conversions.ToSingle(Interaction.IIf(withBlock3.Shine == 0, 0.25f, 0.35f));
-                EnableSpecular(Layers, 30f);
+                intensity = Conversions.ToSingle(Interaction.IIf(withBlock3.Shine == 0, 0.25f, 0.35f));
+                EnableSpecular(intensity, 30f);
                 foreach (CPolygon ClipRef in ClipFaces)
                     ClipRef.DrawTess(3);
                 Gl.glPopAttrib();
@@ -977,9 +975,8 @@ namespace LORDETRA
         /// </summary>
         private int GetFormat(IntPtr hdc)
         {
-            int Form = 0;
+            int pixelFormat = 0;
             Gdi.PIXELFORMATDESCRIPTOR P = new Gdi.PIXELFORMATDESCRIPTOR();
-            int lf1, lf2;
             P.nSize = Conversions.ToShort(Strings.Len(P));
             P.nVersion = 1;
             P.dwFlags = Gdi.PFD_DRAW_TO_WINDOW | Gdi.PFD_SUPPORT_OPENGL | Gdi.PFD_DOUBLEBUFFER;
@@ -990,31 +987,30 @@ namespace LORDETRA
             P.cAccumBits = 0;
             P.iLayerType = Gdi.PFD_MAIN_PLANE;
 
-            lf1 = Gl.glGetError();
+            Gl.glGetError();
 
             if (modMain.Def.UseHW)
             {
-                Form = Gdi.ChoosePixelFormat(hdc, ref P);
-                if (Form > 0)
-                    return Form;
+                pixelFormat = Gdi.ChoosePixelFormat(hdc, ref P);
+                if (pixelFormat > 0)
+                    return pixelFormat;
             }
 
             // The return value is the number of formats available, which is used as the scan
             // limit.
-            lf1 = Wgl.wglDescribePixelFormat(hdc, 1, Strings.Len(P), ref P);
-            lf2 = lf1;
+            int formatCount = Wgl.wglDescribePixelFormat(hdc, 1, Strings.Len(P), ref P);
 
-            for (int i = 1, loopTo = lf2; i <= loopTo; i++)
+            for (int i = 1; i <= formatCount; i++)
             {
-                lf1 = Wgl.wglDescribePixelFormat(hdc, i, Strings.Len(P), ref P);
+                Wgl.wglDescribePixelFormat(hdc, i, Strings.Len(P), ref P);
                 if (CheckPFD(P))
                 {
-                    Form = i;
+                    pixelFormat = i;
                     break;
                 }
             }
 
-            return Form;
+            return pixelFormat;
         }
 
         /// <summary>
@@ -1040,7 +1036,7 @@ namespace LORDETRA
         private int GetFormatBMP(IntPtr hdc)
         {
             Gdi.PIXELFORMATDESCRIPTOR P = new Gdi.PIXELFORMATDESCRIPTOR();
-            int Form;
+            int pixelFormat;
             P.nSize = Conversions.ToShort(Strings.Len(P));
             P.nVersion = 1;
             P.dwFlags = Gdi.PFD_DRAW_TO_BITMAP | Gdi.PFD_SUPPORT_OPENGL | Gdi.PFD_SUPPORT_GDI;
@@ -1050,8 +1046,8 @@ namespace LORDETRA
             P.cStencilBits = 8;
             P.cAccumBits = 64;
             P.iLayerType = Gdi.PFD_MAIN_PLANE;
-            Form = Gdi.ChoosePixelFormat(hdc, ref P);
-            return Form;
+            pixelFormat = Gdi.ChoosePixelFormat(hdc, ref P);
+            return pixelFormat;
         }
 
         /// <summary>
@@ -1061,23 +1057,23 @@ namespace LORDETRA
         private IntPtr SetupRC(IntPtr hdc, bool fBitmap)
         {
             Gdi.PIXELFORMATDESCRIPTOR P = new Gdi.PIXELFORMATDESCRIPTOR();
-            int Form;
+            int pixelFormat;
             IntPtr hRC;
             if (fBitmap)
             {
-                Form = GetFormatBMP(hdc);
+                pixelFormat = GetFormatBMP(hdc);
             }
             else
             {
-                Form = GetFormat(hdc);
+                pixelFormat = GetFormat(hdc);
             }
 
-            modMain.LogMessage("PixelFormat = " + Form.ToString());
+            modMain.LogMessage("PixelFormat = " + pixelFormat.ToString());
 
             bool bResult;
-            if (Form != 0)
+            if (pixelFormat != 0)
             {
-                bResult = Gdi.SetPixelFormat(hdc, Form, ref P);
+                bResult = Gdi.SetPixelFormat(hdc, pixelFormat, ref P);
                 if (bResult == false)
                 {
                     try
@@ -1087,7 +1083,6 @@ namespace LORDETRA
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex2 = ex;
                         ProjectData.ClearProjectError();
                     }
                 }
@@ -1335,7 +1330,7 @@ namespace LORDETRA
             {
                 {
                     var withBlock = ShadowRef;
-                    if ((withBlock.Flags & 2) > 0)
+                    if ((withBlock.Flags & modMain.pfPROJECT_SHADOW) > 0)
                     {
                         // Stencil is cleared per receiver, so each receiver only limits its own
                         // projected shadow.
@@ -1355,10 +1350,10 @@ namespace LORDETRA
                         Gl.glMultMatrixf(ref ShadowMat[0, 0]);
                         foreach (CPolygon CastRef in modMain.Scene.ClipFaces(ShadowRef.Plane))
                         {
-                            var i = (CastRef.Flags & 1) == 0;
+                            var castsShadow = (CastRef.Flags & modMain.pfOMIT_SHADOW) == 0;
                             // A receiver never casts onto itself, and faces with flag 1 never
                             // cast.
-                            if (i & !ReferenceEquals(ShadowRef, CastRef))
+                            if (castsShadow & !ReferenceEquals(ShadowRef, CastRef))
                                 CastRef.DrawFace();
                         }
 
@@ -1389,7 +1384,7 @@ namespace LORDETRA
         {
             modMain.Point3D[] LP = new modMain.Point3D[9];
             GetLightArray(ref LP);
-            for (short i = 0, loopTo = 8; i <= loopTo; i++)
+            for (short i = 0; i <= 8; i++)
             {
                 Gl.glNewList((int)DisplayLists.ShadowList + i, Gl.GL_COMPILE);
                 BuildShadows(ref LP[i]);
@@ -1407,7 +1402,7 @@ namespace LORDETRA
             modMain.Point3D[] LP = new modMain.Point3D[9];
             GetLightArray(ref LP);
             Gl.glClear(Gl.GL_ACCUM_BUFFER_BIT);
-            for (short i = 0, loopTo = 8; i <= loopTo; i++)
+            for (short i = 0; i <= 8; i++)
             {
                 BuildShadows(ref LP[i]);
                 Gl.glAccum(Gl.GL_ACCUM, 1f / 9f);
@@ -1432,7 +1427,7 @@ namespace LORDETRA
             LP[0].X = mLightPos[0];
             LP[0].Y = mLightPos[1];
             LP[0].Z = mLightPos[2];
-            for (int i = 1, loopTo = 8; i <= loopTo; i++)
+            for (int i = 1; i <= 8; i++)
             {
                 int j;
                 if (i <= 4)
@@ -1703,7 +1698,7 @@ namespace LORDETRA
         /// </summary>
         private bool SamePlane(CPolygon pgon1, CPolygon pgon2)
         {
-            bool SamePlane2 = default;
+            bool isSame = default;
             if (modFunctions.Equal(pgon1.Plane.a, pgon2.Plane.a, 0.001f))
             {
                 if (modFunctions.Equal(pgon1.Plane.B, pgon2.Plane.B, 0.001f))
@@ -1711,12 +1706,12 @@ namespace LORDETRA
                     if (modFunctions.Equal(pgon1.Plane.c, pgon2.Plane.c, 0.001f))
                     {
                         if (modFunctions.Equal(pgon1.Plane.D, pgon2.Plane.D, 0.001f))
-                            SamePlane2 = true;
+                            isSame = true;
                     }
                 }
             }
 
-            return SamePlane2;
+            return isSame;
         }
 
         /// <summary>
@@ -1731,14 +1726,14 @@ namespace LORDETRA
                     var withBlock = PolyRef;
                     if (withBlock.Reflects)
                     {
-                        bool DrawIt = false;
+                        bool isOmitted = false;
                         foreach (CPolygon HidePolyRef in omit)
                         {
                             if (ReferenceEquals(PolyRef, HidePolyRef))
-                                DrawIt = true;
+                                isOmitted = true;
                         }
 
-                        if (DrawIt == false)
+                        if (isOmitted == false)
                             Faces.Add(PolyRef, PolyRef.ID);
                     }
                 }
@@ -1758,7 +1753,7 @@ namespace LORDETRA
             {
                 {
                     var withBlock = PolyRef;
-                    if (withBlock.Shine > 0 && (withBlock.Flags & 2) == 0 && withBlock.FaceType == CPolygon.FaceTypeEnum.ftCONTENTS)
+                    if (withBlock.Shine > 0 && (withBlock.Flags & modMain.pfPROJECT_SHADOW) == 0 && withBlock.FaceType == CPolygon.FaceTypeEnum.ftCONTENTS)
                         ShinyFaces.Add(PolyRef);
                 }
             }
@@ -1806,7 +1801,7 @@ namespace LORDETRA
             {
                 {
                     var withBlock = PolyRef;
-                    if ((withBlock.Flags & 512) > 0)
+                    if ((withBlock.Flags & modMain.pfSHOW_SPOTS) > 0)
                         ClipFaces.Add(PolyRef);
                 }
             }
@@ -1845,7 +1840,7 @@ namespace LORDETRA
                             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 255);
                             // Room and mirror faces mark the stencil with an offset. Others use
                             // EQUAL so only their visible pixels are marked.
-                            if (withBlock.FaceType == CPolygon.FaceTypeEnum.ftROOM | (withBlock.Flags & 1024) > 0)
+                            if (withBlock.FaceType == CPolygon.FaceTypeEnum.ftROOM | (withBlock.Flags & modMain.pfMIRROR) > 0)
                             {
                                 Gl.glEnable(Gl.GL_POLYGON_OFFSET_FILL);
                                 Gl.glDepthFunc(Gl.GL_LEQUAL);
@@ -2071,7 +2066,6 @@ namespace LORDETRA
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
             finally
@@ -2118,7 +2112,7 @@ namespace LORDETRA
             {
                 {
                     var withBlock = PolyRef;
-                    if ((withBlock.Flags & 1024) > 0)
+                    if ((withBlock.Flags & modMain.pfMIRROR) > 0)
                         MirrorList.Add(PolyRef, PolyRef.ID);
                 }
             }
@@ -2138,7 +2132,7 @@ namespace LORDETRA
                     {
                         {
                             var withBlock = PolyRef;
-                            if ((withBlock.Flags & 64) > 0)
+                            if ((withBlock.Flags & modMain.pfMASK) > 0)
                             {
                                 Gl.glEnable(Gl.GL_TEXTURE_2D);
                                 Gl.glEnable(Gl.GL_ALPHA_TEST);
