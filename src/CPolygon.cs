@@ -92,9 +92,7 @@ namespace LORDETRA
 		internal modMain.Point3D[] GetPoints()
 		{
 			modMain.Point3D[] arrPts = new modMain.Point3D[numPts - 1 + 1];
-			int I = 0;
-			int loopTo = numPts - 1;
-			for (I = I; I <= loopTo; I++)
+			for (int I = 0; I <= numPts - 1; I++)
 			arrPts[I] = Points[I];
 			return arrPts;
 		}
@@ -345,23 +343,21 @@ namespace LORDETRA
 			}
 			else if ((Bx - Ax) * (Cz - Az) - (Bz - Az) * (Cx - Ax) < 0.0000000001)
 			return false;
-			bool Snip = true;
-			int I = 0;
-			int loopTo = Information.UBound(P);
+			bool isEar = true;
 			// Checks every remaining vertex; a point lying on an edge also counts as inside (>=
 			// 0), which blocks that ear.
-			for (I = I; I <= loopTo; I++)
+			for (int I = 0; I <= Information.UBound(P); I++)
 			{
 				if ((I != a) && (I != B) && (I != c))
 				{
 					if (InsideTriangle(P[I], P[a], P[B], P[c]))
 					{
-						Snip = false;
+						isEar = false;
 						break;
 					}
 				}
 			}
-			return Snip;
+			return isEar;
 		}
 
 		private bool InsideTriangle(modMain.Point3D P, modMain.Point3D a, modMain.Point3D B, modMain.Point3D c)
@@ -394,8 +390,8 @@ namespace LORDETRA
 				bCROSScp = bcx * cpz - bcz * cpx;
 			}
 			// Non-short-circuit & is fine here because all three values are already computed.
-			bool InsideTriangle = aCROSSbp >= 0 & bCROSScp >= 0 & cCROSSap >= 0;
-			return InsideTriangle;
+			bool inside = aCROSSbp >= 0 & bCROSScp >= 0 & cCROSSap >= 0;
+			return inside;
 		}
 
 		private void CalcTexCoords()
@@ -409,9 +405,9 @@ namespace LORDETRA
 			{
 				// Flags bits 4 or 8 select the AB mapping, and 4096 selects C; with none of them
 				// set, TC stays as it was.
-				if (((Flags & 4) > 0) | ((Flags & 8) > 0))
+				if (((Flags & modMain.pfTILEA) > 0) | ((Flags & modMain.pfTILEB) > 0))
 				CalcTexCoordsAB();
-				else if ((Flags & 4096) > 0)
+				else if ((Flags & modMain.pfTILEC) > 0)
 				CalcTexCoordsC();
 			}
 		}
@@ -433,7 +429,7 @@ namespace LORDETRA
 			TCG = new modMain.Point2D[4];
 			// Flag 16 maps the whole image mirrored in U; otherwise U covers only this segment's
 			// span, 0..1 when unsegmented.
-			if ((Flags & 16) > 0)
+			if ((Flags & modMain.pfHAND_TEXTURE) > 0)
 			{
 				TCG[0].X = 1;
 				TCG[0].Y = 0;
@@ -455,7 +451,7 @@ namespace LORDETRA
 				TCG[3].X = StartSegPos;
 				TCG[3].Y = 1;
 			}
-			if ((Flags & 128) > 0)
+			if ((Flags & modMain.pfFACE) > 0)
 			SetupBumps(modMain.Room.LightPos);
 		}
 
@@ -475,9 +471,7 @@ namespace LORDETRA
 			modMain.Point3D Light;
 			modMain.Point3D Ut = default;
 			modMain.Point3D Vt = default;
-			int I = 0;
-			int loopTo = numPts - 1;
-			for (I = I; I <= loopTo; I++)
+			for (int I = 0; I <= numPts - 1; I++)
 			{
 				Light.X = LP.X - Points[I].X;
 				Light.Y = LP.Y - Points[I].Y;
@@ -515,9 +509,7 @@ namespace LORDETRA
 					Gl.glNormal3fv(ref mNormal.X);
 				}
 
-				int I = 0;
-				int loopTo = numPts - 1;
-				for (I = I; I <= loopTo; I++)
+				for (int I = 0; I <= numPts - 1; I++)
 				{
 					if (Segment > 0 & mNormals != null)
 					{
@@ -567,9 +559,7 @@ namespace LORDETRA
 				{
 					Gl.glNormal3fv(ref mNormal.X);
 				}
-				int I = 0;
-				int loopTo = numPts - 1;
-				for (I = I; I <= loopTo; I++)
+				for (int I = 0; I <= numPts - 1; I++)
 				{
 					if (Segment > 0 & mNormals != null)
 					{
@@ -610,9 +600,7 @@ namespace LORDETRA
 				{
 					Gl.glNormal3fv(ref mNormal.X);
 				}
-				int I = 0;
-				int loopTo = numPts - 1;
-				for (I = I; I <= loopTo; I++)
+				for (int I = 0; I <= numPts - 1; I++)
 				{
 					if (Segment > 0 & mNormals != null)
 					{
@@ -717,11 +705,11 @@ namespace LORDETRA
 
 		private modMain.Point3D MidPoint(modMain.Point3D A, modMain.Point3D B)
 		{
-			modMain.Point3D MidPoint;
-			MidPoint.X = (A.X + B.X) / 2;
-			MidPoint.Y = (A.Y + B.Y) / 2;
-			MidPoint.Z = (A.Z + B.Z) / 2;
-			return MidPoint;
+			modMain.Point3D mid;
+			mid.X = (A.X + B.X) / 2;
+			mid.Y = (A.Y + B.Y) / 2;
+			mid.Z = (A.Z + B.Z) / 2;
+			return mid;
 		}
 
 		public void SetFinish(modMain.colType colType, bool fTexture = true, bool DisableReflection = false)
@@ -831,9 +819,7 @@ namespace LORDETRA
 			modMain.Point3D Origin = TextureOrigin();
 			Gl.glBegin(Gl.GL_QUADS);
 			Gl.glNormal3fv(ref mNormal.X);
-			int I = 0;
-			int loopTo = numPts - 1;
-			for (I = I; I <= loopTo; I++)
+			for (int I = 0; I <= numPts - 1; I++)
 			{
 				// U follows distance along the wall from the origin and V follows height, both
 				// scaled to 300 units per repeat.
@@ -855,7 +841,7 @@ namespace LORDETRA
 
 		public bool NearSpotLight(CPoint lt)
 		{
-			bool NearSpotLight = default;
+			bool isNear = default;
 			if (mFaceType == FaceTypeEnum.ftROOM)
 			{
 				//flat on floor so finge distance away from fitting
@@ -863,16 +849,14 @@ namespace LORDETRA
 				// Signed distance from the floor plane: the light counts only if it is on the
 				// normal side and within 600.
 				var dist = plane.a * lt.X + plane.B * lt.Y + plane.c * lt.Z + plane.D;
-				NearSpotLight = dist > 0 & dist < 600;
+				isNear = dist > 0 & dist < 600;
 			}
 			else
 			{
 				{
 					modMain.Point3D[] Points = GetPoints();
 					PointF[] V = new PointF[Information.UBound(Points) + 1];
-					int I;
-					int loopTo = Information.UBound(Points);
-					for (I = 0; I <= loopTo; I++)
+					for (int I = 0; I <= Information.UBound(Points); I++)
 					{
 						// Projects the outline and the light onto X/Z, so height is ignored for
 						// non-room faces.
@@ -882,10 +866,10 @@ namespace LORDETRA
 					PointF L = new PointF();
 					L.X = lt.X;
 					L.Y = lt.Z;
-					NearSpotLight = modFunctions.PtNearPolygon(L, V, 1000);
+					isNear = modFunctions.PtNearPolygon(L, V, 1000);
 			}
 			}
-			return NearSpotLight;
+			return isNear;
 		}
 
 		/// <summary>
@@ -955,7 +939,7 @@ namespace LORDETRA
 				T.X = (P.X * mNormal.Z - P.Z * mNormal.X) / l;
 				T.Y = P.Y;
 			}
-			if (Rotated | (Flags & 32) > 0)
+			if (Rotated | (Flags & modMain.pfROTATE_TEXTURE) > 0)
 			{
 				double t = T.X;
 				T.X = T.Y;
@@ -1019,7 +1003,7 @@ namespace LORDETRA
 			{
 				double u = I == 1 | I == 2 ? mSegEnd : mSegStart;
 				double v = I >= 2 ? 1 : 0;
-				bool swap = Rotated | (Flags & 32) > 0;
+				bool swap = Rotated | (Flags & modMain.pfROTATE_TEXTURE) > 0;
 				TC[I].X = swap ? v : u;
 				TC[I].Y = swap ? u : v;
 			}

@@ -36,19 +36,17 @@ namespace LORDETRA {
 		/// </summary>
 		public string GetTextureFile(string sTex, TextureType bType, short DoorStyleIndex = -1, bool fBrickTile = false ) {
             string sExt = "";
-            short i = DoorStyleIndex;
 
 			if (string.IsNullOrEmpty(sTex)) {
 				return "";
 			}
 
 			if (sTex.StartsWith("[APP_PATH]") | sTex.StartsWith("[USER_PATH]")) {
-                string fn = sTex;
-				if (!modMain.AssetExists(fn)) {
+				if (!modMain.AssetExists(sTex)) {
 					return "";
 				}
 
-                return fn;
+                return sTex;
 			}
 
 			switch (bType) {
@@ -64,16 +62,16 @@ namespace LORDETRA {
                     break;
             }
 
-			// FindTextureFile may reset i to -1 when the shared Bitmaps folder has the file. The
-			// retry below then searches only that folder.
-			string fname = FindTextureFile(sTex, sExt, ref i);
+			// FindTextureFile may reset DoorStyleIndex to -1 when the shared Bitmaps folder has the
+			// file. The retry below then searches only that folder.
+			string fname = FindTextureFile(sTex, sExt, ref DoorStyleIndex);
 			if (fname == "") {
 				//Unable to find texture: check if it has a suitable replacement
 				string sTr = FindAlt(sTex, ref bType);
 				if (sTr != "") {
 					//Determine new filename
 					sTex = sTr;
-					fname = FindTextureFile(sTex, sExt, ref i);
+					fname = FindTextureFile(sTex, sExt, ref DoorStyleIndex);
 				}
 			} //else: texture OK
 
@@ -107,12 +105,12 @@ namespace LORDETRA {
                 // Flag 128 marks a bump-mapped face: Graphic supplies the bump pair and optional
                 // mask (flag 64), and Texture supplies the colour. Flag 1024 requests the shared
                 // noise texture.
-                if ((cur_Polygon.Flags & 128) > 0) {
+                if ((cur_Polygon.Flags & modMain.pfFACE) > 0) {
 					sTextures.Add(GetTextureFile(cur_Polygon.Graphic, TextureType.ttINVBUMP, cur_Polygon.DoorStyleIndex));
 					sTextures.Add(GetTextureFile(cur_Polygon.Graphic, TextureType.ttBUMP, cur_Polygon.DoorStyleIndex));
 					sTextures.Add(GetTextureFile(cur_Polygon.Texture, TextureType.ttNORMAL, -1, cur_Polygon.BrickTile));
 
-                    if ((cur_Polygon.Flags & 64) > 0) {
+                    if ((cur_Polygon.Flags & modMain.pfMASK) > 0) {
 						sTextures.Add(GetTextureFile(cur_Polygon.Graphic, TextureType.ttMASK, cur_Polygon.DoorStyleIndex));
 					}
 				} else {
@@ -152,12 +150,12 @@ namespace LORDETRA {
 			bool fNoise = false;
 
 			foreach (CPolygon cur_Polygon in modMain.Scene.Faces) {
-                if ((cur_Polygon.Flags & 128) > 0) {
+                if ((cur_Polygon.Flags & modMain.pfFACE) > 0) {
 					// This is the only call that passes fBrickTile explicitly; the result is the
 					// same as the default.
 					LoadBindTexture(cur_Polygon.Graphic, TextureType.ttINVBUMP, cur_Polygon.DoorStyleIndex, false);
 					LoadBindTexture(cur_Polygon.Graphic, TextureType.ttBUMP, cur_Polygon.DoorStyleIndex);
-                    if ((cur_Polygon.Flags & 64) > 0) {
+                    if ((cur_Polygon.Flags & modMain.pfMASK) > 0) {
 						LoadBindTexture(cur_Polygon.Graphic, TextureType.ttMASK, cur_Polygon.DoorStyleIndex);
 					}
 					LoadBindTexture(cur_Polygon.Texture, TextureType.ttNORMAL, -1, cur_Polygon.BrickTile);
@@ -188,20 +186,18 @@ namespace LORDETRA {
 		}
 
         public void LoadBindTexture(string sTex, TextureType bType, Int16 DoorStyleIndex = -1, bool fBrickTile = false) {
-            Int16 i = DoorStyleIndex;
-
 			if (string.IsNullOrEmpty(sTex)) {
 				return;
 			}
 			// The cache check comes first so a texture shared by many faces is generated and
 			// uploaded once.
-			if (FindTextureIndex(sTex, bType, i, fBrickTile) > 0) {
+			if (FindTextureIndex(sTex, bType, DoorStyleIndex, fBrickTile) > 0) {
 				return;
 			}
 
 			modMain.LogMessage("Loading texture... " + sTex);
 
-			string fname = GetTextureFile(sTex, bType, i, fBrickTile);
+			string fname = GetTextureFile(sTex, bType, DoorStyleIndex, fBrickTile);
 			if (fname != "") {
 				bool fUse4;
 				bool fUseMipMap;
@@ -262,7 +258,7 @@ namespace LORDETRA {
 
 				mTextures[mTexCount].Name = sTex;
 				mTextures[mTexCount].Type = bType;
-				mTextures[mTexCount].FolderIndex = i;
+				mTextures[mTexCount].FolderIndex = DoorStyleIndex;
 				mTextures[mTexCount].BrickTile = fBrickTile;
 
 
@@ -386,24 +382,19 @@ namespace LORDETRA {
 
 		private int FindTextureIndex(string sTex, TextureType bType, short FolderIndex, bool fBrickTile=false) {
 
-			int FindTextureIndex = 0;
+			int textureId = 0;
 
-			int a0 = 0;
-			int af = mTexCount - 1;
-
-
-
-			for (int i = a0; i <= af; i++) {
+			for (int i = 0; i <= mTexCount - 1; i++) {
 				// With C# precedence the condition parses as (name, type and brick all match &&
 				// folder == -1) | (folder == FolderIndex). Change it only with that grouping in
 				// mind.
 				if (string.Compare(mTextures[i].Name ?? string.Empty, sTex ?? string.Empty, StringComparison.CurrentCultureIgnoreCase) == 0 & mTextures[i].Type == bType & mTextures[i].BrickTile==fBrickTile && mTextures[i].FolderIndex == -1 | mTextures[i].FolderIndex == FolderIndex) {
-					FindTextureIndex = mTexArray[i];
+					textureId = mTexArray[i];
 					break;
 				}
 			}
 
-			return FindTextureIndex;
+			return textureId;
 		}
 
 		/// <summary>
