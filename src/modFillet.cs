@@ -19,10 +19,10 @@ namespace LORDETRA
 			return (v1.X * v2.Y - v2.X * v1.Y);
 		}
 
-		private static float Dot2(PointF v1, PointF v2)
+		private static float VectorAngle(PointF v1, PointF v2)
 		{
-			// Dot2 returns the angle in radians between the vectors, not a dot product;
-			// zero-length input yields 0 instead of dividing by zero.
+			// Returns the angle in radians between the vectors; zero-length input yields 0
+			// instead of dividing by zero.
 			float denom = (float) Math.Sqrt((v1.X * v1.X + v1.Y * v1.Y) * (v2.X * v2.X + v2.Y * v2.Y));
 			if (denom == 0f)
 			{
@@ -170,7 +170,7 @@ namespace LORDETRA
 				// angle is arctan of first vector
 				pa = (float) Math.Atan2(rv1.Y, rv1.X);
 				// use arc cos to get angle
-				aa = Dot2(rv1, rv2);
+				aa = VectorAngle(rv1, rv2);
 				// angle is negative if arc bulges up
 				if (Cross2(rv1, rv2) < 0f)
 				{
@@ -181,12 +181,8 @@ namespace LORDETRA
 			{
 				// For a negative radius the centre is only the corner midpoint; pa and aa come
 				// from the directions of the two sides, and p2 and p3 stay at the corner.
-				float k = -R;
 				xc = (p2.X + p3.X) / 2f;
 				yc = (p2.Y + p3.Y) / 2f;
-				PointF p0 = default(PointF);
-				p0.X = xc;
-				p0.Y = yc;
 				pa = (float) Math.Atan2(p4.X - p3.X, (-p4.Y + p3.Y));
 				aa = (float) (Math.Atan2(p2.X - p1.X, (-p2.Y + p1.Y)) - pa);
 				// points of tangency don't exist
@@ -248,9 +244,7 @@ namespace LORDETRA
 				Grips[0] = Points[0];
 			}
 
-			int i;
-			var loopTo = N;
-			for (i = 1; i <= loopTo; i++)
+			for (int i = 1; i <= N; i++)
 			{
 				int m1 = i - 1;
 				int p1;
@@ -331,9 +325,7 @@ namespace LORDETRA
 			// Only interior points 1..N-1 are added; the tangent endpoints are added by the
 			// caller.
 			int N = checked((int) Math.Round(Math.Abs(ang / angincrement)));
-			int i;
-			var loopTo = N - 1;
-			for (i = 1; i <= loopTo; i++)
+			for (int i = 1; i <= N - 1; i++)
 			{
 				PointF np = default(PointF);
 				np.X = (float) (xc + r * Math.Cos(startang + i * angincrement));
@@ -435,27 +427,26 @@ namespace LORDETRA
 
 			// round radius to nearest 5, 25 or 50mm
 			int pix = checked((int) Math.Round(modMain.Draw2D.PixelSize()));
-			int select_case_var = pix;
-			int f1 = default(int);
-			if (select_case_var >= 0 && select_case_var <= 5)
+			int multiple = default(int);
+			if (pix >= 0 && pix <= 5)
 			{
-				f1 = 5;
+				multiple = 5;
 			}
 			else
 			{
-				if (select_case_var >= 6 && select_case_var <= 25)
+				if (pix >= 6 && pix <= 25)
 				{
-					f1 = 25;
+					multiple = 25;
 				}
 				else
 				{
-					if (select_case_var > 25)
+					if (pix > 25)
 					{
-						f1 = 50;
+						multiple = 50;
 					}
 				}
 			}
-			return RoundTo(dist, f1);
+			return RoundTo(dist, multiple);
 		}
 		private static float ClipDist(PointF p1, PointF p2, PointF p3, float R)
 		{
@@ -471,10 +462,10 @@ namespace LORDETRA
 				return (float) (R / Math.Tan(angle / 2f));
 			}
 		}
-		private static int RoundTo(float num, int @int)
+		private static int RoundTo(float value, int multiple)
 		{
-			// round to a multiple of int(any integer)
-			return checked((int) Math.Round(num) - (int) Math.Round(num) % @int);
+			// round to a multiple of 'multiple' (any integer)
+			return checked((int) Math.Round(value) - (int) Math.Round(value) % multiple);
 		}
 		private static int GetIndex(int index, int N)
 		{
@@ -502,7 +493,7 @@ namespace LORDETRA
 			PointF v2 = default(PointF);
 			v2.X = P3.X - P2.X;
 			v2.Y = P3.Y - P2.Y;
-			return Dot2(v1, v2);
+			return VectorAngle(v1, v2);
 		}
 	}
 }
