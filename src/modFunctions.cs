@@ -180,13 +180,13 @@ namespace LORDETRA
 			MinY =P[0].Y;
 
 			for(int i = 1;i <= Information.UBound(P, 1);i++) {
-				if ((double)P[i].X > (double)MaxX)
+				if (P[i].X > MaxX)
 					MaxX =P[i].X;
-				if ((double)P[i].X < (double)MinX)
+				if (P[i].X < MinX)
 					MinX =P[i].X;
-				if ((double)P[i].Y > (double)MaxY)
+				if (P[i].Y > MaxY)
 					MaxY =P[i].Y;
-				if ((double)P[i].Y < (double)MinY)
+				if (P[i].Y < MinY)
 					MinY =P[i].Y;
 			}
 			
@@ -440,17 +440,17 @@ namespace LORDETRA
 			return Math.Asin(X);
 		}
 
-		private static double rad(double num)
+		private static double rad(double degrees)
 		{
 			double r;
-			r = num * 0.0174532925199433;
+			r = degrees * 0.0174532925199433;
 			return r;
 		}
 
-		private static double Deg(double num)
+		private static double Deg(double radians)
 		{
 			double r;
-			r = num * 57.2957795130823;
+			r = radians * 57.2957795130823;
 			return r;
 		}
 
@@ -476,7 +476,7 @@ namespace LORDETRA
 		public static double ModDbl(double a, int b)
 		{
 			double r, c;
-			c = (double)Conversion.Int(a / (double)b);
+			c = Conversion.Int(a / (double)b);
 			r = a - c * b;
 			return r;
 		}
@@ -580,7 +580,7 @@ namespace LORDETRA
 			bool fResult = false;
 			// Inside counts as near. Otherwise the point is near if it is within Tolerance of any
 			// vertex, or of any edge where the perpendicular foot falls on that edge.
-			if ((PtInPolygon((float)P.X, (float)P.Y, Poly)))
+			if ((PtInPolygon(P.X, P.Y, Poly)))
 			{
 				fResult = true;
 			}
@@ -611,7 +611,7 @@ namespace LORDETRA
 							p2.X = Poly[i + 1].X;
 							p2.Y = Poly[i + 1].Y;
 						}
-						if (PtToLine((float)P.X, (float)P.Y, p1, p2, ref pHitPt, ref fWithinRange) < Tolerance && fWithinRange)
+						if (PtToLine(P.X, P.Y, p1, p2, ref pHitPt, ref fWithinRange) < Tolerance && fWithinRange)
 						{
 							fResult = true;
 							break;
@@ -833,10 +833,10 @@ namespace LORDETRA
 		/// Sets one tab stop for the list box. The value is in dialog units, as LB_SETTABSTOPS
 		/// expects.
 		/// </summary>
-		public static void SetTab(ListBox ctl, int num)
+		public static void SetTab(ListBox ctl, int tabStop)
 		{
 			int[] ntabs = new int[1];
-			ntabs[0] = num;
+			ntabs[0] = tabStop;
 			IntPtr hwnd;
 			hwnd = ctl.Handle;
 			SendMessage(hwnd.ToInt32(), LB_SETTABSTOPS, 1, ref ntabs[0]);
@@ -1005,8 +1005,7 @@ namespace LORDETRA
 			else
 			{
 				RectangleF g = e.Graphics.VisibleClipBounds;
-				PointF[] p = new PointF[] { new PointF(g.Size.Width, g.Size.Height) };
-				PointF[] pt = p;
+				PointF[] pt = new PointF[] { new PointF(g.Size.Width, g.Size.Height) };
 				e.Graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, pt);
 				float dpix = e.Graphics.DpiX;
 				float dpiy = e.Graphics.DpiY;
@@ -1033,11 +1032,11 @@ namespace LORDETRA
 		}
 		public static RectangleF GetDimensions(PointF[] polyPoints)
 		{
-			var rect = polyPoints[0];
-			float x = rect.X;
-			float maxx = rect.X;
-			float maxy = rect.Y;
-			float y = rect.Y;
+			var first = polyPoints[0];
+			float x = first.X;
+			float maxx = first.X;
+			float maxy = first.Y;
+			float y = first.Y;
 			for (int i = 0; i <= Information.UBound(polyPoints, 1); i++)
 			{
 				x = Math.Min(polyPoints[i].X, x);
