@@ -147,9 +147,8 @@ namespace LORDETRA
         /// </summary>
         public void SwapChannels()
         {
-            int index = 0;
             int stop = checked(this.bitmapSize - 3);
-            for (int i = index; i <= stop; i = checked(i + 3))
+            for (int i = 0; i <= stop; i = checked(i + 3))
             {
                 byte b = imageData[i];
                 imageData[i] = imageData[checked(i + 2)];
@@ -163,9 +162,8 @@ namespace LORDETRA
         /// </summary>
         public void Invert()
         {
-            int index = 0;
             int stop = checked(this.bitmapSize - 1);
-            for (int i = index; i <= stop; i = checked(i + 1))
+            for (int i = 0; i <= stop; i = checked(i + 1))
             {
                 imageData[i] = (byte)(255 - imageData[i]);
             }
@@ -173,9 +171,8 @@ namespace LORDETRA
 
         public void HalfBrightness()
         {
-            int index = 0;
             int stop = checked(this.bitmapSize - 1);
-            for (int i = index; i <= stop; i = checked(i + 1))
+            for (int i = 0; i <= stop; i = checked(i + 1))
             {
                 // Adding 0.5 before rounding to even biases the result upward. For example 255
                 // gives 128, 2 gives 2, 1 gives 1 and 0 gives 0.
@@ -198,17 +195,17 @@ namespace LORDETRA
             smallbitmap.UnlockBits(smallbitmapdata);
 
             // create bigger bitmap
-            Bitmap bitmap = new Bitmap((int)(this.bitmapWidth * 2), (int)(this.bitmapHeight * 2), PixelFormat.Format24bppRgb);
+            Bitmap bitmap = new Bitmap(this.bitmapWidth * 2, this.bitmapHeight * 2, PixelFormat.Format24bppRgb);
             Graphics g = System.Drawing.Graphics.FromImage(bitmap);
 
-            g.DrawImage(smallbitmap, (int)0, (int)(-0), (int)this.bitmapWidth, (int)this.bitmapHeight);
-            g.DrawImage(smallbitmap, (int)this.bitmapWidth, (int)0, (int)this.bitmapWidth, (int)this.bitmapHeight);
+            g.DrawImage(smallbitmap, 0, 0, this.bitmapWidth, this.bitmapHeight);
+            g.DrawImage(smallbitmap, this.bitmapWidth, 0, this.bitmapWidth, this.bitmapHeight);
 
             // With a width of 64, the three bottom copies start at x equal to -32, 32 and 96. The
             // parts outside 0 to 128 are clipped, so the row is fully covered with no gaps.
-            g.DrawImage(smallbitmap, (int)Math.Round((short)-this.bitmapWidth / 2.0), (int)this.bitmapHeight, (int)this.bitmapWidth, (int)this.bitmapHeight);
-            g.DrawImage(smallbitmap, (int)Math.Round(this.bitmapWidth / 2.0), (int)this.bitmapHeight, (int)this.bitmapWidth, (int)this.bitmapHeight);
-            g.DrawImage(smallbitmap, (int)Math.Round(this.bitmapWidth * 1.5), (int)this.bitmapHeight, (int)this.bitmapWidth, (int)this.bitmapHeight);
+            g.DrawImage(smallbitmap, (int)Math.Round((short)-this.bitmapWidth / 2.0), this.bitmapHeight, this.bitmapWidth, this.bitmapHeight);
+            g.DrawImage(smallbitmap, (int)Math.Round(this.bitmapWidth / 2.0), this.bitmapHeight, this.bitmapWidth, this.bitmapHeight);
+            g.DrawImage(smallbitmap, (int)Math.Round(this.bitmapWidth * 1.5), this.bitmapHeight, this.bitmapWidth, this.bitmapHeight);
 
             // reload image data
             LoadFromBitmap(bitmap);

@@ -209,8 +209,8 @@ namespace LORDETRA
 				Lower = Lower * 32;
 				if (i < Lower | i > Upper)
 				{
-					var u = Encode((int)Math.Round((double)Upper));
-					var l = Encode((int)Math.Round((double)Lower));
+					var u = Encode((int)Math.Round(Upper));
+					var l = Encode((int)Math.Round(Lower));
 					msg = "Unacceptable value entered,\r\n" + "permitted range " + l + " to " + u + ".";
 				}
 				else
@@ -432,10 +432,9 @@ namespace LORDETRA
 			if (i > 0)
 			{
 				string s2 = Strings.Right(sFraction, Strings.Len(sFraction) - i);
-                int itmp;
-                for (itmp = i - 1; itmp >= 1; itmp += -1)
+                for (int pos = i - 1; pos >= 1; pos += -1)
                 {
-                    string s3 = Strings.Mid(sFraction, itmp, 1);
+                    string s3 = Strings.Mid(sFraction, pos, 1);
                     if (Operators.CompareString(s3, " ", false) == 0 | Operators.CompareString(s3, "-", false) == 0)
 						break;
 					s1 = s3 + s1;
