@@ -116,8 +116,7 @@ class drawClass2D
     public string CommandName
     {
     get {
-        string returnValue = mCommand;
-        return returnValue;
+        return mCommand;
     }
     set
     {
@@ -198,11 +197,11 @@ class drawClass2D
         // This must run after the dimming fill, or what it draws would be darkened too.
         modMain.Room.DrawAfter(g, fEditMode == EditModeType.Lights);
         if (fBox) {
-            SolidBrush HatchBrush = new SolidBrush(System.Drawing.Color.FromArgb(32, 0, 0, 255));
+            SolidBrush boxBrush = new SolidBrush(System.Drawing.Color.FromArgb(32, 0, 0, 255));
             RectangleF rectf = GetBoxRectF();
-            g.FillRectangle(HatchBrush, rectf);
+            g.FillRectangle(boxBrush, rectf);
             g.DrawRectangle(System.Drawing.Pens.Blue, rectf.X, rectf.Y, rectf.Width, rectf.Height);
-            HatchBrush.Dispose();
+            boxBrush.Dispose();
         }
 
         if (holdRoom != null) {
