@@ -521,20 +521,17 @@ namespace LORDETRA
         
         public string HandleStyle(short index)
         {
-            string retval = mHandleStyles[index];
-            return retval;
+            return mHandleStyles[index];
         }
         
         public string View(short index)
         {
-            string retval = mViews[index];
-            return retval;
+            return mViews[index];
         }
         
         public string DoorType(short index)
         {
-            string retval = mDoorTypes[index];
-            return retval;
+            return mDoorTypes[index];
         }
         
         public int MaxDoorStyleIndex
@@ -972,7 +969,7 @@ namespace LORDETRA
         /// </summary>
         private void ReadDoorStyles()
         {
-            string a;
+            string line;
             int n = 0;
             using (StreamReader tr = modMain.GetStyleResource("Styles.dat"))
             {
@@ -981,8 +978,8 @@ namespace LORDETRA
                     // The array is resized on every line so that its upper bound always equals the
                     // last index read; the Max... properties depend on that.
                     Array.Resize(ref mDoorStyles, (n + 1));
-                    a = tr.ReadLine();
-                    mDoorStyles[n] = a;
+                    line = tr.ReadLine();
+                    mDoorStyles[n] = line;
                     n = (n + 1);
                 }
             }
@@ -1011,15 +1008,15 @@ namespace LORDETRA
         /// </summary>
         private void ReadHandleStyles()
         {
-            string a;
+            string line;
             int n = 0;
             using (StreamReader tr = modMain.GetStyleResource("Handles.dat"))
             {
                 while ((tr.EndOfStream == false))
                 {
                     Array.Resize(ref mHandleStyles, (n + 1));
-                    a = tr.ReadLine();
-                    mHandleStyles[n] = a;
+                    line = tr.ReadLine();
+                    mHandleStyles[n] = line;
                     n = (n + 1);
                 }
                 tr.Close();
@@ -1055,15 +1052,15 @@ namespace LORDETRA
         /// </summary>
         private void ReadViews()
         {
-            string a;
+            string line;
             int n = 0;
             using (StreamReader tr = modMain.GetStyleResource("Views.dat"))
             {
                 while ((tr.EndOfStream == false))
                 {
                     Array.Resize(ref mViews, (n + 1));
-                    a = tr.ReadLine();
-                    mViews[n] = a;
+                    line = tr.ReadLine();
+                    mViews[n] = line;
                     n = (n + 1);
                 }
             }
@@ -1085,15 +1082,15 @@ namespace LORDETRA
         /// </summary>
         private void ReadDoorTypes()
         {
-            string a;
+            string line;
             int n = 0;
             using (StreamReader tr = modMain.GetStyleResource("Doors.dat"))
             {
                 while ((tr.EndOfStream == false))
                 {
                     Array.Resize(ref mDoorTypes, (n + 1));
-                    a = tr.ReadLine();
-                    mDoorTypes[n] = a;
+                    line = tr.ReadLine();
+                    mDoorTypes[n] = line;
                     n = (n + 1);
                 }
             }
