@@ -1356,26 +1356,26 @@ namespace LORDETRA
                 gfx.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
                 // draw currency symbol
-                float s = 16;
+                float fontSize = 16;
 
                 // The pixel font size depends on the symbol length so it fits the 32x32 bitmap.
                 // For example, "€" is drawn at 36 px, "kr" at 20 px, and "USD" or any longer text
                 // at 16 px.
                 if ((modMain.Def.Currency.Length == 1))
                 {
-                    s = 36;
+                    fontSize = 36;
                 }
 
                 if ((modMain.Def.Currency.Length == 2))
                 {
-                    s = 20;
+                    fontSize = 20;
                 }
 
 
                 // The rectangle starts one pixel down, so the centred text sits one pixel lower in
                 // the bitmap.
                 Rectangle r = new Rectangle(0, 1, bmp.Width, bmp.Height);
-                using (System.Drawing.Font f = new Font("Times New Roman", s, GraphicsUnit.Pixel))
+                using (System.Drawing.Font f = new Font("Times New Roman", fontSize, GraphicsUnit.Pixel))
                 using (StringFormat sf = new StringFormat())
                 {
                     sf.Alignment = StringAlignment.Center;
@@ -1451,12 +1451,12 @@ namespace LORDETRA
 
         private void mnuDebugExecute_Click(object sender, EventArgs e)
         {
-            string value = "";
+            string command = "";
 
             // Only the OK button logs. Cancel leaves the console unchanged.
-            if ((InputBox.GetValue("Execute Command", "Please enter command to execute:", ref value) == DialogResult.OK))
+            if ((InputBox.GetValue("Execute Command", "Please enter command to execute:", ref command) == DialogResult.OK))
             {
-                LogMessage("Executed command... " + value);
+                LogMessage("Executed command... " + command);
 
                 LogMessage("ERROR: Unknown command");
             }
@@ -1606,13 +1606,13 @@ namespace LORDETRA
 
         private Microsoft.VisualBasic.MsgBoxResult WarningMsg()
         {
-            Microsoft.VisualBasic.MsgBoxResult functionReturnValue;
+            Microsoft.VisualBasic.MsgBoxResult answer;
             string sMessage;
 
             sMessage = "The design has been modified.\r\n" + "Do you want to save the changes?";
 
-            functionReturnValue = Interaction.MsgBox(sMessage, MsgBoxStyle.OkCancel | MsgBoxStyle.AbortRetryIgnore | MsgBoxStyle.Critical | MsgBoxStyle.Question);
-            return functionReturnValue;
+            answer = Interaction.MsgBox(sMessage, MsgBoxStyle.OkCancel | MsgBoxStyle.AbortRetryIgnore | MsgBoxStyle.Critical | MsgBoxStyle.Question);
+            return answer;
         }
 
         /// <summary>
