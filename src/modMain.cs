@@ -189,10 +189,9 @@ namespace LORDETRA
 		public static string VersionName()
 		{
 			string sOut = "";
-			string sTmp = "";
 			sOut = sOut + Conversions.ToString(MyProject.Application.Info.Version.Major) + ".";
 			sOut = sOut + Conversions.ToString(MyProject.Application.Info.Version.Minor) + ".";
-			sOut = sOut + Conversions.ToString(MyProject.Application.Info.Version.Revision) + sTmp;
+			sOut = sOut + Conversions.ToString(MyProject.Application.Info.Version.Revision);
 			return sOut;
 		}
 
@@ -473,21 +472,20 @@ namespace LORDETRA
 
 		public static int ColorDepth()
 		{
-			int result = Screen.PrimaryScreen.BitsPerPixel;
-			return result;
+			return Screen.PrimaryScreen.BitsPerPixel;
 		}
 
 		private static void CheckColorDepth()
 		{
-			int b = ColorDepth();
+			int depth = ColorDepth();
 			// Under 16 bits per pixel a warning is always shown; at exactly 16 only when
 			// Show16BitMsg is set.
-			if (b < 16)
+			if (depth < 16)
 			{
 				using (var frm = new frmMessage(frmMessage.msgtype.mt8bit))
 					frm.ShowDialog();
 			}
-			else if (b == 16 & Def.Show16BitMsg)
+			else if (depth == 16 & Def.Show16BitMsg)
 			{
 				using (var frm = new frmMessage(frmMessage.msgtype.mt16Bit))
 					frm.ShowDialog();
