@@ -48,28 +48,28 @@ namespace LORDETRA
 		/// </summary>
 		public static float MinValue(params float[] Values)
 		{
-			float mMinValue = Values[0];
+			float min = Values[0];
 			for (int i = 1; i <= Information.UBound(Values, 1); i++)
 			{
-				if (Values[i] < mMinValue)
+				if (Values[i] < min)
 				{
-					mMinValue = Values[i];
+					min = Values[i];
 				}
 			}
-			return mMinValue;
+			return min;
 		}
 
 		public static float MaxValue(params float[] Values)
 		{
-			float mMaxValue = Values[0];
+			float max = Values[0];
 			for (int i = 1; i <= Information.UBound(Values, 1); i++)
 			{
-				if (Values[i] > mMaxValue)
+				if (Values[i] > max)
 				{
-					mMaxValue = Values[i];
+					max = Values[i];
 				}
 			}
-			return mMaxValue;
+			return max;
 		}
 
 		/// <summary>
@@ -410,27 +410,25 @@ namespace LORDETRA
 		}
 
 		/// <summary>
-		/// Direction is in degrees. 0.0174532925199433 is π/180.
+		/// Direction is in degrees; DegreesToRadians is π/180.
 		/// </summary>
 		public static float xPtInDir(double X, double Direction, double Distance)
 		{
 			double dir;
 			dir = Direction;
-			dir *= 0.0174532925199433;
+			dir *= DegreesToRadians;
 			double tmp = Math.Cos(dir) * Distance;
-			float D = (float)(X + tmp);
-			return D;
+			return (float)(X + tmp);
 		}
 
 		public static float yPtInDir(double Y, double Direction, double Distance)
 		{
 			double dir;
 			dir = Direction;
-			dir *= 0.0174532925199433;
+			dir *= DegreesToRadians;
 
 			double tmp = Math.Sin(dir) * Distance;
-			float D = (float)(Y + tmp);
-			return D;
+			return (float)(Y + tmp);
 		}
 
 		public const double DegreesToRadians = 0.0174532925199433;
@@ -443,7 +441,7 @@ namespace LORDETRA
 		private static double rad(double degrees)
 		{
 			double r;
-			r = degrees * 0.0174532925199433;
+			r = degrees * DegreesToRadians;
 			return r;
 		}
 
