@@ -393,7 +393,7 @@ namespace LORDETRA
         {
             if (Faces.Count == 0)
                 return;
-            int DoorStyleColor = modMain.cMan.get_Colour(modMain.colType.colGLASS);
+            int glassColor = modMain.cMan.get_Colour(modMain.colType.colGLASS);
             foreach (CPolygon PolyRef in Faces)
             {
                 Gl.glDepthMask(false);
@@ -470,7 +470,7 @@ namespace LORDETRA
                             EnableSpecular(0.25f, 40f);
                         }
 
-                        ToggleColor(DoorStyleColor);
+                        ToggleColor(glassColor);
                         PolyRef.DrawGraphic();
                         if (mDetail > 3)
                         {
