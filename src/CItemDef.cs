@@ -131,8 +131,8 @@ namespace LORDETRA
 				ntv[i].X = nbv[i].X;
 				ntv[i].Z = nbv[i].Z;
 			}
-			// The back corners are interpolated between bv[0] and bv[lastIndex] rather than along the
-			// front run, so the item keeps the unit's depth.
+			// The back corners are interpolated between bv[0] and bv[lastIndex] rather than along
+			// the front run, so the item keeps the unit's depth.
 			nbv[0].X = bv[0].X + (float)Conversion.Val(this.L) * (bv[lastIndex].X - bv[0].X);
 			nbv[0].Y = nbv[1].Y;
 			nbv[0].Z = bv[0].Z + (float)Conversion.Val(this.L) * (bv[lastIndex].Z - bv[0].Z);
@@ -420,8 +420,8 @@ namespace LORDETRA
 			handlePos.Y = tv[1].Y - fromTop * (tv[2].Y - bv[1].Y);
 			if (this.HandlesA[0].Align == CItemDef.HAlign.Bottom)
 			{
-				// handleType stays 0 unless the table path ran. VADJ[0] is 0, so the flag cases get no
-				// offset.
+				// handleType stays 0 unless the table path ran. VADJ[0] is 0, so the flag cases get
+				// no offset.
 				handlePos.Y += this.VADJ[handleType];
 			}
 			if (this.HandlesA[0].Align == CItemDef.HAlign.Top)
@@ -449,9 +449,9 @@ namespace LORDETRA
 		}
 
 		/// <summary>
-		/// Chooses a size-specific graphic from the item's height (height, back corner bottom to top)
-		/// and its front width (width). It also sets mfNarrow and mfTall, which later steer GetPos's
-		/// column choice. These flags are never cleared here.
+		/// Chooses a size-specific graphic from the item's height (back corner, bottom to top) and
+		/// its front width. It also sets mfNarrow and mfTall, which later steer GetPos's column
+		/// choice. These flags are never cleared here.
 		/// </summary>
 		private string GetGraphic(modMain.Point3D[] bv, modMain.Point3D[] tv, string Graphic)
 		{
@@ -535,8 +535,8 @@ namespace LORDETRA
 
 		/// <summary>
 		/// Emits the top cap, the bottom cap and one quad per outline edge. Only the front-run
-		/// edges (0 &lt; j &lt; lastIndex-1) receive the front graphic. The back and side edges get the
-		/// plain finish.
+		/// edges (0 &lt; j &lt; lastIndex-1) receive the front graphic. The back and side edges get
+		/// the plain finish.
 		/// </summary>
 		internal void AddObject(modMain.Point3D[] bv, modMain.Point3D[] tv, modMain.colType iCol, string FrontGraphic, bool RotateTexture = false, bool ShowHandleShadows = false, bool ShowReflections = false)
 		{

@@ -159,8 +159,8 @@ namespace LORDETRA
 				bool inFront = true;
 				for (int i = 0; i <= P.GetUpperBound(0); i++)
 				{
-					// The loop stops at the first vertex below -20, because inFront can never turn true
-					// again.
+					// The loop stops at the first vertex below -20, because inFront can never turn
+					// true again.
 					double r = ShadowPlane.a * P[i].X + ShadowPlane.B * P[i].Y + ShadowPlane.c * P[i].Z + ShadowPlane.D;
 					inFront = inFront & r >= -20.00d;
 					if (!inFront)
