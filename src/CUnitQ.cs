@@ -93,7 +93,7 @@ namespace LORDETRA
 			PointF[] A;
 			int i;
 			CSnap S;
-			float x, y;
+			float snapX, snapY;
 			bool f1, f2;
 
 			A = GetAlignPoints();
@@ -107,18 +107,18 @@ namespace LORDETRA
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
-				x = A[i].X;
-				y = A[i].Y;
+				snapX = A[i].X;
+				snapY = A[i].Y;
 				f1 = false;
 				f2 = false;
-				S.AddPoint(x, y, ref f1, ref f2);
+				S.AddPoint(snapX, snapY, ref f1, ref f2);
 			}
 		}
 
 		public override void GetWorktopSnapPoints()
 		{
 			int i;
-			float x, y;
+			float snapX, snapY;
 			CSnap S;
 			bool f1, f2;
 
@@ -126,11 +126,11 @@ namespace LORDETRA
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
-				x = PW[i].X + X;
-				y = PW[i].Y + Y;
+				snapX = PW[i].X + X;
+				snapY = PW[i].Y + Y;
 				f1 = false;
 				f2 = false;
-				S.AddPoint(x, y, ref f1, ref f2);
+				S.AddPoint(snapX, snapY, ref f1, ref f2);
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace LORDETRA
 		public override void GetCorniceSnapPoints()
 		{
 			int i;
-			float x, y;
+			float snapX, snapY;
 			CSnap S;
 			bool f1, f2;
 
@@ -163,11 +163,11 @@ namespace LORDETRA
 			for (i = 0; i <= loopTo; i++)
 			{
 				S = modMain.SnapMan;
-				x = PF[i].X + X;
-				y = PF[i].Y + Y;
+				snapX = PF[i].X + X;
+				snapY = PF[i].Y + Y;
 				f1 = false;
 				f2 = false;
-				S.AddPoint(x, y, ref f1, ref f2);
+				S.AddPoint(snapX, snapY, ref f1, ref f2);
 			}
 		}
 
