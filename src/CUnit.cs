@@ -819,14 +819,15 @@ namespace LORDETRA
 
             int Bott = this[true];
             int Top = this.Top;
-            int habit = checked(Top - Bott);
+            int innerHeight = checked(Top - Bott);
             AddPlinth(true);
 
             string oeCode = Code;
             // Shelf counts: 500 HLWR has two and the tambour and basket units have one. BSC and
             // 500 WBU DL have none but get a top drawer. Wine racks get one shelf per 130 mm, or
             // per 120 mm under 400 mm. Everything else gets one per 300 mm with a minimum of two.
-            // For example, a habit of 720 gives 2 shelves spaced (720 - 22) / 2 = 349 mm apart.
+            // For example, an inner height of 720 gives 2 shelves spaced (720 - 22) / 2 = 349 mm
+            // apart.
             int Shelves;
             if (Operators.CompareString(oeCode, "500 HLWR", true) == 0)
             {
@@ -846,10 +847,10 @@ namespace LORDETRA
             }
             else if (Operators.CompareString(oeCode, "150 SWR", true) == 0 || Operators.CompareString(oeCode, "300 SWR", true) == 0 || Operators.CompareString(oeCode, "900 OHWR", true) == 0)
             {
-                Shelves = habit / 130;
-                if (habit < 400)
+                Shelves = innerHeight / 130;
+                if (innerHeight < 400)
                 {
-                    Shelves = habit / 120;
+                    Shelves = innerHeight / 120;
                 }
                 // For example, with a width of 600, rBV = 600 / 130 - 1 = 3 dividers at a spacing
                 // of (600 - 22) / 4 = 144.5 mm.
@@ -859,13 +860,13 @@ namespace LORDETRA
             }
             else
             {
-                Shelves = habit / 300;
+                Shelves = innerHeight / 300;
                 if (Shelves < 2)
                     Shelves = 2;
             }
 
             if (Shelves > 0)
-                rInc = (float)(checked(habit - CABTH) / (double)Shelves);
+                rInc = (float)(checked(innerHeight - CABTH) / (double)Shelves);
 
             // Create the shelves
             if (Strings.InStr(Code, "290 OE", CompareMethod.Text) > 0)
@@ -896,13 +897,13 @@ namespace LORDETRA
             // Create corbel
             if (Strings.InStr(Code, "290 OE", CompareMethod.Text) > 0)
             {
-                GetBlock(ref bv, ref tv, 0.0f, 0.0f, Bott, mU.Width, CABTH, habit);
+                GetBlock(ref bv, ref tv, 0.0f, 0.0f, Bott, mU.Width, CABTH, innerHeight);
             }
             else
             {
                 checked
                 {
-                    GetBlock(ref bv, ref tv, CABTH, 0.0f, Bott, mU.Width - CABTH2, CABTH, habit);
+                    GetBlock(ref bv, ref tv, CABTH, 0.0f, Bott, mU.Width - CABTH2, CABTH, innerHeight);
                 }
             }
 
@@ -913,14 +914,14 @@ namespace LORDETRA
             {
                 checked
                 {
-                    GetBlock(ref bv, ref tv, mU.Width - CABTH, 0.0f, Bott, CABTH, mU.Depth, habit);
+                    GetBlock(ref bv, ref tv, mU.Width - CABTH, 0.0f, Bott, CABTH, mU.Depth, innerHeight);
                 }
                 AddObjectPlain(bv, tv, true, true, false, false);
             }
 
             if (Operators.CompareString(Code, "290 OE L", true) != 0)
             {
-                GetBlock(ref bv, ref tv, 0.0f, 0.0f, Bott, CABTH, mU.Depth, habit);
+                GetBlock(ref bv, ref tv, 0.0f, 0.0f, Bott, CABTH, mU.Depth, innerHeight);
                 AddObjectPlain(bv, tv, true, true, false, false);
             }
 
@@ -930,7 +931,7 @@ namespace LORDETRA
                 rX = rX + rDX;
                 checked
                 {
-                    GetBlock(ref bv, ref tv, rX, 0.0f, Bott + CABTH, CABTH, mU.Depth, habit - CABTH2);
+                    GetBlock(ref bv, ref tv, rX, 0.0f, Bott + CABTH, CABTH, mU.Depth, innerHeight - CABTH2);
                 }
                 AddObjectPlain(bv, tv, false, false, false, true);
             }
@@ -967,7 +968,7 @@ namespace LORDETRA
             {
                 checked
                 {
-                    GetBlock(ref bv, ref tv, CABTH, 0.0f, Bott + CABTH, mU.Width - CABTH2, mU.Depth, (habit - 66.0f) / 2.0f);
+                    GetBlock(ref bv, ref tv, CABTH, 0.0f, Bott + CABTH, mU.Width - CABTH2, mU.Depth, (innerHeight - 66.0f) / 2.0f);
                 }
                 CreateFace(bv[1], bv[2], tv[2], tv[1], colType.colBASE, 4, Strings.Trim(mU.Face1));
             }
@@ -3367,23 +3368,23 @@ namespace LORDETRA
 
             AddPlinth();
             int Bott = this[true];
-            int habit = checked(Top - Bott);
+            int innerHeight = checked(Top - Bott);
             // rInc is the number of gaps, at least 2, giving rInc + 1 shelves. For example, a
-            // habit of 720 gives 2 gaps of (720 - 22) / 2 = 349.
-            int rInc = habit / 300;
+            // innerHeight of 720 gives 2 gaps of (720 - 22) / 2 = 349.
+            int rInc = innerHeight / 300;
             if (rInc < 2)
                 rInc = 2;
 
             // Create the corbel
             GetSliceA(ref bv, ref tv, 0, 1, 2, 5, 6, 7, 8, 9, 3, 4);
-            SetSlice(ref bv, ref tv, Bott, checked(Bott + habit));
+            SetSlice(ref bv, ref tv, Bott, checked(Bott + innerHeight));
             AddObjectPlain(bv, tv, true, true, false, false);
 
             // Create the shelves
             GetSliceA(ref bv, ref tv, 7, 6, 5, 9, 8);
             for (int i = 0, loopTo = rInc; i <= loopTo; i++)
             {
-                float rH = Bott + (float)(checked((habit - CABTH) * i) / (double)rInc);
+                float rH = Bott + (float)(checked((innerHeight - CABTH) * i) / (double)rInc);
                 checked
                 {
                     SetSlice(ref bv, ref tv, (int)Math.Round(rH), (int)Math.Round(rH + CABTH));
