@@ -627,23 +627,23 @@ namespace LORDETRA
             }
         }
         
-        private int av;
+        private int readCount;
         
         /// <summary>
-        /// The setter only saves the flag; it does not reset av, so turning the message back on
-        /// does not make it show again during the same run.
+        /// The setter only saves the flag; it does not reset readCount, so turning the message back
+        /// on does not make it show again during the same run.
         /// </summary>
         public bool Show3DMsg
         {
             get
             {
-                // The getter counts its own calls in av, so it can return true only on the second
-                // read after construction, and then only while mShow3DMsg is set; av stops at 2,
-                // so every later read returns false.
-                bool retval = (mShow3DMsg & av == 1);
-                if ((av < 2))
+                // The getter counts its own calls in readCount, so it can return true only on the
+                // second read after construction, and then only while mShow3DMsg is set; readCount
+                // stops at 2, so every later read returns false.
+                bool retval = (mShow3DMsg & readCount == 1);
+                if ((readCount < 2))
                 {
-                    av = (av + 1);
+                    readCount = (readCount + 1);
                 }
                 return retval;
             }

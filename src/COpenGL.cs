@@ -41,11 +41,8 @@ namespace LORDETRA
         };
         private int DrawerHandleList;
 
-        [SpecialName]
-        private int be = default;
-
-        [SpecialName]
-        private float bf = default;
+        private int lastColor = default;
+        private float lastAlpha = default;
         /// <summary>
         /// Fixed list ids. ShadowList + 0 to 8 spans 3 to 11 for soft shadows, and 13 is used for
         /// drawer handles, so new ids must avoid both ranges.
@@ -814,10 +811,10 @@ namespace LORDETRA
         /// </summary>
         private void ToggleColor(int Color, float Alpha = 1f, bool fForce = false)
         {
-            if (Color != be | Alpha != bf | fForce)
+            if (Color != lastColor | Alpha != lastAlpha | fForce)
             {
-                be = Color;
-                bf = Alpha;
+                lastColor = Color;
+                lastAlpha = Alpha;
                 float R = modFunctions.GetRed(Color) / 255f;
                 float G = modFunctions.GetGreen(Color) / 255f;
                 float B = modFunctions.GetBlue(Color) / 255f;
